@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// Unity serializes enums by number, so append new ids rather than reorder.
+/// </summary>
+[Serializable]
+public enum NotiId
+{
+    HappyTime,
+    RemiderOne,
+    RemiderTwo,
+    RemiderThree,
+    LiveIsFull,
+    InfiniteLive,
+}

@@ -1,0 +1,7 @@
+using JetBrains.Annotations;
+
+/// <summary>
+/// Declares no members, so adding it to an object adds no behaviour.
+/// </summary>
+public class UIReborn : UnityEngine.MonoBehaviour
+{}
