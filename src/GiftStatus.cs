@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a gift can be claimed now (Gift.status).
+/// </summary>
+public enum GiftStatus
+{
+    CanClamp,
+    NotTime,
+}
