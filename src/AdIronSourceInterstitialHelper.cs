@@ -214,7 +214,7 @@ public class AdIronSourceInterstitialHelper : IronSourceBase
 
         if (OnFinished != null)
         {
-            OnFinished();
+            OnFinished.Invoke();
         }
 
         if (ShowSuccess != null)

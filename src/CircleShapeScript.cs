@@ -133,7 +133,7 @@ public class CircleShapeScript : MonoBehaviour
     /// <summary>
     /// radius and speed are set before Reset because Reset reads both.
     /// </summary>
-    public void Init(ShapeKind kind, float r, float s, float a, Action onComp)
+    public void Init(ShapeKind kind, float r, float s, float a, Action onComp = null)
     {
         shapeKind = kind;
         radius = r;

@@ -541,7 +541,7 @@ public class FirebaseHelper : GameData
         }
     }
 
-    public static void LogGartaroSong(EvvezoEvent eventName, string obstacle = "")
+    public static void LogAmaSong(EvvezoEvent eventName, string obstacle = "")
     {
         // Reads the current stage from shared game data, so call this only while curStage is set.
         Dictionary<string, object> paramater = new Dictionary<string, object>

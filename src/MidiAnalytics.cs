@@ -28,8 +28,8 @@ public class MidiAnalytics
     /// </summary>
     public MidiAnalytics(List<NoteData> notes, float _minDelta, float _maxDelta)
     {
-        List<NoteData> filter = notes.filterByMindelta(_minDelta);
-        noteDatas = filter.updateTimeNextNote();
+        List<NoteData> filter = MidiHelper.filterByMindelta(notes, _minDelta);
+        noteDatas = MidiHelper.updateTimeNextNote(filter);
         minDelta = _minDelta;
         maxDelta = _maxDelta;
     }

@@ -319,7 +319,7 @@ public class MusicController : MonoBehaviour
         instance.rhythmTool.Stop(actionOnDone, pitch, fadeTime);
     }
 
-    public static void Pause(bool pause)
+    public static void Pause(bool pause = true)
     {
         if (pause)
         {

@@ -123,7 +123,7 @@ public class StageListView : GameData
         {
             foreach (StageView view in listView) Destroy(view);
             listView.Clear();
-            instance.scrollView.RemoveAllChildren();
+            instance.scrollView.RemoveAllChildren(true);
             instance.scrollView.UpdateLayout();
         }
     }

@@ -233,13 +233,13 @@ public class StageView : MonoBehaviour
 
         // The row becomes the current stage and loads its audio only while on the Home screen and
         // when the scroll is not moving.
-        if (stage.index >= 0 && stage.index < 9999 && !StageListView.isChanging && GameManager.GameStatus == GameManager.GameState.Home)
+        if (stage.index >= 0 && stage.index < 9999 && !StageListView.isChanging && GameManager.GameStatus == GameStatus.IDLE)
         {
             FillData();
             StageListView.curStageView = this;
             GameManager.curStage = stage;
             GameManager.userData.lastPlayStage = GameManager.curStage.id;
-            GameManager.LoadAudioClip();
+            GameManager.LoadAudioClip(null);
 
             UIBackgroundColor.Set(stage.index);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Evvezo.SDK.Scripts.APIs;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -61,7 +61,7 @@ namespace Stubs
                 Type ct = t == typeof(GameObject) ? null : t;
                 if (ct != null && ct.IsAbstract && !Concrete.TryGetValue(ct, out ct)) return null;
                 if (ct != null && ct.IsGenericTypeDefinition) return null;
-                if (ct != null)
+                if (ct != null && !typeof(Transform).IsAssignableFrom(ct))
                 {
                     foreach (GameObject r in roots) { Component rc = r.GetComponent(ct); if (rc != null && r != owner) return rc; }
                     for (Transform p = owner.transform; p != null; p = p.parent) { Component pc = p.gameObject.GetComponent(ct); if (pc != null) return pc; }

@@ -4,7 +4,7 @@ using System;
 /// Unity serializes enums by number, so append new ids rather than reorder.
 /// </summary>
 [Serializable]
-public enum NotiId
+public enum DataType
 {
     HappyTime,
     RemiderOne,
@@ -12,4 +12,5 @@ public enum NotiId
     RemiderThree,
     LiveIsFull,
     InfiniteLive,
+    RemiderZero,
 }

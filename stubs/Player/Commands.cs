@@ -1,0 +1,93 @@
+// The start's typed commands (run, click, toggle, type, tap, key, screen, quit): the renderer and
+// the player's fingers, as text. Tests drive the game with the same commands.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Stubs;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Commands
+    {
+        /// <summary>Seconds run at the start before the first command (the splash loads the main scene).</summary>
+        public const float StartSeconds = 2f;
+
+        /// <summary>Runs one command line; false ends the start.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string cmd = parts[0].ToLowerInvariant(), arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (cmd)
+            {
+                case "quit":
+                    return false;
+                case "run":
+                    Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return true;
+                case "screen":
+                    output.Write(Screen());
+                    return true;
+                case "key":
+                    Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    Engine.Step();
+                    return true;
+                case "click":
+                case "toggle":
+                case "tap":
+                {
+                    GameObject go = Engine.FindGameObject(arg, false);
+                    bool done = go != null && (cmd == "tap" ? Tap(go) : Pointer.Click(go));
+                    if (!done) output.WriteLine("No active object to " + cmd + ": " + arg);
+                    Engine.Step();
+                    return true;
+                }
+                case "type":
+                {
+                    string[] p = arg.Split(new[] { ' ' }, 2);
+                    GameObject go = Engine.FindGameObject(p[0], false);
+                    if (go == null || !Pointer.Type(go, p.Length > 1 ? p[1] : "")) output.WriteLine("No active input field: " + p[0]);
+                    Engine.Step();
+                    return true;
+                }
+                default:
+                    output.WriteLine("Unknown command: " + cmd + " (run S, click NAME, toggle NAME, type NAME TEXT, tap NAME, key CODE, screen, quit)");
+                    return true;
+            }
+        }
+
+        private static bool Tap(GameObject go)
+        {
+            Pointer.Down(go);
+            Engine.Step();
+            Pointer.Up(go);
+            return true;
+        }
+
+        /// <summary>The active UI tree: names with the values of their Text, Button, Toggle, Slider and InputField.</summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in Engine.Roots()) Print(root, 0, sb);
+            return sb.ToString();
+        }
+
+        private static void Print(GameObject go, int depth, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy) return;
+            var line = new StringBuilder(new string(' ', depth * 2) + go.name);
+            if (go.GetComponent<InputField>() is InputField input) line.Append(" [input \"" + input.text + "\"]");
+            else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
+            if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
+            if (go.GetComponent<Slider>() is Slider slider) line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+            sb.AppendLine(line.ToString());
+            foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
+        }
+    }
+}
