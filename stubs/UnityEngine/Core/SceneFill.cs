@@ -1,6 +1,7 @@
 // Part of the engine stand-in: stands in for Unity's scene data. After a scene builder made its
 // root components, every serialized field left empty gets what the scene would hold: a child
-// object with that component (named after the field), or the scene's root of that type; empty
+// object with that component (named after the field; a prefab field gets an asset object outside
+// the scene), or the scene's root of that type; empty
 // strings, lists, arrays, [Serializable] classes and UnityEvents; blank sprites and materials.
 using System;
 using System.Collections;
@@ -66,7 +67,7 @@ namespace Stubs
                     foreach (GameObject r in roots) { Component rc = r.GetComponent(ct); if (rc != null && r != owner) return rc; }
                     for (Transform p = owner.transform; p != null; p = p.parent) { Component pc = p.gameObject.GetComponent(ct); if (pc != null) return pc; }
                 }
-                bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+                bool prefab = name.StartsWith("pref", StringComparison.OrdinalIgnoreCase) || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                 var go = new GameObject(name);
                 if (prefab) go.asset = true; else go.transform.SetParent(owner.transform, false);
                 Component made1 = ct == null || typeof(Transform).IsAssignableFrom(ct) ? go.transform : go.AddComponent(ct);
