@@ -586,7 +586,7 @@ public class GameManager : MonoBehaviour
 			RemoteConfig remoteConfig = new RemoteConfig();
 			string logMes = "[RemoteConfig DATA]";
 			Dictionary<string, object> remoteConfigDefaults = new Dictionary<string, object>();
-			remoteConfigDefaults.Add("testingAB", remoteConfig.abTesting);
+			remoteConfigDefaults.Add("abTesting", remoteConfig.abTesting);
 			remoteConfigDefaults.Add("rebornType", remoteConfig.rebornType);
 			remoteConfigDefaults.Add("rebornCountOnlyAds", remoteConfig.rebornCountOnlyAds);
 			remoteConfigDefaults.Add("timePlayToShowAds", remoteConfig.timePlayToShowAds);
@@ -596,7 +596,7 @@ public class GameManager : MonoBehaviour
 			// exist before any fetch runs.
 			FirebaseHelper.defaultRemoteConfig = remoteConfigDefaults;
 			FirebaseStatus status = FirebaseStatus.UnAvailable;
-			yield return FirebaseHelper.DoCheckStatus(s => status = s);
+			yield return FirebaseHelper.DoCheckStatus(s => status = s, true, true);
 			var lastCheckConfig = new System.DateTime(1999, 1, 1);
 			if (!UILog.isDebugMode)
 			{

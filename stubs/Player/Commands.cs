@@ -61,6 +61,16 @@ namespace Player
             }
         }
 
+        /// <summary>Whether the object or one below it shows a value (the renderer's view of it).</summary>
+        private static bool Shows(GameObject go)
+        {
+            if (!go.activeInHierarchy) return false;
+            if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return false;
+            if (go.GetComponent<Text>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
+            foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
+            return false;
+        }
+
         private static bool Tap(GameObject go)
         {
             Pointer.Down(go);
@@ -79,7 +89,7 @@ namespace Player
 
         private static void Print(GameObject go, int depth, StringBuilder sb)
         {
-            if (!go.activeInHierarchy) return;
+            if (!go.activeInHierarchy || !Shows(go)) return;
             var line = new StringBuilder(new string(' ', depth * 2) + go.name);
             if (go.GetComponent<InputField>() is InputField input) line.Append(" [input \"" + input.text + "\"]");
             else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");

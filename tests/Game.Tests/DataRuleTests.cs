@@ -9,6 +9,7 @@ namespace Game.Tests
         [Fact]
         public void LevelTablesSetFromBytesServeValuesAndTrapDistribution()
         {
+            List<StageLevel> before = StageLevelManager.CurrLevelStages;
             var stage = new List<StageLevel> { new StageLevel(0, 10), new StageLevel(4, 50, EasingMode.IN, EasingType.Linear) };
             LevelManager.Set(StageLevel.convertToList(stage), LevelType.Stage);
             // Stage 2 of a linear curve from 10 to 50 over stages 0..4 is 30, so 30/50 of [0, 100].
@@ -19,6 +20,7 @@ namespace Game.Tests
 
             List<float> distribution = LevelManager.GetTrapDistribution(4, 1);
             Assert.NotEmpty(distribution);
+            StageLevelManager.CurrLevelStages = before;
         }
 
         [Fact]

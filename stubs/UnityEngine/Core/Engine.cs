@@ -45,7 +45,7 @@ namespace Stubs
 
         private static List<GameObject> objects = new List<GameObject>();
         private static List<(UnityEngine.Object obj, float at)> destroyQueue = new List<(UnityEngine.Object, float)>();
-        private static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
+        private static readonly Dictionary<int, (string name, Action build, Action loaded)> scenes = new Dictionary<int, (string, Action, Action)>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static List<(int index, AsyncOperation op)> pendingLoads = new List<(int, AsyncOperation)>();
         private static List<GameObject> building;
@@ -276,8 +276,9 @@ namespace Stubs
 
         // ---- scenes ----
 
-        /// <summary>Registers a scene by build index; build creates its root objects (see SceneFill).</summary>
-        public static void RegisterScene(int index, string name, Action build) { scenes[index] = (name, build); }
+        /// <summary>Registers a scene by build index; build creates its root objects (see SceneFill);
+        /// loaded runs once Awake / OnEnable have run (for the scene data the fill cannot hold).</summary>
+        public static void RegisterScene(int index, string name, Action build, Action loaded = null) { scenes[index] = (name, build, loaded); }
 
         public static string SceneName(int index) { return scenes.TryGetValue(index, out var s) ? s.name : ""; }
         public static int SceneIndex(string name) { return scenes.Where(s => s.Value.name == name).Select(s => s.Key).DefaultIfEmpty(-1).First(); }
@@ -313,6 +314,7 @@ namespace Stubs
             finally { made = building; building = null; }
             Log(LogType.Log, "Scene loaded: " + index + " " + scenes[index].name);
             foreach (GameObject g in made.Where(g => g.transform.parent == null && !g.asset).ToArray()) Activate(g);
+            scenes[index].loaded?.Invoke();
         }
 
         // ---- finding and driving ----

@@ -1,7 +1,8 @@
 // Part of the engine stand-in: stands in for Unity's scene data. After a scene builder made its
 // root components, every serialized field left empty gets what the scene would hold: a child
 // object with that component (named after the field; a prefab field gets an asset object outside
-// the scene), or the scene's root of that type; empty
+// the scene), or, for the game's own components, the object of that type that the builder made or
+// an ancestor holds; empty
 // strings, lists, arrays, [Serializable] classes and UnityEvents; blank sprites and materials.
 using System;
 using System.Collections;
@@ -33,7 +34,7 @@ namespace Stubs
 
         internal static void Fill(List<GameObject> made)
         {
-            List<GameObject> roots = made.Where(g => g.transform.parent == null).ToList();
+            List<GameObject> roots = made.ToList();
             foreach (GameObject g in made.ToArray())
                 foreach (Component c in g.components.ToArray())
                     if (c is MonoBehaviour) FillObject(c, c.GetType(), g, roots, 0, made);
@@ -62,7 +63,7 @@ namespace Stubs
                 Type ct = t == typeof(GameObject) ? null : t;
                 if (ct != null && ct.IsAbstract && !Concrete.TryGetValue(ct, out ct)) return null;
                 if (ct != null && ct.IsGenericTypeDefinition) return null;
-                if (ct != null && !typeof(Transform).IsAssignableFrom(ct))
+                if (ct != null && !(ct.Namespace ?? "").StartsWith("UnityEngine"))
                 {
                     foreach (GameObject r in roots) { Component rc = r.GetComponent(ct); if (rc != null && r != owner) return rc; }
                     for (Transform p = owner.transform; p != null; p = p.parent) { Component pc = p.gameObject.GetComponent(ct); if (pc != null) return pc; }
