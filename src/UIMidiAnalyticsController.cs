@@ -79,7 +79,7 @@ public class UIMidiAnalyticsController : Singleton<UIMidiAnalyticsController>
     {
         try
         {
-
+            filesPath = urlMidi.text.Trim();
             if (filesPath == null || filesPath.Length == 0)
             {
                 UnityEngine.Debug.LogWarning("filesPath == null || filesPath.Length == 0");
