@@ -26,6 +26,7 @@ public class PickerHelper : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        SetListener();
     }
 
     private void SetListener()
@@ -35,8 +36,8 @@ public class PickerHelper : MonoBehaviour
             // Java calls back to a GameObject named "PickerHelper", using the method names given
             // here.
             Ajc.CallStatic("SetCallbackObject", nameof(PickerHelper));
-            Ajc.CallStatic("SetCallbackMethodSuccess", new object[] { "PickeCompleted" });
-            Ajc.CallStatic("SetCallbackMethodFailure", new object[] { "PickerFailed" });
+            Ajc.CallStatic("SetCallbackMethodSuccess", new object[] { "OnPickerComplete" });
+            Ajc.CallStatic("SetCallbackMethodFailure", new object[] { "OnPickerFailure" });
         }
     }
 

@@ -92,14 +92,15 @@ namespace Stubs
             return new Vector3(w.x, w.y, 0f);
         }
 
-        /// <summary>EventSystem.IsPointerOverGameObject: the pointer last went to a UI object through
-        /// this class, that object is still active, and Input's pointer has not moved since.</summary>
+        /// <summary>EventSystem.IsPointerOverGameObject: the pointer last went to a UI object (a Graphic or
+        /// Selectable, what a raycast hits) through this class, that object is still active, and Input's
+        /// pointer has not moved since.</summary>
         internal static bool IsOverUI()
         {
             return overObject && overObject.activeInHierarchy && Input.mousePosition == overPosition;
         }
 
-        private static void PointTo(GameObject go, Vector3 pos) { overObject = go; overPosition = pos; }
+        private static void PointTo(GameObject go, Vector3 pos) { overObject = go.GetComponent<Graphic>() != null || go.GetComponent<Selectable>() != null ? go : null; overPosition = pos; }
 
         private static PointerEventData NewData(Vector3 pos)
         {

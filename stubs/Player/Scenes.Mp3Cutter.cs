@@ -1,0 +1,26 @@
+// The MP3 cutter's scene (`-- mp3cutter`): the tool, its services and the device folder it writes to.
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        static partial void RegisterMp3Cutter() { AddTool("mp3cutter", BuildMp3Cutter); }
+
+        private static void BuildMp3Cutter()
+        {
+            BuildAudioToolServices();
+            Root<UIToast>("UIToast").gameObject.AddComponent<UIAnimation>();
+            var cutter = Root<UIMp3CutterController>("Mp3Cutter");
+            LabelledButton(cutter, "btnPause", "Pause");
+            var loading = Child<Mp3Helper.UILoadingController>(cutter.transform, "UILoading");
+            loading.gameObject.SetActive(false);
+            typeof(UIMp3CutterController).GetField("UILoading", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cutter, loading);
+            // The device folder the cuts go to, made when missing.
+            Directory.CreateDirectory((string)typeof(UIMp3CutterController)
+                .GetField("saveFolderPathAndroid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cutter));
+        }
+    }
+}
