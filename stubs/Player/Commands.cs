@@ -69,7 +69,8 @@ namespace Player
             return true;
         }
 
-        /// <summary>The active UI tree: names with the values of their Text, Button, Toggle, Slider and InputField.</summary>
+        /// <summary>The active UI tree: names with the values of their Text, Button, Toggle, Slider,
+        /// InputField and Dropdown, and the points of a line.</summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -85,6 +86,9 @@ namespace Player
             else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
             if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
             if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
+            if (go.GetComponent<Dropdown>() is Dropdown dd && dd.value < dd.options.Count) line.Append(" [dropdown \"" + dd.options[dd.value].text + "\"]");
+            if (go.GetComponent<LineRenderer>() is LineRenderer lr)
+                for (int i = 0; i < lr.positionCount; i++) line.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0},{1:0})", lr.GetPosition(i).x, lr.GetPosition(i).y));
             if (go.GetComponent<Slider>() is Slider slider) line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             sb.AppendLine(line.ToString());
             foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);

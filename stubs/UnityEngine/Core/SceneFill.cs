@@ -33,10 +33,24 @@ namespace Stubs
 
         internal static void Fill(List<GameObject> made)
         {
+            made = made.Where(g => !g.transform.root.gameObject.asset).ToList(); // Prefab filled them already
             List<GameObject> roots = made.Where(g => g.transform.parent == null).ToList();
             foreach (GameObject g in made.ToArray())
                 foreach (Component c in g.components.ToArray())
                     if (c is MonoBehaviour) FillObject(c, c.GetType(), g, roots, 0, made);
+        }
+
+        /// <summary>A prefab asset (outside the scene, no messages) holding the components, its
+        /// serialized fields filled as the scene fill does.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            return Engine.Suspended(() =>
+            {
+                var go = new GameObject(name, components) { asset = true };
+                foreach (Component c in go.components.ToArray())
+                    if (c is MonoBehaviour) FillObject(c, c.GetType(), go, new List<GameObject> { go }, 0, null);
+                return go;
+            });
         }
 
         private static void FillObject(object target, Type type, GameObject owner, List<GameObject> roots, int depth, List<GameObject> made)

@@ -70,10 +70,17 @@ namespace Stubs
         }
 
         /// <summary>Types text into the object's InputField: sets its text (onValueChanged) and ends the
-        /// edit (onEndEdit). False when there is no active, interactable InputField.</summary>
+        /// edit (onEndEdit); on a Dropdown, picks the option of that text (onValueChanged). False when
+        /// there is no active, interactable InputField or Dropdown option.</summary>
         public static bool Type(GameObject go, string text)
         {
             if (!Reachable(go)) return false;
+            if (go.GetComponent<Dropdown>() is Dropdown dd && dd.IsActive() && dd.IsInteractable())
+            {
+                int i = dd.options.FindIndex(o => o.text == text);
+                try { if (i >= 0) dd.value = i; } catch (Exception e) { Engine.ReportException(e); }
+                return i >= 0;
+            }
             InputField field = go.GetComponent<InputField>();
             if (field == null || !field.IsActive() || !field.IsInteractable()) return false;
             PointTo(go, ScreenPosition(go));

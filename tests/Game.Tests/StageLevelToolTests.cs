@@ -1,0 +1,180 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Player;
+using Stubs;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The level-curve popup, on the game's level tables as GameManager sets them from GameConfig.</summary>
+    public class StageLevelToolTests : GameTest
+    {
+        private static readonly LevelType[] Types = { LevelType.Stage, LevelType.Design, LevelType.Process };
+        private readonly byte[][] tablesBefore = Types.Select(t => StageLevel.convertToList(StageLevelManager.get(t).GetStageLevels())).ToArray();
+        private readonly Stage stageBefore = GameManager.curStage;
+
+        public StageLevelToolTests()
+        {
+            var config = new GameConfig();
+            LevelManager.Set(config.gameLevelStages, LevelType.Stage);
+            LevelManager.Set(config.gameLevelDesigns, LevelType.Design);
+            LevelManager.Set(config.gameLevelProcess, LevelType.Process);
+            GameManager.curStage = new Stage { index = 2 };
+            Engine.LoadSceneNow(Scenes.Main);
+        }
+
+        public override void Dispose()
+        {
+            for (int i = 0; i < Types.Length; i++) LevelManager.Set(tablesBefore[i], Types[i]);
+            GameManager.curStage = stageBefore;
+            base.Dispose();
+        }
+
+        /// <summary>As the tools hub opens it: under the hub's parent, from the start's prefab.</summary>
+        private static void Open(LevelType type)
+        {
+            Transform parent = Engine.FindGameObject("Canvas", false).transform;
+            var popup = parent.GetComponentInChildren<PopupStageLevelManagerController>(true);
+            if (popup == null)
+            {
+                var args = new object[1];
+                typeof(Scenes).GetMethod("StageLevelPopupPrefab", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+                popup = Object.Instantiate((GameObject)args[0], parent).GetComponent<PopupStageLevelManagerController>();
+            }
+            popup.setConfig(type);
+            popup.ShowPopup();
+            Engine.Run(0.5f);
+        }
+
+        private static void Do(params string[] lines)
+        {
+            var output = new StringWriter();
+            foreach (string line in lines) Commands.Execute(line, output);
+            Assert.Equal("", output.ToString());
+        }
+
+        private static LineRenderer Line() { return Object.FindObjectOfType<ChartController>().GetComponentInChildren<LineRenderer>(); }
+
+        private static ItemStepController[] Rows()
+        {
+            return Engine.FindGameObject("scrollStepsController/content", false).GetComponentsInChildren<ItemStepController>();
+        }
+
+        private static void AssertNoErrors()
+        {
+            Assert.Empty(Engine.Exceptions);
+            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
+        public void AStepEditedInThePopupChangesTheGameValueForThatStage()
+        {
+            Open(LevelType.Stage);
+            Assert.Equal(12f, LevelManager.GetValue(LevelType.Stage, 9, 0, 14));
+
+            Do("click Item3", "type Item3/ifLevel 7", "click btnDrawChart", "click btnSave");
+
+            Assert.Equal(128f / 255f, Engine.FindGameObject("Item3", false).GetComponent<RawImage>().color.a, 4);
+            Assert.Equal(0f, Line().GetPosition(9).y, 3);
+            Assert.Contains("Save finished!", Engine.Logs);
+            Assert.Equal(7f, LevelManager.GetValue(LevelType.Stage, 9, 0, 14));
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheChartFollowsTheEasingOfTheStep()
+        {
+            Open(LevelType.Stage);
+
+            Do("type Item2/ddMode IN", "type Item2/ddType Quadratic", "click btnDrawChart");
+
+            // Stage 4 (level 2) to stage 9 (level 12), eased as t squared; the top value 14 is the chart's top.
+            float[] levels = { 2.4f, 3.6f, 5.6f, 8.4f };
+            for (int i = 0; i < levels.Length; i++)
+                Assert.Equal(levels[i] * 300f / 14f - 150f, Line().GetPosition(5 + i).y, 3);
+            Assert.Equal(EasingType.Quadratic, StageLevelManager.CurrLevelStages[1].easingType);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void EachLevelTypeOpensItsOwnTable()
+        {
+            var expected = new[]
+            {
+                (title: "STAGE LEVEL MANAGER", item: "STEP", stages: new[] { 0, 4, 9, 14 }),
+                (title: "GAME LEVEL MANAGER", item: "TRAP", stages: new[] { 1, 3, 5, 7, 9 }),
+                (title: "LEVEL MANAGER", item: "STEP", stages: new[] { 0, 3, 6, 9 }),
+            };
+            for (int t = 0; t < Types.Length; t++)
+            {
+                Open(Types[t]);
+
+                Assert.Equal(expected[t].title, Engine.FindGameObject("txtTile", false).GetComponent<Text>().text);
+                ItemStepController[] rows = Rows();
+                Assert.Equal(expected[t].stages, rows.Select(r => int.Parse(r.transform.Find("ifStage").GetComponent<InputField>().text)));
+                Assert.Equal(expected[t].item + " " + rows.Length, rows.Last().transform.Find("lblTitle").GetComponent<Text>().text);
+                Assert.Equal(expected[t].stages.Last() + 1, Line().positionCount);
+
+                Do("click btnClose", "run 0.5");
+                Assert.Null(Object.FindObjectOfType<PopupStageLevelManagerController>());
+            }
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AnAddedStepMustFollowTheLastStageBeforeTheChartIsDrawn()
+        {
+            Open(LevelType.Stage);
+
+            Do("click btnAddItem", "run 0.1");
+            Assert.True(Engine.FindGameObject("Item4/ddMode", false) != null);
+            Assert.Null(Engine.FindGameObject("Item5/ddMode", false));
+            Do("click btnDrawChart");
+            Assert.Contains("Warning: data stageLevels is wrong", Engine.Logs);
+            Assert.Equal(0, Line().positionCount);
+
+            Do("type Item5/ifStage 20", "click btnDrawChart");
+            Assert.Equal(21, Line().positionCount);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedStepOnly()
+        {
+            Open(LevelType.Stage);
+
+            Do("click btnDeleteItem");
+            Assert.Contains("No item selected to remove!", Engine.Logs);
+            Assert.Equal(4, Rows().Length);
+
+            Do("click Item2", "click btnDeleteItem", "run 0.1");
+            Assert.Equal(new[] { 0, 9, 14 }, StageLevelManager.CurrLevelStages.Select(s => s.stage));
+            Assert.Equal(3, Rows().Length);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void StepValuesAreKeptWithinAByte()
+        {
+            Open(LevelType.Stage);
+
+            Do("type Item2/ifLevel 300");
+            Assert.Equal("255", Engine.FindGameObject("Item2/ifLevel", false).GetComponent<InputField>().text);
+            Assert.Contains("Error: [InputFieldOnEndEdit] level > 255", Engine.Logs);
+            Do("type Item2/ifLevel -5");
+            Assert.Equal(0f, StageLevelManager.CurrLevelStages[1].level);
+        }
+
+        [Fact]
+        public void EasingModesShapeEachHalfOfTheStep()
+        {
+            Assert.Equal(0.4375f, Easing.GetEasedStep(0.25f, EasingMode.OUT, EasingType.Quadratic), 4);
+            Assert.Equal(0.125f, Easing.GetEasedStep(0.25f, EasingMode.INOUT, EasingType.Quadratic), 4);
+            Assert.Equal(0.875f, Easing.GetEasedStep(0.75f, EasingMode.INOUT, EasingType.Quadratic), 4);
+            Assert.Equal(0f, Easing.GetEasedStep(0.9f, EasingMode.IN, EasingType.Step));
+        }
+    }
+}
