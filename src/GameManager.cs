@@ -535,7 +535,7 @@ public class GameManager : MonoBehaviour
 		}
 		FirebaseHelper.SetUserData(userData);
 		AppsflyerHelper.LogUser(userData);
-		UILive.Check();
+		UILive.StartUpdate();
 		// A saved list with fewer than 10 stages is replaced with the bundled list for the user's
 		// A/B group; that list is null if the resource is missing or cannot be read.
 		if (stages == null || stages.Count < 10)
@@ -1335,7 +1335,7 @@ public class GameManager : MonoBehaviour
 		int minStar = gameConfig.unlockWithStars;
 		// The stage at index 1 needs only one star on the stage before it.
 		if (stage.index == 1) minStar = 1;
-		if (stage.unlockType == UnlockType.OpenPrevStage)
+		if (stage.unlockType == UnlockType.Default)
 		{
 			Stage prevStage = stages.FirstOrDefault(x => x.index == stage.index - 1);
 			if (prevStage != null && !string.IsNullOrEmpty(prevStage.id))

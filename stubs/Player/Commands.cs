@@ -1,6 +1,7 @@
 // The start's typed commands (run, click, toggle, type, tap, key, screen, quit): the renderer and
 // the player's fingers, as text. Tests drive the game with the same commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -41,7 +42,7 @@ namespace Player
                 case "toggle":
                 case "tap":
                 {
-                    GameObject go = Engine.FindGameObject(arg, false);
+                    GameObject go = Find(arg);
                     bool done = go != null && (cmd == "tap" ? Tap(go) : Pointer.Click(go));
                     if (!done) output.WriteLine("No active object to " + cmd + ": " + arg);
                     Engine.Step();
@@ -59,6 +60,22 @@ namespace Player
                     output.WriteLine("Unknown command: " + cmd + " (run S, click NAME, toggle NAME, type NAME TEXT, tap NAME, key CODE, screen, quit)");
                     return true;
             }
+        }
+
+        /// <summary>An active object by name or path; NAME#N is the Nth one so named in the tree
+        /// (rows made from one template, e.g. buttonPlay#3 on the third stage).</summary>
+        private static GameObject Find(string arg)
+        {
+            int hash = arg.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(arg.Substring(hash + 1), out int n)) return Engine.FindGameObject(arg, false);
+            string name = arg.Substring(0, hash);
+            return Engine.Roots().SelectMany(Tree).Where(g => g.activeInHierarchy && (g.name == name || Engine.PathOf(g).EndsWith("/" + name)))
+                .Skip(n - 1).FirstOrDefault();
+        }
+
+        private static IEnumerable<GameObject> Tree(GameObject go)
+        {
+            return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject)));
         }
 
         /// <summary>Whether the object or one below it shows a value (the renderer's view of it).</summary>

@@ -21,6 +21,7 @@ namespace UnityEngine.Purchasing
             public void RemoveListener(Action<Product, PurchaseFailureReason> call) { Remove(call); }
             public void Invoke(Product product, PurchaseFailureReason reason)
             {
+                InvokePersistent(new object[] { product, reason });
                 foreach (Delegate d in Calls()) ((Action<Product, PurchaseFailureReason>)d)(product, reason);
             }
         }
