@@ -76,6 +76,9 @@ namespace Player
             Nest(gift, box.transform, n => n == "clampButton" || n == "x2Button" || n == "livesParticle");
             Nest(gift, ((GameObject)Get(gift, "giftGroup")).transform, n => n == "fadeImage" || n == "hideButton" || n == "closeButton" || n == "giftGameObject");
 
+            // The background colours the scene's camera.
+            Set(Object.FindObjectOfType<UIBackgroundColor>(), "targetCamera", Camera.main);
+
             // A stage snapped to the centre becomes the current one.
             var snap = Object.FindObjectOfType<UIVerticalScrollSnap>();
             snap.OnSelectionPageChangedEvent.AddPersistentListener(snap.GetComponent<StageListView>(), "GetCurrentStage");
@@ -85,7 +88,11 @@ namespace Player
             var music = Object.FindObjectOfType<MusicController>();
             var musicToggle = Child<Toggle>(music.transform, "musicToggle").gameObject.AddComponent<UIToggle>();
             Set(music, "musicToggle", musicToggle);
-            Set(Object.FindObjectOfType<RhythmHelper>(), "audioSource", music.GetComponent<RhythmTool>().audioSourceReal);
+            var rhythm = Object.FindObjectOfType<RhythmHelper>();
+            Set(rhythm, "audioSource", music.GetComponent<RhythmTool>().audioSourceReal);
+            // Tuned to the bundled tracks (8 kHz, little below 600 Hz), within the Inspector's ranges.
+            Set(rhythm, "sensibility", 20f);
+            Set(rhythm, "minValue", 0.2f);
         }
     }
 }

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using Stubs;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LivesShopTests;
+
+namespace Game.Tests
+{
+    /// <summary>The happy-time gift and the local notifications, from the main menu.</summary>
+    public class GiftNotificationTests : GameTest
+    {
+        public GiftNotificationTests()
+        {
+            ResetStatics();
+        }
+
+        private static void GiftTimeHasCome()
+        {
+            PlayerPrefs.SetString("timeClamp", DateTime.Now.AddMinutes(-1).ToString());
+            PlayerPrefs.Save();
+        }
+
+        [Fact]
+        public void AGiftWhoseTimeHasComeIsClaimedAndTheNextHappyTimeSaved()
+        {
+            GiftTimeHasCome();
+            StartGame();
+            Assert.Contains("showButtonStatus \"infinite live\"", Shown);
+
+            Click("showButton");
+            Assert.Contains("clampButtonStatus \"infinite live in 15 minutes\"", Shown);
+            Click("clampButton");
+            Engine.Run(1.5f);
+
+            Assert.InRange(GameManager.userData.liveInfinityCountDown, 890, 900);
+            Assert.Contains("liveText \"999+\\n<size=16>00:14:5", Shown);
+            Assert.DoesNotContain("clampButton", Shown);
+            DateTime next = DateTime.Parse(PlayerPrefs.GetString("timeClamp"));
+            Assert.True(next > DateTime.Now);
+            Assert.Contains(next.TimeOfDay, new[] { new TimeSpan(11, 30, 0), new TimeSpan(19, 30, 0) });
+        }
+
+        [Fact]
+        public void AVideoDoublesTheGift()
+        {
+            GiftTimeHasCome();
+            StartGame();
+            Click("showButton");
+            Assert.Contains("x2ButtonContent \"X2 +15 minutes\"", Shown);
+            Click("x2Button");
+            Engine.Run(3f);
+
+            Assert.InRange(GameManager.userData.liveInfinityCountDown, 1790, 1800);
+        }
+
+        [Fact]
+        public void TheFirstGiftComesAtTheNextFiveMinuteMarkAndAnUnreadableTimeIsRebuilt()
+        {
+            DateTime before = DateTime.Now;
+            Gift first = Gift.GetHappyTime(19, 30);
+            Assert.Equal(GiftStatus.NotTime, first.status);
+            Assert.Equal(0, first.timeClamp.Minute % 5);
+            Assert.InRange(first.timeClamp, before, before.AddMinutes(5));
+            Assert.Equal(first.timeClamp.ToString(), PlayerPrefs.GetString("timeClamp"));
+
+            PlayerPrefs.SetString("timeClamp", "not a time");
+            Gift rebuilt = Gift.GetHappyTime(19, 30);
+            Assert.True(rebuilt.timeClamp > DateTime.Now);
+            Assert.Equal(30, rebuilt.timeClamp.Minute);
+            Assert.Equal(rebuilt.timeClamp.ToString(), PlayerPrefs.GetString("timeClamp"));
+        }
+
+        /// <summary>As if the notification's own time had come and gone.</summary>
+        private static void Due(string name, int minutesAgo, RewardType type, int value)
+        {
+            Device.Notifications.Single(n => n.Name == name).Data =
+                JsonUtility.ToJson(new NotiData((DataType)Enum.Parse(typeof(DataType), name), DateTime.Now.AddMinutes(-minutesAgo), type, value));
+        }
+
+        [Fact]
+        public void NotificationsSetOnPauseAreActedOnAtTheNextStart()
+        {
+            StartGame();
+            GameManager.userData.lives = 5;
+            Engine.Broadcast("OnApplicationPause", true);
+            Assert.Subset(Device.Notifications.Select(n => n.Name).ToHashSet(),
+                new[] { "RemiderOne", "RemiderTwo", "RemiderThree", "HappyTime", "LiveIsFull" }.ToHashSet());
+
+            Due("RemiderTwo", 1, RewardType.LiveInfinite, 15);
+            Device.FireNotifications();
+            ResetStatics();
+            Restart();
+            Engine.Run(1f);
+
+            Assert.Contains("clampButtonTitle \"SPECIAL FOR YOU\"", Shown);
+            Assert.Contains("message \"Woo.... You've got 15 minutes Infinite live ...!\"", Shown);
+            Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] Comback") && l.Contains("from=PushLocal_RemiderTwo"));
+        }
+
+        [Fact]
+        public void TheOldestDueNotificationDecidesAndOneWithoutRewardShowsTheOffer()
+        {
+            StartGame();
+            GameManager.userData.lives = 5;
+            Engine.Broadcast("OnApplicationPause", true);
+            Due("LiveIsFull", 10, RewardType.LiveInfinite, 0);
+            Due("RemiderOne", 5, RewardType.LiveInfinite, 15);
+            Device.FireNotifications();
+            ResetStatics();
+            Restart();
+            Engine.Run(1f);
+
+            Assert.Contains("panelUnlimitedPass12h", Shown);
+            Assert.DoesNotContain("clampButton", Shown);
+        }
+    }
+}

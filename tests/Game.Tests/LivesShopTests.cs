@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Stubs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Lives, the shop and its offers, and stage unlocks, from the main menu.</summary>
+    public class LivesShopTests : GameTest
+    {
+        public LivesShopTests()
+        {
+            ResetStatics();
+        }
+
+        /// <summary>The game's static state a new start would not have: the ad network's set-up flag
+        /// (the network starts again with the engine), the gift, the stage list's rows, the clip.</summary>
+        internal static void ResetStatics()
+        {
+            GameManager.clip = null;
+            typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(UIGift).GetField("gift", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StageListView.listView.Clear();
+        }
+
+        internal static void Click(string name)
+        {
+            var output = new StringWriter();
+            Player.Commands.Execute("click " + name, output);
+            Assert.Equal("", output.ToString());
+            Engine.Run(0.5f);
+        }
+
+        internal static string Shown { get { return Player.Commands.Screen(); } }
+
+        internal static void SaveUser(Action<UserData> edit)
+        {
+            var user = new UserData { totalPlay = 1, updateTime = DateTime.Now.ToString() };
+            edit(user);
+            StorageHelper.SaveData("userData", user);
+        }
+
+        [Fact]
+        public void LivesRefillOnTheirOwnAndNoLifeLeftOpensTheShop()
+        {
+            SaveUser(u => u.gameConfig.liveBySeconds = 2);
+            StartGame();
+            Assert.Contains("liveText \"0/15\\n<size=16>00:0", Shown);
+
+            Click("buttonPlay#1");
+            Assert.Contains("message \"Not enough lives to play!\"", Shown);
+            Assert.Contains("buttonLiveByAds", Shown);
+            Assert.Equal(GameStatus.IDLE, GameManager.GameStatus);
+
+            Engine.Run(2.5f);
+            Assert.True(GameManager.userData.lives >= 1);
+            Assert.Contains("liveText \"" + GameManager.userData.lives + "/15", Shown);
+        }
+
+        [Fact]
+        public void TimeAwayCountsWholeIntervalsUpToTheMaximum()
+        {
+            SaveUser(u => { u.lives = 3; u.updateTime = DateTime.Now.AddSeconds(-650).ToString(); });
+            StartGame();
+            // 650 s at 300 s a life: two lives.
+            Assert.Equal(5, GameManager.userData.lives);
+
+            GameManager.userData.updateTime = DateTime.Now.AddHours(-2).ToString();
+            GameManager.UILive.Check();
+            Assert.Equal(15, GameManager.userData.lives);
+
+            GameManager.userData.lives = 2;
+            GameManager.userData.updateTime = DateTime.Now.AddHours(1).ToString();
+            GameManager.UILive.Check();
+            Assert.Equal(2, GameManager.userData.lives);
+        }
+
+        [Fact]
+        public void APassCountsDownAndLivesAreNotSpentMeanwhile()
+        {
+            StartGame();
+            Click("liveButton");
+            Store.SucceedNextPurchaseForTest();
+            Click("buyUnlimitedPass24h");
+            Engine.Run(2f);
+
+            Assert.Contains("Limited</size>\\n<size=16>23:59:5", Shown);
+            GameManager.UILive.AddLife(-1);
+            Assert.Equal(15, GameManager.userData.lives);
+            GameManager.userData.lives = 0;
+            Assert.True(GameManager.UILive.IsCanPlay);
+        }
+
+        [Fact]
+        public void APurchaseIsRefusedUnpaidAndGrantedOnlyWhenPaid()
+        {
+            StartGame();
+            Click("liveButton");
+            Assert.Contains("title \"Lives\"", Shown);
+            Assert.Contains("title \"Get 15 lives free\"", Shown);
+
+            Click("buyLives");
+            Assert.Equal(15, GameManager.userData.lives);
+            Assert.Contains("message \"Something wrongs... please try again!\"", Shown);
+            Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] IAP") && l.EndsWith("productId=Lives action=fail"));
+
+            Store.SucceedNextPurchaseForTest();
+            Click("buyLives");
+            Assert.Equal(65, GameManager.userData.lives);
+            Assert.Contains("message \"Thanks for loving me!\"", Shown);
+            Assert.Equal(65, StorageHelper.LoadData<UserData>("userData").lives);
+            Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] iap_success") && l.Contains("lives"));
+        }
+
+        [Fact]
+        public void AVideoInTheShopGivesLives()
+        {
+            StartGame();
+            Click("liveButton");
+            Click("buttonLiveByAds");
+            Engine.Run(2f);
+
+            Assert.Equal(30, GameManager.userData.lives);
+            Assert.DoesNotContain("buttonLiveByAds", Shown);
+            Assert.Contains("[IronSource] rewarded video shown: Lives", Engine.Logs);
+        }
+
+        [Fact]
+        public void TheAutoOfferPicksItsPassByThePlayersCountersAndWaitsBeforeTheNext()
+        {
+            StartGame();
+            UserData user = GameManager.userData;
+            user.stages[0].stars = 1;
+            user.totalPlay = 7;
+            user.session = 6;
+            GameManager.UIIAP.ShowOffferAuto();
+            Engine.Run(1f);
+            Assert.Contains("panelUnlimitedPass6h", Shown);
+            Assert.Contains("limitedTimeOfferTxt \"End in 05:59:5", Shown);
+
+            Player.Commands.Execute("key Escape", TextWriter.Null);
+            Engine.Run(1f);
+            user.session = 12;
+            GameManager.UIIAP.ShowOffferAuto();
+            Engine.Run(1f);
+            Assert.DoesNotContain("panelUnlimitedPass", Shown);
+
+            Click("limitedTimeButton");
+            Assert.Contains("panelUnlimitedPass6h", Shown);
+        }
+
+        [Fact]
+        public void ALockedStageOpensByAVideoOrPointsToTheStageBefore()
+        {
+            StartGame();
+            Click("buttonPlay#5");
+            Engine.Run(1f);
+            Assert.Contains("Do you want to unlock\\n\\n<size=32>“FALLING RAIN„", Shown);
+            Click("watchAdsButton");
+            Engine.Run(2f);
+            Assert.Equal(1, GameManager.stages[4].unlock);
+
+            Click("buttonPlay#2");
+            Assert.Contains("You must get 1 stars of\\n\\n<size=32>“MORNING STEP„", Shown);
+        }
+
+        [Fact]
+        public void StarsOrATimedUnlockOpenAStage()
+        {
+            StartGame();
+            var stages = GameManager.stages;
+            GameManager.curStage = stages[0];
+            Assert.Same(stages[1], GameManager.unlockStage(1));
+            GameManager.curStage = stages[1];
+            Assert.Null(GameManager.unlockStage(1));
+            Assert.Same(stages[2], GameManager.unlockStage(2));
+            stages[1].unlockTemp = DateTime.Now.AddHours(1).Ticks;
+            Assert.Null(GameManager.unlockStage(3));
+
+            stages[2].stars = 2;
+            StageListView.FillData();
+            Assert.Equal(1, stages[3].unlock);
+
+            stages[5].unlockTemp = DateTime.Now.AddHours(1).Ticks;
+            Click("buttonPlay#6");
+            Assert.Same(stages[5], GameManager.curStage);
+        }
+    }
+}
