@@ -33,8 +33,10 @@ public static class MidiUtils
         return notes.Select(n => n.atTime).ToList();
     }
 
-    /// <summary>Writes the notes to a MIDI file; a name without a folder goes under persistentDataPath.</summary>
-    public static void NoteDataToFileMidi(Action<bool> onDone, string pathFile, List<NoteData> notes)
+    /// <summary>Writes the notes to a MIDI file; a name without a folder goes under persistentDataPath.
+    /// ticksPerQuarter and tempo (microseconds a quarter) set the file's time base.</summary>
+    public static void NoteDataToFileMidi(Action<bool> onDone, string pathFile, List<NoteData> notes,
+        int ticksPerQuarter = TicksPerQuarter, uint tempo = 500000)
     {
         if (string.IsNullOrEmpty(pathFile) || notes == null)
         {
@@ -46,12 +48,13 @@ public static class MidiUtils
             pathFile = Path.Combine(Application.persistentDataPath, pathFile);
         try
         {
-            var events = new MidiEventCollection(1, TicksPerQuarter);
-            var track = new List<MidiEvent> { new TempoEvent(500000, 0) };
+            double ticksPerSecond = ticksPerQuarter * 1000000.0 / tempo;
+            var events = new MidiEventCollection(1, ticksPerQuarter);
+            var track = new List<MidiEvent> { new TempoEvent((int)tempo, 0) };
             foreach (NoteData note in notes.OrderBy(n => n.atTime))
             {
-                long start = (long)Math.Round(note.atTime * TicksPerSecond);
-                int length = Math.Max(1, (int)Math.Round((note.duration > 0 ? note.duration : DefaultDuration) * TicksPerSecond));
+                long start = (long)Math.Round(note.atTime * ticksPerSecond);
+                int length = Math.Max(1, (int)Math.Round((note.duration > 0 ? note.duration : DefaultDuration) * ticksPerSecond));
                 var on = new NoteOnEvent(start, 1 + Mathf.Clamp(note.noteType, 0, 15), BaseNote + note.noteKey, 100, length);
                 track.Add(on);
                 track.Add(on.OffEvent);

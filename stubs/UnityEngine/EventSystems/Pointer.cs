@@ -2,6 +2,7 @@
 // type on UI objects. Events go to the components of the object, or of its nearest parent that
 // handles them, as Unity's event system sends them; exceptions in handlers are logged.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -90,9 +91,16 @@ namespace Stubs
             return true;
         }
 
-        /// <summary>The screen position the pointer uses for an object: the centre of its rect.</summary>
+        /// <summary>The screen position the pointer uses for an object: the centre of its rect; for a
+        /// world object, where the camera of the highest depth shows it.</summary>
         public static Vector3 ScreenPosition(GameObject go)
         {
+            Camera camera = IsWorld(go) ? UnityEngine.Object.FindObjectsOfType<Camera>().OrderByDescending(x => x.depth).FirstOrDefault() : null;
+            if (camera)
+            {
+                Vector3 s = camera.WorldToScreenPoint(go.transform.position);
+                return new Vector3(s.x, s.y, 0f);
+            }
             var rt = (RectTransform)go.transform;
             Vector2 c = rt.rect.center;
             Vector3 w = rt.TransformPoint(new Vector3(c.x, c.y, 0f));
@@ -106,6 +114,9 @@ namespace Stubs
         {
             return overObject && overObject.activeInHierarchy && Input.mousePosition == overPosition;
         }
+
+        /// <summary>A world object (drawn by a Renderer, not a UI Graphic).</summary>
+        private static bool IsWorld(GameObject go) { return go.GetComponent<Renderer>() != null && go.GetComponent<Graphic>() == null; }
 
         private static void PointTo(GameObject go, Vector3 pos) { overObject = go.GetComponent<Graphic>() != null || go.GetComponent<Selectable>() != null ? go : null; overPosition = pos; }
 

@@ -13,6 +13,8 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public int cullingMask { get; set; } = -1;
+        /// <summary>Draw order: a camera of higher depth draws over the others (and takes the pointer).</summary>
+        public float depth { get; set; }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
