@@ -66,6 +66,7 @@ namespace Player
         {
             if (!go.activeInHierarchy) return false;
             if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return false;
+            if (go.GetComponent<Image>() is Image image && image.sprite != null) return true;
             if (go.GetComponent<Text>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
             foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
             return false;
@@ -94,6 +95,7 @@ namespace Player
             var line = new StringBuilder(new string(' ', depth * 2) + go.name);
             if (go.GetComponent<InputField>() is InputField input) line.Append(" [input \"" + input.text + "\"]");
             else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            if (go.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) line.Append(" [" + image.sprite.name + "]");
             if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
             if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
             if (go.GetComponent<Dropdown>() is Dropdown dd && dd.value < dd.options.Count) line.Append(" [dropdown \"" + dd.options[dd.value].text + "\"]");
