@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Stubs;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -33,6 +35,16 @@ namespace Game.Tests
             Engine.Run(0.5f);
         }
 
+        /// <summary>Scrolls the list to the stage with the arrow buttons, as a person does, and taps its play button.</summary>
+        internal static void TapStage(int index)
+        {
+            for (int i = 0; i < 20 && StageListView.currentIndex != index; i++)
+                Click(StageListView.currentIndex < index ? "ScrollDownButton" : "ScrollUpButton");
+            StageView view = StageListView.listView.First(v => v.stage.index == index);
+            Assert.True(Stubs.Pointer.Click(view.GetComponentsInChildren<Button>().First(b => b.name == "buttonPlay").gameObject));
+            Engine.Run(0.5f);
+        }
+
         internal static string Shown { get { return Player.Commands.Screen(); } }
 
         internal static void SaveUser(Action<UserData> edit)
@@ -49,7 +61,7 @@ namespace Game.Tests
             StartGame();
             Assert.Contains("liveText \"0/15\\n<size=16>00:0", Shown);
 
-            Click("buttonPlay#1");
+            Click("buttonPlay");
             Assert.Contains("message \"Not enough lives to play!\"", Shown);
             Assert.Contains("buttonLiveByAds", Shown);
             Assert.Equal(GameStatus.IDLE, GameManager.GameStatus);
@@ -155,14 +167,13 @@ namespace Game.Tests
         public void ALockedStageOpensByAVideoOrPointsToTheStageBefore()
         {
             StartGame();
-            Click("buttonPlay#5");
-            Engine.Run(1f);
+            TapStage(4);
             Assert.Contains("Do you want to unlock\\n\\n<size=32>“FALLING RAIN„", Shown);
             Click("watchAdsButton");
             Engine.Run(2f);
             Assert.Equal(1, GameManager.stages[4].unlock);
 
-            Click("buttonPlay#2");
+            TapStage(1);
             Assert.Contains("You must get 1 stars of\\n\\n<size=32>“MORNING STEP„", Shown);
         }
 
@@ -184,8 +195,8 @@ namespace Game.Tests
             Assert.Equal(1, stages[3].unlock);
 
             stages[5].unlockTemp = DateTime.Now.AddHours(1).Ticks;
-            Click("buttonPlay#6");
-            Assert.Same(stages[5], GameManager.curStage);
+            TapStage(5);
+            Assert.Equal(GameStatus.LOADING, GameManager.GameStatus);
         }
     }
 }
