@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using Stubs;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The game's UI framework as its screens use it: popups, the message box, localized texts, toasts, saves.</summary>
+    public class FrameworkTests : GameTest
+    {
+        private const int TestScene = 90;
+
+        /// <summary>Loads a scene made by build, filled as the start's scenes are.</summary>
+        private static void LoadScene(Action build)
+        {
+            Engine.RegisterScene(TestScene, "Test", build);
+            Engine.LoadSceneNow(TestScene);
+            Engine.Step();
+        }
+
+        private static UIPopup Popup(string name)
+        {
+            var popup = new GameObject(name).AddComponent<UIPopup>();
+            popup.navigation = UIAnimation.NavigationType.Popup;
+            popup.gameObject.AddComponent<HideOnStart>();
+            return popup;
+        }
+
+        [Fact]
+        public void PopupOpenedAndClosedByItsButtonsGoesThroughItsStatesAndEvents()
+        {
+            UIPopup popup = null;
+            Button open = null;
+            LoadScene(() =>
+            {
+                var canvas = new GameObject("Canvas").transform;
+                open = new GameObject("Open").AddComponent<Button>();
+                open.transform.SetParent(canvas, false);
+                popup = Popup("Settings");
+                popup.transform.SetParent(canvas, false);
+                popup.buttonShow = open;
+            });
+            Assert.Equal(UIAnimStatus.IsHide, popup.Status);
+            var states = new List<UIAnimStatus>();
+            var events = new List<string>();
+            popup.OnStatusChanged += s => states.Add(s);
+            popup.OnStart.AddListener(() => events.Add("start"));
+            popup.OnShowCompleted.AddListener(() => events.Add("shown"));
+            popup.OnHideCompleted.AddListener(() => events.Add("hidden"));
+
+            Assert.True(Pointer.Click(open.gameObject));
+            Assert.Equal(UIAnimStatus.IsAnimation, popup.Status);
+            Assert.True(Engine.RunUntil(() => popup.Status == UIAnimStatus.IsShow, 1f));
+            Assert.Same(popup, UIManager.CurPopup);
+            Assert.Equal(1f, popup.GetComponent<CanvasGroup>().alpha);
+
+            Assert.True(Pointer.Click(popup.buttonClose.gameObject));
+            Assert.True(Engine.RunUntil(() => popup.Status == UIAnimStatus.IsHide, 1f));
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Null(UIManager.CurPopup);
+
+            Assert.Equal(new[] { UIAnimStatus.IsAnimation, UIAnimStatus.IsShow, UIAnimStatus.IsAnimation, UIAnimStatus.IsHide }, states);
+            Assert.Equal(new[] { "start", "shown", "hidden" }, events);
+        }
+
+        [Fact]
+        public void ThePopupShownBeforeIsCurrentAgainWhenTheTopOneHides()
+        {
+            UIPopup first = null, second = null;
+            LoadScene(() =>
+            {
+                first = Popup("First");
+                second = Popup("Second");
+            });
+            first.Show();
+            Engine.Run(0.5f);
+            second.Show();
+            Engine.Run(0.5f);
+            Assert.Same(second, UIManager.CurPopup);
+
+            bool done = false;
+            second.Hide(() => done = true);
+            Assert.False(done);
+            Engine.Run(0.5f);
+            Assert.True(done);
+            Assert.Same(first, UIManager.CurPopup);
+
+            // Showing what is shown already only runs the callbacks.
+            int calls = 0;
+            first.Show(() => calls++, () => calls++);
+            Assert.Equal(2, calls);
+            Assert.Equal(UIAnimStatus.IsShow, first.Status);
+        }
+
+        [Fact]
+        public void MessageBoxRunsTheCallbackOfTheButtonChosenAfterItHides()
+        {
+            UIAnimation anim = null;
+            LoadScene(() =>
+            {
+                var box = new GameObject("MesBox");
+                anim = box.AddComponent<UIAnimation>();
+                anim.navigation = UIAnimation.NavigationType.Popup;
+                box.AddComponent<UIMesBox>();
+                box.AddComponent<HideOnStart>();
+            });
+            Text title = Engine.FindGameObject("MesBox/title", true).GetComponent<Text>();
+            var chosen = new List<string>();
+
+            UIMesBox.Show("Quit", "Leave the game?", "", "Yes", () => chosen.Add("yes1"), "No", () => chosen.Add("no1"));
+            Engine.Run(0.5f);
+            Assert.Equal(UIAnimStatus.IsShow, anim.Status);
+            Assert.Equal("<size=32>QUIT</size>", title.text);
+            Assert.False(Engine.FindGameObject("MesBox/note", true).activeSelf);
+            Assert.False(Engine.FindGameObject("MesBox/closeButton", true).activeSelf);
+            Assert.True(Pointer.Click(Engine.FindGameObject("MesBox/cancelButton", false)));
+            Assert.Empty(chosen);
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "no1" }, chosen);
+            Assert.Equal(UIAnimStatus.IsHide, anim.Status);
+
+            UIMesBox.Show("Quit", "Leave the game?", "", "Yes", () => chosen.Add("yes2"), "No", () => chosen.Add("no2"));
+            Engine.Run(0.5f);
+            Assert.True(Pointer.Click(Engine.FindGameObject("MesBox/confirmButton", false)));
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "no1", "yes2" }, chosen);
+        }
+
+        [Fact]
+        public void LocalizedTextShowsTheTablesTextInItsStyle()
+        {
+            UILocalizedText label = null;
+            LoadScene(() =>
+            {
+                label = new GameObject("Label").AddComponent<UILocalizedText>();
+                label.Key = "base_Loading";
+                label.textStyle = UILocalizedText.TextStyle.ToUpper;
+            });
+            Text text = label.GetComponent<Text>();
+            Assert.Equal("LOADING...", text.text);
+
+            label.Key = "base_Free";
+            Assert.Equal("FREE", text.text);
+            // A key the table lacks reads as the key itself.
+            label.Key = "base_NoSuchKey";
+            Assert.Equal("BASE_NOSUCHKEY", text.text);
+        }
+
+        [Fact]
+        public void ToastNoticeHidesByItselfWhileALoadingToastWaitsForHide()
+        {
+            LoadScene(() =>
+            {
+                var toast = new GameObject("Toast");
+                toast.AddComponent<UIAnimation>();
+                toast.AddComponent<UIToast>();
+            });
+            Text message = Engine.FindGameObject("Toast/message", true).GetComponent<Text>();
+            Assert.Equal(UIAnimStatus.IsHide, UIToast.Status);
+
+            UIToast.ShowNotice(LocalizedManager.Key("base_ThankYouForWatchingAds"));
+            Engine.Run(0.5f);
+            Assert.Equal(UIAnimStatus.IsShow, UIToast.Status);
+            Assert.Equal("Thank you for watching!", message.text);
+            UIToast.Hide(true);
+            Engine.Run(0.5f);
+            Assert.Equal(UIAnimStatus.IsShow, UIToast.Status);
+            Engine.Run(2.5f);
+            Assert.Equal(UIAnimStatus.IsHide, UIToast.Status);
+
+            UIToast.ShowLoading("Loading...");
+            Engine.Run(5f);
+            Assert.Equal(UIAnimStatus.IsShow, UIToast.Status);
+            Assert.True(Engine.FindGameObject("Toast/loadingIcon", false).activeSelf);
+            UIToast.Hide(true);
+            Engine.Run(0.5f);
+            Assert.Equal(UIAnimStatus.IsHide, UIToast.Status);
+        }
+
+        [Fact]
+        public void SavedUserDataKeepsItsABGroupAfterARestart()
+        {
+            var user = new UserData { ABTesting = "C", session = 7 };
+            StorageHelper.SaveData("userData", user);
+
+            Engine.Reset();
+            Engine.PersistentDataPath = DataPath;
+            var loaded = StorageHelper.LoadData<UserData>("userData");
+            Assert.Equal("C", loaded.ABTesting);
+            Assert.Equal(7, loaded.session);
+            Assert.Null(StorageHelper.LoadData<UserData>("missing"));
+        }
+    }
+}
