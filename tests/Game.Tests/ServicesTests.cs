@@ -1,0 +1,250 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using NAudio.Wave;
+using Stubs;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Audio, MIDI, downloads and the SDK helpers, on objects made as the main scene makes them.</summary>
+    public class ServicesTests : GameTest
+    {
+        private const int TestScene = 91;
+        private readonly string resourcesFolder = AppSettings.ResourcesFolder;
+
+        public override void Dispose()
+        {
+            AppSettings.ResourcesFolder = resourcesFolder;
+            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", null);
+            base.Dispose();
+        }
+
+        /// <summary>The service objects the main scene holds, then the given ones, filled as a scene is.</summary>
+        private static void LoadServices(Action more = null)
+        {
+            Engine.RegisterScene(TestScene, "Test", () =>
+            {
+                new GameObject("WWWHelper").AddComponent<WWWHelper>();
+                var music = new GameObject("MusicController");
+                music.AddComponent<RhythmTool>();
+                music.AddComponent<RhythmEventProvider>();
+                music.AddComponent<MusicController>();
+                new GameObject("MidiHelper").AddComponent<MidiHelper>();
+                more?.Invoke();
+            });
+            Engine.LoadSceneNow(TestScene);
+            Engine.Step();
+        }
+
+        /// <summary>Runs a loading coroutine on the frame loop until it calls back.</summary>
+        private static (float status, T value) Await<T>(Func<Action<float, T>, IEnumerator> routine)
+        {
+            (float, T)? result = null;
+            UnityEngine.Object.FindObjectOfType<WWWHelper>().StartCoroutine(routine((s, v) => result = (s, v)));
+            Assert.True(Engine.RunUntil(() => result != null, 10f));
+            return result.Value;
+        }
+
+        /// <summary>Mono 44.1 kHz samples, silent but for a short noise click at each time.</summary>
+        private static float[] Clicks(float seconds, params float[] at)
+        {
+            var random = new System.Random(1);
+            var samples = new float[(int)(seconds * 44100)];
+            foreach (float t in at)
+                for (int i = 0; i < 441; i++) samples[(int)(t * 44100) + i] = (float)(random.NextDouble() * 2 - 1) * (1 - i / 441f);
+            return samples;
+        }
+
+        private static AudioClip Clip(float seconds, params float[] at)
+        {
+            AudioClip clip = AudioClip.Create("clicks", (int)(seconds * 44100), 1, 44100, false);
+            clip.SetData(Clicks(seconds, at), 0);
+            return clip;
+        }
+
+        private static string WriteWav(string path, float[] samples)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var writer = new WaveFileWriter(path, new WaveFormat(44100, 16, 1))) writer.WriteSamples(samples, 0, samples.Length);
+            return path;
+        }
+
+        [Fact]
+        public void MidiResourceBecomesAllItsNotesOrThoseOfADifficulty()
+        {
+            LoadServices();
+            AppSettings.ResourcesFolder = Path.Combine(DataPath, "Resources");
+            float[] times = { 0.5f, 0.6f, 1f, 1f, 1.5f, 2.5f };
+            bool written = false;
+            MidiUtils.NoteDataToFileMidi(ok => written = ok, Path.Combine(AppSettings.ResourcesFolder, "tracks", "t1.mid.bytes"),
+                times.Select((t, i) => new NoteData { atTime = t, noteKey = i % 3 }).ToList());
+            Assert.True(written);
+
+            var all = Await<List<NoteData>>(done => MidiHelper.DoLoadMidiResource(done, "t1.mid", -1));
+            Assert.Equal(1f, all.status);
+            Assert.Equal(times, all.value.Select(n => (float)Math.Round(n.atTime, 3)));
+            Assert.Equal(new[] { 0, 1, 2, 0, 1, 2 }, all.value.Select(n => n.noteKey));
+
+            // Advanced keeps notes 0.25 s apart; the two at 1 s sound together and become one Multi note.
+            var advanced = Await<List<NoteData>>(done => MidiHelper.DoLoadMidiResource(done, "t1.mid", (int)MidiHelper.MidiType.Advanced));
+            Assert.Equal(new[] { 0.5f, 1f, 1.5f, 2.5f }, advanced.value.Select(n => (float)Math.Round(n.atTime, 3)));
+            Assert.Equal(new[] { 0, 1, 0, 0 }, advanced.value.Select(n => n.noteType));
+            Assert.Equal(2, advanced.value[1].numOfNotesAppear);
+
+            var missing = Await<List<NoteData>>(done => MidiHelper.DoLoadMidiResource(done, "none.mid", -1));
+            Assert.Equal(-1f, missing.status);
+            Assert.Null(missing.value);
+        }
+
+        [Fact]
+        public void AudioClipLoadsFromResourcesAndFromAFile()
+        {
+            LoadServices();
+            AppSettings.ResourcesFolder = Path.Combine(DataPath, "Resources");
+            float[] clicks = Clicks(1f, 0.5f);
+            WriteWav(Path.Combine(AppSettings.ResourcesFolder, "tracks", "click.wav"), clicks);
+            var fromResources = Await<AudioClip>(done => WWWHelper.DoLoadResource<AudioClip>((s, c) => done(s, c), "tracks/click"));
+            Assert.Equal(1f, fromResources.status);
+            Assert.Equal(44100, fromResources.value.samples);
+
+            string file = WriteWav(Path.Combine(DataPath, "music", "song.wav"), clicks);
+            var fromFile = Await<AudioClip>(done => WWWHelper.DoLoadFile<AudioClip>((s, c) => done(s, c), file));
+            Assert.Equal(1f, fromFile.status);
+            Assert.Equal(1f, fromFile.value.length, 3);
+
+            var missing = Await<AudioClip>(done => WWWHelper.DoLoadFile<AudioClip>((s, c) => done(s, c), file + ".none"));
+            Assert.Equal((float)WWWHelper.Status.FileNotFound, missing.status);
+        }
+
+        [Fact]
+        public void AudioFromAnHttpUrlIsDownloadedOnceAndThenLoadedFromTheCache()
+        {
+            LoadServices();
+            byte[] wav = File.ReadAllBytes(WriteWav(Path.Combine(DataPath, "server", "song.wav"), Clicks(1f, 0.5f)));
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port + "/song.wav";
+
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                server.Start();
+                server.GetContextAsync().ContinueWith(t =>
+                {
+                    t.Result.Response.OutputStream.Write(wav, 0, wav.Length);
+                    t.Result.Response.Close();
+                });
+                var downloaded = Await<AudioClip>(done => WWWHelper.DoGetContent<AudioClip>((s, c) => done(s, c), url, "song.wav"));
+                Assert.Equal(1f, downloaded.status);
+                Assert.Equal(44100, downloaded.value.samples);
+            }
+            Assert.Equal(wav, File.ReadAllBytes(Path.Combine(DataPath, "song.wav")));
+
+            var cached = Await<AudioClip>(done => WWWHelper.DoGetContent<AudioClip>((s, c) => done(s, c), url, "song.wav"));
+            Assert.Equal(1f, cached.status);
+        }
+
+        [Fact]
+        public void MusicControllerPlaysAClipAndItsTimeFollowsTheFrames()
+        {
+            LoadServices();
+            bool loaded = false;
+            MusicController.Init(() => loaded = true, Clip(3f, 0.5f, 1f), true, false);
+            Assert.True(Engine.RunUntil(() => loaded, 2f));
+            Assert.True(Engine.RunUntil(() => MusicController.IsRealPlaying, 1f));
+
+            float start = MusicController.TimeReal;
+            Engine.Run(1f);
+            Assert.InRange(MusicController.TimeReal - start, 0.95f, 1.05f);
+
+            MusicController.Pause();
+            float paused = MusicController.TimeReal;
+            Engine.Run(0.5f);
+            Assert.False(MusicController.IsRealPlaying);
+            Assert.Equal(paused, MusicController.TimeReal);
+        }
+
+        [Fact]
+        public void GetTimeNotesFindsTheClicksOfAClip()
+        {
+            LoadServices();
+            float[] at = { 0.5f, 1f, 1.5f, 2f, 2.5f };
+            List<float>[] bands = null;
+            MidiHelper.GetTimeNotes(found => bands = found, Clip(3f, at));
+            Assert.True(Engine.RunUntil(() => bands != null, 5f));
+
+            Assert.Equal(at, bands[2].Select(t => at.First(c => Math.Abs(c - t) < 0.05f)));
+        }
+
+        [Fact]
+        public void RemoteConfigFetchAppliesTheValuesOfTheFileItsSettingNames()
+        {
+            string file = Path.Combine(DataPath, "remote.json");
+            File.WriteAllText(file, "{ \"abTesting\": \"B\", \"rebornType\": 2, \"gameSpeedMin\": 1.5 }");
+            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
+            LoadServices(() => new GameObject("FirebaseHelper").AddComponent<FirebaseHelper>());
+            FirebaseHelper.defaultRemoteConfig = new Dictionary<string, object> { { "rebornType", RebornType.Checkpoint }, { "timePlayToShowAds", 60 } };
+
+            FirebaseStatus status = FirebaseStatus.UnAvailable;
+            UnityEngine.Object.FindObjectOfType<FirebaseHelper>().StartCoroutine(FirebaseHelper.DoCheckStatus(s => status = s, true, true));
+            Assert.True(Engine.RunUntil(() => status == FirebaseStatus.Initialized, 1f));
+            FirebaseHelper.FetchRemoteData(s => status = s, 12);
+            Assert.True(Engine.RunUntil(() => status == FirebaseStatus.Completed, 1f));
+
+            Assert.Equal("B", FirebaseHelper.RemoteGetValueString("abTesting"));
+            Assert.Equal(2, FirebaseHelper.RemoteGetValueInt("rebornType"));
+            Assert.Equal(1.5f, FirebaseHelper.RemoteGetValueFloat("gameSpeedMin"));
+            Assert.Equal(60, FirebaseHelper.RemoteGetValueInt("timePlayToShowAds"));
+            Assert.Equal(-9999, FirebaseHelper.RemoteGetValueInt("gameSpeedMax"));
+        }
+
+        [Fact]
+        public void RewardedAdCallsBackWithTrue()
+        {
+            // The SDK's init flag is static: a new run of the game starts without it.
+            typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            LoadServices(() =>
+            {
+                new GameObject("IronSourceHelper").AddComponent<IronSourceHelper>();
+                new GameObject("AdVideoReward").AddComponent<AdIronSourceVideoRewardHelper>();
+            });
+            var ad = UnityEngine.Object.FindObjectOfType<AdIronSourceVideoRewardHelper>();
+            Assert.True(ad.IsInit);
+            Engine.Step(2);
+
+            bool? rewarded = null;
+            ad.Show(ok => rewarded = ok, "Lives");
+            Assert.True(Engine.RunUntil(() => rewarded != null, 3f));
+            Assert.True(rewarded);
+        }
+
+        [Fact]
+        public void IapPurchaseAnswersUnpaid()
+        {
+            LoadServices(() =>
+            {
+                var buy = new GameObject("BuyLives");
+                buy.AddComponent<IAPButton>().productId = "lives";
+                buy.AddComponent<IAPButtonExtend>();
+            });
+            var button = UnityEngine.Object.FindObjectOfType<IAPButton>();
+            PurchaseFailureReason? failed = null;
+            button.onPurchaseFailed.AddListener((product, reason) => failed = reason);
+
+            Assert.True(Stubs.Pointer.Click(button.gameObject));
+            Engine.Step(2);
+            Assert.Equal(PurchaseFailureReason.PaymentDeclined, failed);
+            Assert.DoesNotContain(Engine.Logs, line => line.StartsWith("onPurchaseComplete"));
+        }
+    }
+}
