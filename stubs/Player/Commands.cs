@@ -61,6 +61,17 @@ namespace Player
             }
         }
 
+        /// <summary>Whether the object or one below it shows a value (the renderer's view of it).</summary>
+        private static bool Shows(GameObject go)
+        {
+            if (!go.activeInHierarchy) return false;
+            if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return false;
+            if (go.GetComponent<Image>() is Image image && image.sprite != null) return true;
+            if (go.GetComponent<Text>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
+            foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
+            return false;
+        }
+
         private static bool Tap(GameObject go)
         {
             Pointer.Down(go);
@@ -69,7 +80,8 @@ namespace Player
             return true;
         }
 
-        /// <summary>The active UI tree: names with the values of their Text, Button, Toggle, Slider and InputField.</summary>
+        /// <summary>The active UI tree: names with the values of their Text, Button, Toggle, Slider,
+        /// InputField and Dropdown, and the points of a line.</summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -79,12 +91,16 @@ namespace Player
 
         private static void Print(GameObject go, int depth, StringBuilder sb)
         {
-            if (!go.activeInHierarchy) return;
+            if (!go.activeInHierarchy || !Shows(go)) return;
             var line = new StringBuilder(new string(' ', depth * 2) + go.name);
             if (go.GetComponent<InputField>() is InputField input) line.Append(" [input \"" + input.text + "\"]");
             else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            if (go.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) line.Append(" [" + image.sprite.name + "]");
             if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
             if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
+            if (go.GetComponent<Dropdown>() is Dropdown dd && dd.value < dd.options.Count) line.Append(" [dropdown \"" + dd.options[dd.value].text + "\"]");
+            if (go.GetComponent<LineRenderer>() is LineRenderer lr)
+                for (int i = 0; i < lr.positionCount; i++) line.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0},{1:0})", lr.GetPosition(i).x, lr.GetPosition(i).y));
             if (go.GetComponent<Slider>() is Slider slider) line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             sb.AppendLine(line.ToString());
             foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
