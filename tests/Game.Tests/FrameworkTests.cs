@@ -97,15 +97,8 @@ namespace Game.Tests
         [Fact]
         public void MessageBoxRunsTheCallbackOfTheButtonChosenAfterItHides()
         {
-            UIAnimation anim = null;
-            LoadScene(() =>
-            {
-                var box = new GameObject("MesBox");
-                anim = box.AddComponent<UIAnimation>();
-                anim.navigation = UIAnimation.NavigationType.Popup;
-                box.AddComponent<UIMesBox>();
-                box.AddComponent<HideOnStart>();
-            });
+            StartGame();
+            var anim = Engine.FindGameObject("Canvas/MesBox", true).GetComponent<UIAnimation>();
             Text title = Engine.FindGameObject("MesBox/title", true).GetComponent<Text>();
             var chosen = new List<string>();
 
@@ -151,12 +144,7 @@ namespace Game.Tests
         [Fact]
         public void ToastNoticeHidesByItselfWhileALoadingToastWaitsForHide()
         {
-            LoadScene(() =>
-            {
-                var toast = new GameObject("Toast");
-                toast.AddComponent<UIAnimation>();
-                toast.AddComponent<UIToast>();
-            });
+            StartGame();
             Text message = Engine.FindGameObject("Toast/message", true).GetComponent<Text>();
             Assert.Equal(UIAnimStatus.IsHide, UIToast.Status);
 

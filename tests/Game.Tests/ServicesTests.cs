@@ -14,10 +14,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Audio, MIDI, downloads and the SDK helpers, on objects made as the main scene makes them.</summary>
+    /// <summary>Audio, MIDI, downloads and the SDK helpers, as the started game holds them.</summary>
     public class ServicesTests : GameTest
     {
-        private const int TestScene = 91;
         private readonly string resourcesFolder = AppSettings.ResourcesFolder;
 
         public override void Dispose()
@@ -25,23 +24,6 @@ namespace Game.Tests
             AppSettings.ResourcesFolder = resourcesFolder;
             Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", null);
             base.Dispose();
-        }
-
-        /// <summary>The service objects the main scene holds, then the given ones, filled as a scene is.</summary>
-        private static void LoadServices(Action more = null)
-        {
-            Engine.RegisterScene(TestScene, "Test", () =>
-            {
-                new GameObject("WWWHelper").AddComponent<WWWHelper>();
-                var music = new GameObject("MusicController");
-                music.AddComponent<RhythmTool>();
-                music.AddComponent<RhythmEventProvider>();
-                music.AddComponent<MusicController>();
-                new GameObject("MidiHelper").AddComponent<MidiHelper>();
-                more?.Invoke();
-            });
-            Engine.LoadSceneNow(TestScene);
-            Engine.Step();
         }
 
         /// <summary>Runs a loading coroutine on the frame loop until it calls back.</summary>
@@ -80,7 +62,7 @@ namespace Game.Tests
         [Fact]
         public void MidiResourceBecomesAllItsNotesOrThoseOfADifficulty()
         {
-            LoadServices();
+            StartGame();
             AppSettings.ResourcesFolder = Path.Combine(DataPath, "Resources");
             float[] times = { 0.5f, 0.6f, 1f, 1f, 1.5f, 2.5f };
             bool written = false;
@@ -107,15 +89,12 @@ namespace Game.Tests
         [Fact]
         public void AudioClipLoadsFromResourcesAndFromAFile()
         {
-            LoadServices();
-            AppSettings.ResourcesFolder = Path.Combine(DataPath, "Resources");
-            float[] clicks = Clicks(1f, 0.5f);
-            WriteWav(Path.Combine(AppSettings.ResourcesFolder, "tracks", "click.wav"), clicks);
-            var fromResources = Await<AudioClip>(done => WWWHelper.DoLoadResource<AudioClip>((s, c) => done(s, c), "tracks/click"));
+            StartGame();
+            var fromResources = Await<AudioClip>(done => WWWHelper.DoLoadResource<AudioClip>((s, c) => done(s, c), "tracks/s02"));
             Assert.Equal(1f, fromResources.status);
-            Assert.Equal(44100, fromResources.value.samples);
+            Assert.Equal("s02", fromResources.value.name);
 
-            string file = WriteWav(Path.Combine(DataPath, "music", "song.wav"), clicks);
+            string file = WriteWav(Path.Combine(DataPath, "music", "song.wav"), Clicks(1f, 0.5f));
             var fromFile = Await<AudioClip>(done => WWWHelper.DoLoadFile<AudioClip>((s, c) => done(s, c), file));
             Assert.Equal(1f, fromFile.status);
             Assert.Equal(1f, fromFile.value.length, 3);
@@ -127,7 +106,7 @@ namespace Game.Tests
         [Fact]
         public void AudioFromAnHttpUrlIsDownloadedOnceAndThenLoadedFromTheCache()
         {
-            LoadServices();
+            StartGame();
             byte[] wav = File.ReadAllBytes(WriteWav(Path.Combine(DataPath, "server", "song.wav"), Clicks(1f, 0.5f)));
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -155,13 +134,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MusicControllerPlaysAClipAndItsTimeFollowsTheFrames()
+        public void MusicControllerPlaysTheStagesSongAndItsTimeFollowsTheFrames()
         {
-            LoadServices();
-            bool loaded = false;
-            MusicController.Init(() => loaded = true, Clip(3f, 0.5f, 1f), true, false);
-            Assert.True(Engine.RunUntil(() => loaded, 2f));
-            Assert.True(Engine.RunUntil(() => MusicController.IsRealPlaying, 1f));
+            StartGame();
+            GameManager.LoadAudioClip(null);
+            Assert.True(Engine.RunUntil(() => MusicController.IsRealPlaying, 2f));
+            Assert.Equal(GameManager.curStage.id, GameManager.clip.name);
 
             float start = MusicController.TimeReal;
             Engine.Run(1f);
@@ -177,7 +155,7 @@ namespace Game.Tests
         [Fact]
         public void GetTimeNotesFindsTheClicksOfAClip()
         {
-            LoadServices();
+            StartGame();
             float[] at = { 0.5f, 1f, 1.5f, 2f, 2.5f };
             List<float>[] bands = null;
             MidiHelper.GetTimeNotes(found => bands = found, Clip(3f, at));
@@ -187,25 +165,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoteConfigFetchAppliesTheValuesOfTheFileItsSettingNames()
+        public void RemoteConfigFetchedAtStartAppliesTheValuesOfTheFileItsSettingNames()
         {
             string file = Path.Combine(DataPath, "remote.json");
-            File.WriteAllText(file, "{ \"abTesting\": \"B\", \"rebornType\": 2, \"gameSpeedMin\": 1.5 }");
+            File.WriteAllText(file, "{ \"rebornCountOnlyAds\": 5 }");
             Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
-            LoadServices(() => new GameObject("FirebaseHelper").AddComponent<FirebaseHelper>());
-            FirebaseHelper.defaultRemoteConfig = new Dictionary<string, object> { { "rebornType", RebornType.Checkpoint }, { "timePlayToShowAds", 60 } };
+            StartGame();
 
-            FirebaseStatus status = FirebaseStatus.UnAvailable;
-            UnityEngine.Object.FindObjectOfType<FirebaseHelper>().StartCoroutine(FirebaseHelper.DoCheckStatus(s => status = s, true, true));
-            Assert.True(Engine.RunUntil(() => status == FirebaseStatus.Initialized, 1f));
-            FirebaseHelper.FetchRemoteData(s => status = s, 12);
-            Assert.True(Engine.RunUntil(() => status == FirebaseStatus.Completed, 1f));
-
-            Assert.Equal("B", FirebaseHelper.RemoteGetValueString("abTesting"));
-            Assert.Equal(2, FirebaseHelper.RemoteGetValueInt("rebornType"));
-            Assert.Equal(1.5f, FirebaseHelper.RemoteGetValueFloat("gameSpeedMin"));
-            Assert.Equal(60, FirebaseHelper.RemoteGetValueInt("timePlayToShowAds"));
-            Assert.Equal(-9999, FirebaseHelper.RemoteGetValueInt("gameSpeedMax"));
+            Assert.Equal(5, GameManager.gameConfig.rebornCountOnlyAds);
+            // A key the file lacks keeps its default.
+            Assert.Equal(new RemoteConfig().timePlayToShowAds, GameManager.gameConfig.timePlayToShowAds);
         }
 
         [Fact]
@@ -213,38 +182,34 @@ namespace Game.Tests
         {
             // The SDK's init flag is static: a new run of the game starts without it.
             typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            LoadServices(() =>
-            {
-                new GameObject("IronSourceHelper").AddComponent<IronSourceHelper>();
-                new GameObject("AdVideoReward").AddComponent<AdIronSourceVideoRewardHelper>();
-            });
-            var ad = UnityEngine.Object.FindObjectOfType<AdIronSourceVideoRewardHelper>();
-            Assert.True(ad.IsInit);
-            Engine.Step(2);
+            StartGame();
+            Assert.True(GameManager.AdVideoReward.IsInit);
 
             bool? rewarded = null;
-            ad.Show(ok => rewarded = ok, "Lives");
+            GameManager.AdVideoReward.Show(ok => rewarded = ok, "Lives");
             Assert.True(Engine.RunUntil(() => rewarded != null, 3f));
             Assert.True(rewarded);
+            Assert.Equal("Thank you for watching!", Engine.FindGameObject("Toast/message", false).GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
         public void IapPurchaseAnswersUnpaid()
         {
-            LoadServices(() =>
-            {
-                var buy = new GameObject("BuyLives");
-                buy.AddComponent<IAPButton>().productId = "lives";
-                buy.AddComponent<IAPButtonExtend>();
-            });
-            var button = UnityEngine.Object.FindObjectOfType<IAPButton>();
-            PurchaseFailureReason? failed = null;
-            button.onPurchaseFailed.AddListener((product, reason) => failed = reason);
+            StartGame();
+            // A shop button as the scene wires it: the purchase's answer goes to GameManager (50: lives).
+            var game = UnityEngine.Object.FindObjectOfType<GameManager>();
+            var buy = new GameObject("BuyLives");
+            buy.AddComponent<IAPButton>().productId = "lives";
+            buy.AddComponent<IAPButtonExtend>();
+            buy.GetComponent<IAPButton>().onPurchaseComplete.AddListener(product => game.IAPSuscess(50));
+            buy.GetComponent<IAPButton>().onPurchaseFailed.AddListener((product, reason) => game.IAPFail(50));
+            int lives = GameManager.userData.lives;
+            Engine.Step();
 
-            Assert.True(Stubs.Pointer.Click(button.gameObject));
-            Engine.Step(2);
-            Assert.Equal(PurchaseFailureReason.PaymentDeclined, failed);
-            Assert.DoesNotContain(Engine.Logs, line => line.StartsWith("onPurchaseComplete"));
+            Assert.True(Stubs.Pointer.Click(buy));
+            Engine.Run(0.5f);
+            Assert.Equal(lives, GameManager.userData.lives);
+            Assert.Equal("Something wrongs... please try again!", Engine.FindGameObject("Toast/message", false).GetComponent<UnityEngine.UI.Text>().text);
         }
     }
 }
