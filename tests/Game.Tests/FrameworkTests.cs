@@ -95,30 +95,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MessageBoxRunsTheCallbackOfTheButtonChosenAfterItHides()
+        public void EscapeOnTheMenuAsksBeforeQuittingAndRunsTheButtonChosen()
         {
             StartGame();
-            var anim = Engine.FindGameObject("Canvas/MesBox", true).GetComponent<UIAnimation>();
-            Text title = Engine.FindGameObject("MesBox/title", true).GetComponent<Text>();
-            var chosen = new List<string>();
-
-            UIMesBox.Show("Quit", "Leave the game?", "", "Yes", () => chosen.Add("yes1"), "No", () => chosen.Add("no1"));
+            var box = Engine.FindGameObject("Canvas/MesBox", true).GetComponent<UIAnimation>();
+            Engine.PressKey(KeyCode.Escape);
             Engine.Run(0.5f);
-            Assert.Equal(UIAnimStatus.IsShow, anim.Status);
-            Assert.Equal("<size=32>QUIT</size>", title.text);
+            Assert.Equal(UIAnimStatus.IsShow, box.Status);
+            Assert.Equal("<size=32>QUIT...!?</size>", Engine.FindGameObject("MesBox/title", false).GetComponent<Text>().text);
+            Assert.Equal("Cancel", Engine.FindGameObject("MesBox/confirmButtonContent", false).GetComponent<Text>().text);
             Assert.False(Engine.FindGameObject("MesBox/note", true).activeSelf);
-            Assert.False(Engine.FindGameObject("MesBox/closeButton", true).activeSelf);
-            Assert.True(Pointer.Click(Engine.FindGameObject("MesBox/cancelButton", false)));
-            Assert.Empty(chosen);
-            Engine.Run(0.5f);
-            Assert.Equal(new[] { "no1" }, chosen);
-            Assert.Equal(UIAnimStatus.IsHide, anim.Status);
 
-            UIMesBox.Show("Quit", "Leave the game?", "", "Yes", () => chosen.Add("yes2"), "No", () => chosen.Add("no2"));
-            Engine.Run(0.5f);
             Assert.True(Pointer.Click(Engine.FindGameObject("MesBox/confirmButton", false)));
             Engine.Run(0.5f);
-            Assert.Equal(new[] { "no1", "yes2" }, chosen);
+            Assert.Equal(UIAnimStatus.IsHide, box.Status);
+            Assert.False(Engine.QuitRequested);
+
+            Engine.PressKey(KeyCode.Escape);
+            Engine.Run(0.5f);
+            Assert.Equal("Quit", Engine.FindGameObject("MesBox/cancelButtonContent", false).GetComponent<Text>().text);
+            Assert.True(Pointer.Click(Engine.FindGameObject("MesBox/cancelButton", false)));
+            Assert.True(Engine.RunUntil(() => Engine.QuitRequested, 1f));
         }
 
         [Fact]
