@@ -25,10 +25,6 @@ namespace Player
             Transform canvas = game.transform.parent;
             var menu = (UIAnimation)Get(game, "mainMenu");
             var shop = (UIIAP)Get(game, "uiIAP");
-            var mesBox = Object.FindObjectOfType<UIMesBox>();
-            // Each popup shows and hides with its own animation.
-            foreach (Component screen in new Component[] { shop, mesBox, Object.FindObjectOfType<UIToast>() })
-                Set(screen, "anim", screen.GetComponent<UIAnimation>());
             shop.GetComponent<UIAnimation>().navigation = UIAnimation.NavigationType.Popup;
 
             // The lives count down on their own object, so it stays active while a play hides the menu.
@@ -60,7 +56,7 @@ namespace Player
             ((Button)Get(shop, "limitedTimeButton")).transform.SetParent(menu.transform, false);
             Child<Text>(shop.transform, "title").gameObject.AddComponent<UILocalizedText>().Key = "base_Lives";
 
-            ((Button)Get(mesBox, "watchAdsButton")).onClick.AddPersistentListener(game, "ShowAdToUnlockStage");
+            ((Button)Get(Object.FindObjectOfType<UIMesBox>(), "watchAdsButton")).onClick.AddPersistentListener(game, "ShowAdToUnlockStage");
             Child<Button>(game.transform, "ResetData").onClick.AddPersistentListener(game, "ResetData");
             var unlockAll = Child<Toggle>(game.transform, "UnlockStages");
             unlockAll.isOn = false;

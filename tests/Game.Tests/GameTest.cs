@@ -19,6 +19,7 @@ namespace Game.Tests
             Engine.PersistentDataPath = DataPath;
             Player.Scenes.Register();
             GameManager.userData = null;
+            GameManager.clip = null;
         }
 
         /// <summary>The start: the splash loads the main scene, which loads the save and shows the menu.</summary>
