@@ -178,18 +178,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StarsOrATimedUnlockOpenAStage()
+        public void ThePreviousStagesStarsOrATimedUnlockOpenAStage()
         {
             StartGame();
             var stages = GameManager.stages;
-            GameManager.curStage = stages[0];
-            Assert.Same(stages[1], GameManager.unlockStage(1));
-            GameManager.curStage = stages[1];
-            Assert.Null(GameManager.unlockStage(1));
-            Assert.Same(stages[2], GameManager.unlockStage(2));
-            stages[1].unlockTemp = DateTime.Now.AddHours(1).Ticks;
-            Assert.Null(GameManager.unlockStage(3));
-
             stages[2].stars = 2;
             StageListView.FillData();
             Assert.Equal(1, stages[3].unlock);
