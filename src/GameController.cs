@@ -205,6 +205,7 @@ public class GameController : MonoBehaviour
                 return;
             }
             TotalTime = (float)beats[beats.Count - 1];
+            GameStatistics.Reset();
             DOTween.Kill(TweenId);
             sprites.Load();
             // The map pools are made once; a later stage reuses them.
