@@ -19,6 +19,8 @@ namespace Game.Tests
             Engine.PersistentDataPath = DataPath;
             Player.Scenes.Register();
             GameManager.userData = null;
+            // The loaded song is kept in a static; a clip of an earlier test's engine plays nothing.
+            GameManager.clip = null;
         }
 
         /// <summary>The start: the splash loads the main scene, which loads the save and shows the menu.</summary>

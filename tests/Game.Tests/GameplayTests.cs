@@ -10,8 +10,6 @@ namespace Game.Tests
     /// <summary>A stage played from the main menu: auto-play, taps, pause, game over, restart, reborn.</summary>
     public class GameplayTests : GameTest
     {
-        /// <summary>The loaded song is kept in a static; a clip of an earlier test's engine plays nothing.</summary>
-        public GameplayTests() { GameManager.clip = null; }
 
         private static void Do(string command) { Player.Commands.Execute(command, TextWriter.Null); }
 
@@ -23,7 +21,7 @@ namespace Game.Tests
         private void OpenFirstStage()
         {
             StartGame();
-            Do("click Main/StageList/Content/Stage(Clone)/buttonPlay");
+            Do("click Main/StageList/Content/Stage(Clone)/View/buttonPlay");
             Assert.True(Engine.RunUntil(() => Shown("playButton"), 10f), "the stage did not load");
         }
 
@@ -155,7 +153,7 @@ namespace Game.Tests
             Do("click buttonBack");
             Engine.Run(2f);
             Do("toggle Auto");
-            Do("click Main/StageList/Content/Stage(Clone)/buttonPlay");
+            Do("click Main/StageList/Content/Stage(Clone)/View/buttonPlay");
             Assert.True(Engine.RunUntil(() => Shown("playButton"), 10f));
             Play();
             RunToGameOver();
