@@ -79,14 +79,12 @@ namespace Player
             var snap = Object.FindObjectOfType<UIVerticalScrollSnap>();
             snap.OnSelectionPageChangedEvent.AddPersistentListener(snap.GetComponent<StageListView>(), "GetCurrentStage");
 
-            // The music has a switch of its own (the fill gave it the vibrate one), and the beat
-            // analysis listens to the music heard.
+            // The music has a switch of its own (the fill gave it the vibrate one).
             var music = Object.FindObjectOfType<MusicController>();
-            var musicToggle = Child<Toggle>(music.transform, "musicToggle").gameObject.AddComponent<UIToggle>();
-            Set(music, "musicToggle", musicToggle);
+            Set(music, "musicToggle", Child<Toggle>(music.transform, "musicToggle").gameObject.AddComponent<UIToggle>());
+            // The beat analysis, tuned to the bundled tracks (8 kHz, little below 600 Hz) within the
+            // Inspector's ranges.
             var rhythm = Object.FindObjectOfType<RhythmHelper>();
-            Set(rhythm, "audioSource", music.GetComponent<RhythmTool>().audioSourceReal);
-            // Tuned to the bundled tracks (8 kHz, little below 600 Hz), within the Inspector's ranges.
             Set(rhythm, "sensibility", 20f);
             Set(rhythm, "minValue", 0.2f);
         }

@@ -19,6 +19,7 @@ namespace Game.Tests
             Engine.PersistentDataPath = DataPath;
             Player.Scenes.Register();
             GameManager.userData = null;
+            // The loaded song is kept in a static; a clip of an earlier test's engine plays nothing.
             GameManager.clip = null;
         }
 

@@ -163,6 +163,79 @@ namespace Game.Tests
             Assert.Contains("panelUnlimitedPass6h", Shown);
         }
 
+        /// <summary>Opens the first stage from the menu and starts the run (auto-play when asked).</summary>
+        private static void PlayFirstStage(bool auto)
+        {
+            Click("buttonPlay");
+            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 10f), "the stage did not load");
+            if (auto) Player.Commands.Execute("toggle Auto", TextWriter.Null);
+            Click("playButton");
+        }
+
+        /// <summary>Runs until the game-over screen shows the reborn panel or the result's buttons.</summary>
+        private static void RunToGameOver()
+        {
+            Assert.True(Engine.RunUntil(() => Shown.Contains("buttonRebornAds [button]") || Shown.Contains("buttonRestart [button]"), 30f));
+            Engine.Run(1f);
+        }
+
+        [Fact]
+        public void APlaySpendsALife()
+        {
+            StartGame();
+            PlayFirstStage(false);
+
+            Assert.Equal(14, GameManager.userData.lives);
+            Assert.Contains("liveText \"14/15\\n<size=16>04:5", Shown);
+        }
+
+        [Fact]
+        public void AThreeStarRunIsFollowedByAnInterstitial()
+        {
+            StartGame();
+            PlayFirstStage(true);
+            RunToGameOver();
+
+            Assert.Equal(3, GameStatistics.Stars);
+            Assert.Contains("[IronSource] interstitial shown: DefaultRewardedVideo", Engine.Logs);
+            Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] Ad_Interstitial") && l.EndsWith("action=Succeeded"));
+        }
+
+        [Fact]
+        public void AShortRunWithoutStarsShowsTheOfferInsteadOfAnInterstitial()
+        {
+            StartGame();
+            PlayFirstStage(false);
+            RunToGameOver();
+
+            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("[IronSource] interstitial shown"));
+            Assert.Contains("panelUnlimitedPass12h", Shown);
+        }
+
+        [Fact]
+        public void AVideoRebornsFromTheCheckpointWithoutSpendingLives()
+        {
+            StartGame();
+            // Three reborns by lives already used on this stage: only the video is offered.
+            typeof(UIGameOver).GetField("rebornCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, GameManager.gameConfig.rebornCountOnlyAds);
+            PlayFirstStage(false);
+            var maps = GameController.Circles.spawnMapDatas;
+            int checkpoint = maps.FindIndex(m => m.checkPoint == 1);
+            for (int i = 0; i <= checkpoint; i++)
+            {
+                Engine.RunUntil(() => GameController.Player.timePlay >= maps[i].atTime, 5f);
+                Player.Commands.Execute("tap TouchPanel", TextWriter.Null);
+            }
+            RunToGameOver();
+            int lives = GameManager.userData.lives;
+
+            Click("buttonRebornAds");
+            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 5f));
+            Assert.Equal(GameStatus.REBORNCHECKPOINT, GameManager.GameStatus);
+            Assert.Equal(lives, GameManager.userData.lives);
+            Assert.Contains("[IronSource] rewarded video shown: Reborn", Engine.Logs);
+        }
+
         [Fact]
         public void ALockedStageOpensByAVideoOrPointsToTheStageBefore()
         {
