@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Stubs;
 using Xunit;
 
@@ -19,8 +20,17 @@ namespace Game.Tests
             Engine.PersistentDataPath = DataPath;
             Player.Scenes.Register();
             GameManager.userData = null;
-            // The loaded song is kept in a static; a clip of an earlier test's engine plays nothing.
+            ResetStatics();
+        }
+
+        /// <summary>The game's static state a new start would not have: the song (a clip of an earlier
+        /// engine plays nothing), the ad network's set-up flag, the gift, the stage list's rows.</summary>
+        protected static void ResetStatics()
+        {
             GameManager.clip = null;
+            typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(UIGift).GetField("gift", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StageListView.listView.Clear();
         }
 
         /// <summary>The start: the splash loads the main scene, which loads the save and shows the menu.</summary>
@@ -38,6 +48,7 @@ namespace Game.Tests
             Engine.Broadcast("OnApplicationQuit");
             Engine.Reset();
             Engine.PersistentDataPath = DataPath;
+            ResetStatics();
             StartGame();
         }
 

@@ -17,16 +17,6 @@ namespace Game.Tests
             ResetStatics();
         }
 
-        /// <summary>The game's static state a new start would not have: the ad network's set-up flag
-        /// (the network starts again with the engine), the gift, the stage list's rows, the clip.</summary>
-        internal static void ResetStatics()
-        {
-            GameManager.clip = null;
-            typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            typeof(UIGift).GetField("gift", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            StageListView.listView.Clear();
-        }
-
         internal static void Click(string name)
         {
             var output = new StringWriter();

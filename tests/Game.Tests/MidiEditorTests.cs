@@ -117,7 +117,7 @@ namespace Game.Tests
             float at = MapController.instance.currMapTime;
             Engine.Run(1f);
 
-            Assert.InRange(at, 0.9f, 1.2f);
+            Assert.InRange(at, 0.6f, 1.2f); // the heard song starts after the player's latency
             Assert.Equal(at, MapController.instance.currMapTime);
             Assert.NotNull(Engine.FindGameObject("btnAddNote", false));
         }
