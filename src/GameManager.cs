@@ -1477,6 +1477,10 @@ public class GameManager : MonoBehaviour
 		Stage stagfe = GetStage(id);
 		if (stagfe != null)
 		{
+			stagfe.name = name;
+			stagfe.nameSub = nameSub;
+			stagfe.urlAudio = urlAudio;
+			stagfe.urlMidi = ulrMidi;
 			if (string.IsNullOrEmpty(updateTime))
 			{
 				stagfe.updateTime = System.DateTime.Now.ToString();
@@ -1525,6 +1529,7 @@ public class GameManager : MonoBehaviour
 				  ReOrderStage();
 				  StageListView.FillData();
 				  UIToast.ShowNotice(check.name + " is deleled...!");
+				  onDone();
 			  }, "Cancel");
 		}
 		else

@@ -113,8 +113,9 @@ public class StageListView : GameData
     static public void Remove(Stage stage, bool updateLayout = false)
     {
         stages.Remove(stage);
-        // The child is removed by the stage's index, not by its position in the list view.
-        instance.scrollView.RemoveChild(stage.index);
+        StageView view = listView.FirstOrDefault(x => x.stage == stage);
+        listView.Remove(view);
+        instance.scrollView.RemoveChild(instance.scrollView.items.FindIndex(x => x.component == view));
     }
 
     static public void ResetView()

@@ -227,7 +227,7 @@ public class UIStageEdit : UIPopup
 			{
 				midUrl.text = "";
 			}
-		}, audioFile.filePath, (stage.id + ".mid"), minStrength, maxStrength);
+		}, stage.urlAudio, (stage.id + ".mid"), minStrength, maxStrength);
 	}
 
 	/// <summary>

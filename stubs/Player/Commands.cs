@@ -1,6 +1,7 @@
 // The start's typed commands (run, click, toggle, type, tap, key, screen, quit): the renderer and
 // the player's fingers, as text. Tests drive the game with the same commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -41,7 +42,7 @@ namespace Player
                 case "toggle":
                 case "tap":
                 {
-                    GameObject go = Engine.FindGameObject(arg, false);
+                    GameObject go = Find(arg);
                     bool done = go != null && (cmd == "tap" ? Tap(go) : Pointer.Click(go));
                     if (!done) output.WriteLine("No active object to " + cmd + ": " + arg);
                     Engine.Step();
@@ -50,7 +51,7 @@ namespace Player
                 case "type":
                 {
                     string[] p = arg.Split(new[] { ' ' }, 2);
-                    GameObject go = Engine.FindGameObject(p[0], false);
+                    GameObject go = Find(p[0]);
                     if (go == null || !Pointer.Type(go, p.Length > 1 ? p[1] : "")) output.WriteLine("No active input field: " + p[0]);
                     Engine.Step();
                     return true;
@@ -70,6 +71,22 @@ namespace Player
             if (go.GetComponent<Text>() != null || go.GetComponent<TextMesh>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
             foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
             return false;
+        }
+
+        /// <summary>The active object of that name or path; NAME#N is the Nth of them, top to bottom as
+        /// screen lists them (rows of a list share their names).</summary>
+        private static GameObject Find(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return Engine.FindGameObject(name, false);
+            name = name.Substring(0, hash);
+            return Engine.Roots().SelectMany(Tree).Where(g => Shows(g) && (Engine.PathOf(g) == name || Engine.PathOf(g).EndsWith("/" + name))).Skip(n - 1).FirstOrDefault();
+        }
+
+        private static IEnumerable<GameObject> Tree(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform) foreach (GameObject g in Tree(child.gameObject)) yield return g;
         }
 
         private static bool Tap(GameObject go)

@@ -1,8 +1,8 @@
 // Part of the engine stand-in: stands in for Unity's scene data. After a scene builder made its
 // root components, every serialized field left empty gets what the scene would hold: a child
 // object with that component (named after the field; a prefab field gets an asset object outside
-// the scene), or, for the game's own components, the object of that type that the builder made or
-// an ancestor holds; empty
+// the scene), or, for the game's own components, the one of that type the object or an ancestor
+// holds, else one the builder made; empty
 // strings, lists, arrays, [Serializable] classes and UnityEvents; blank sprites and materials.
 using System;
 using System.Collections;
@@ -79,8 +79,8 @@ namespace Stubs
                 if (ct != null && ct.IsGenericTypeDefinition) return null;
                 if (ct != null && !(ct.Namespace ?? "").StartsWith("UnityEngine"))
                 {
-                    foreach (GameObject r in roots) { Component rc = r.GetComponent(ct); if (rc != null && r != owner) return rc; }
                     for (Transform p = owner.transform; p != null; p = p.parent) { Component pc = p.gameObject.GetComponent(ct); if (pc != null) return pc; }
+                    foreach (GameObject r in roots) { Component rc = r.GetComponent(ct); if (rc != null && r != owner) return rc; }
                 }
                 bool prefab = name.StartsWith("pref", StringComparison.OrdinalIgnoreCase) || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                 var go = new GameObject(name);
