@@ -28,9 +28,11 @@ namespace Game.Tests
             StageListView.listView.Clear();
         }
 
+        /// <summary>A second start: the stage list's rows and the loaded song are gone with the first.</summary>
         private new void Restart()
         {
             StageListView.listView.Clear();
+            GameManager.clip = null;
             base.Restart();
         }
 
@@ -101,14 +103,17 @@ namespace Game.Tests
             Engine.Run(1f);
         }
 
-        /// <summary>Taps the stage's play and waits until the game is ready with the stage's song and notes.</summary>
+        /// <summary>Taps the stage's play, waits until it is loaded with the stage's song and notes, and
+        /// starts it.</summary>
         private static void Play(string id, int notes)
         {
             ClickRow(s => s.id == id, "buttonPlay");
-            Assert.True(Engine.RunUntil(() => GameManager.GameStatus == GameStatus.INIT, 10f), "not ready: " + UIToastText());
+            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false), 10f), "not loaded: " + UIToastText());
             Assert.Equal(id, GameManager.clip.name);
             Assert.InRange(GameManager.clip.length, 2.9f, 3.2f);
             Assert.Equal(notes, GameManager.notes.Count);
+            Do("click playButton");
+            Assert.True(Engine.RunUntil(() => GameManager.GameStatus == GameStatus.PLAY, 3f));
         }
 
         private static string UIToastText() { return Engine.FindGameObject("Toast/message", true).GetComponent<Text>().text; }
@@ -226,7 +231,7 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(() =>
                 {
                     messages.Add(Engine.FindGameObject("Loading/messageText", true).GetComponent<Text>().text);
-                    return GameManager.GameStatus == GameStatus.INIT;
+                    return Engine.FindGameObject("playButton", false);
                 }, 10f));
                 Assert.Equal(Beats.Length, GameManager.notes.Count);
                 Assert.Contains(LocalizedManager.Key("base_DownloadFirstTime"), messages);
