@@ -7,7 +7,7 @@ namespace Player
 {
     public static partial class Scenes
     {
-        /// <summary>The MIDI maker's strength sliders run 0 to 50, from 5 and 20; the thread dispatcher
+        /// <summary>The MIDI creator's strength sliders run 0 to 50, from 5 and 20; the thread dispatcher
         /// its progress goes through is in the scene, as that asset asks (one made on first use
         /// would run its queue a frame late, after the MIDI is done).</summary>
         static partial void StageEditLoaded()
