@@ -51,7 +51,7 @@ namespace Player
                 case "type":
                 {
                     string[] p = arg.Split(new[] { ' ' }, 2);
-                    GameObject go = Engine.FindGameObject(p[0], false);
+                    GameObject go = Find(p[0]);
                     if (go == null || !Pointer.Type(go, p.Length > 1 ? p[1] : "")) output.WriteLine("No active input field: " + p[0]);
                     Engine.Step();
                     return true;
@@ -60,22 +60,6 @@ namespace Player
                     output.WriteLine("Unknown command: " + cmd + " (run S, click NAME, toggle NAME, type NAME TEXT, tap NAME, key CODE, screen, quit)");
                     return true;
             }
-        }
-
-        /// <summary>An active object by name or path; NAME#N is the Nth one so named in the tree
-        /// (rows made from one template, e.g. buttonPlay#3 on the third stage).</summary>
-        private static GameObject Find(string arg)
-        {
-            int hash = arg.LastIndexOf('#');
-            if (hash < 0 || !int.TryParse(arg.Substring(hash + 1), out int n)) return Engine.FindGameObject(arg, false);
-            string name = arg.Substring(0, hash);
-            return Engine.Roots().SelectMany(Tree).Where(g => g.activeInHierarchy && (g.name == name || Engine.PathOf(g).EndsWith("/" + name)))
-                .Skip(n - 1).FirstOrDefault();
-        }
-
-        private static IEnumerable<GameObject> Tree(GameObject go)
-        {
-            return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject)));
         }
 
         /// <summary>Whether the object or one below it shows a value (the renderer's view of it).</summary>
@@ -87,6 +71,22 @@ namespace Player
             if (go.GetComponent<Text>() != null || go.GetComponent<TextMesh>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
             foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
             return false;
+        }
+
+        /// <summary>The active object of that name or path; NAME#N is the Nth of them, top to bottom as
+        /// screen lists them (rows of a list share their names).</summary>
+        private static GameObject Find(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return Engine.FindGameObject(name, false);
+            name = name.Substring(0, hash);
+            return Engine.Roots().SelectMany(Tree).Where(g => Shows(g) && (Engine.PathOf(g) == name || Engine.PathOf(g).EndsWith("/" + name))).Skip(n - 1).FirstOrDefault();
+        }
+
+        private static IEnumerable<GameObject> Tree(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform) foreach (GameObject g in Tree(child.gameObject)) yield return g;
         }
 
         private static bool Tap(GameObject go)
