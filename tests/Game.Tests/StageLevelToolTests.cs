@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Player;
 using Stubs;
 using UnityEngine;
@@ -18,12 +17,8 @@ namespace Game.Tests
 
         public StageLevelToolTests()
         {
-            var config = new GameConfig();
-            LevelManager.Set(config.gameLevelStages, LevelType.Stage);
-            LevelManager.Set(config.gameLevelDesigns, LevelType.Design);
-            LevelManager.Set(config.gameLevelProcess, LevelType.Process);
-            GameManager.curStage = new Stage { index = 2 };
-            Engine.LoadSceneNow(Scenes.Main);
+            StartGame();
+            GameManager.curStage = GameManager.stages.First(s => s.index == 2);
         }
 
         public override void Dispose()
@@ -33,19 +28,10 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        /// <summary>As the tools hub opens it: under the hub's parent, from the start's prefab.</summary>
+        /// <summary>Opens the popup by the tools hub's button for that table.</summary>
         private static void Open(LevelType type)
         {
-            Transform parent = Engine.FindGameObject("Canvas", false).transform;
-            var popup = parent.GetComponentInChildren<PopupStageLevelManagerController>(true);
-            if (popup == null)
-            {
-                var args = new object[1];
-                typeof(Scenes).GetMethod("StageLevelPopupPrefab", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-                popup = Object.Instantiate((GameObject)args[0], parent).GetComponent<PopupStageLevelManagerController>();
-            }
-            popup.setConfig(type);
-            popup.ShowPopup();
+            Do("click " + (type == LevelType.Stage ? "btnStageLevel" : type == LevelType.Design ? "btnGameLevel" : "btnLevel"));
             Engine.Run(0.5f);
         }
 
