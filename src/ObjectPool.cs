@@ -11,9 +11,9 @@ public static class ObjectPool
     private static readonly Dictionary<GameObject, List<GameObject>> pooled = new Dictionary<GameObject, List<GameObject>>();
     private static readonly Dictionary<GameObject, GameObject> spawned = new Dictionary<GameObject, GameObject>();
 
-    public static void CreatePool<T>(this T prefab, int initialSize) where T : Component
+    /// <summary>The prefab's pool, without copies destroyed since.</summary>
+    private static List<GameObject> Pool(GameObject key)
     {
-        GameObject key = prefab.gameObject;
         List<GameObject> list;
         if (!pooled.TryGetValue(key, out list))
         {
@@ -21,6 +21,13 @@ public static class ObjectPool
             pooled[key] = list;
         }
         list.RemoveAll(x => !x);
+        return list;
+    }
+
+    public static void CreatePool<T>(this T prefab, int initialSize) where T : Component
+    {
+        GameObject key = prefab.gameObject;
+        List<GameObject> list = Pool(key);
         while (list.Count < initialSize)
         {
             GameObject obj = Object.Instantiate(key);
@@ -33,13 +40,7 @@ public static class ObjectPool
     public static T Spawn<T>(this T prefab, Transform parent) where T : Component
     {
         GameObject key = prefab.gameObject;
-        List<GameObject> list;
-        if (!pooled.TryGetValue(key, out list))
-        {
-            list = new List<GameObject>();
-            pooled[key] = list;
-        }
-        list.RemoveAll(x => !x);
+        List<GameObject> list = Pool(key);
 
         GameObject obj;
         if (list.Count > 0)

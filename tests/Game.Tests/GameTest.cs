@@ -42,6 +42,14 @@ namespace Game.Tests
             Engine.Run(1f);
         }
 
+        /// <summary>Runs the start's typed commands, as a person types them; each must find what it names.</summary>
+        protected static void Do(params string[] lines)
+        {
+            var output = new StringWriter();
+            foreach (string line in lines) Player.Commands.Execute(line, output);
+            Assert.Equal("", output.ToString());
+        }
+
         /// <summary>Quits and starts again on the same save folder, as a second start does.</summary>
         protected void Restart()
         {

@@ -11,8 +11,6 @@ namespace Game.Tests
     public class GameplayTests : GameTest
     {
 
-        private static void Do(string command) { Player.Commands.Execute(command, TextWriter.Null); }
-
         private static bool Shown(string name) { return Engine.FindGameObject(name, false) != null; }
 
         private static List<MapState> Maps { get { return GameController.Circles.spawnMapDatas; } }

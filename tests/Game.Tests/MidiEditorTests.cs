@@ -13,13 +13,6 @@ namespace Game.Tests
     /// <summary>The MIDI tools hub of the main scene: the editor and the MIDI info and level popups.</summary>
     public class MidiEditorTests : GameTest
     {
-        private static void Do(string line)
-        {
-            var output = new StringWriter();
-            Commands.Execute(line, output);
-            Assert.Equal("", output.ToString());
-        }
-
         /// <summary>The notes the game reads for the stage, as MidiHelper gives them.</summary>
         private static List<NoteData> NotesOf(Stage stage)
         {

@@ -37,13 +37,6 @@ namespace Game.Tests
             return Path.Combine(dataPath, "picked", Path.GetFileNameWithoutExtension(song));
         }
 
-        internal static void Do(string command)
-        {
-            var output = new StringWriter();
-            Commands.Execute(command, output);
-            Assert.Equal("", output.ToString());
-        }
-
         internal static string TextOf(string path) { return Engine.FindGameObject(path, false).GetComponent<Text>().text; }
 
         private static float Clock() { return float.TryParse(TextOf("timePlayerController/txtCurrTime"), out float t) ? t : 0f; }

@@ -35,13 +35,6 @@ namespace Game.Tests
             Engine.Run(0.5f);
         }
 
-        private static void Do(params string[] lines)
-        {
-            var output = new StringWriter();
-            foreach (string line in lines) Commands.Execute(line, output);
-            Assert.Equal("", output.ToString());
-        }
-
         private static LineRenderer Line() { return Object.FindObjectOfType<ChartController>().GetComponentInChildren<LineRenderer>(); }
 
         private static ItemStepController[] Rows()
