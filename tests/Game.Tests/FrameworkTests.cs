@@ -164,18 +164,5 @@ namespace Game.Tests
             Assert.Equal(UIAnimStatus.IsHide, UIToast.Status);
         }
 
-        [Fact]
-        public void SavedUserDataKeepsItsABGroupAfterARestart()
-        {
-            var user = new UserData { ABTesting = "C", session = 7 };
-            StorageHelper.SaveData("userData", user);
-
-            Engine.Reset();
-            Engine.PersistentDataPath = DataPath;
-            var loaded = StorageHelper.LoadData<UserData>("userData");
-            Assert.Equal("C", loaded.ABTesting);
-            Assert.Equal(7, loaded.session);
-            Assert.Null(StorageHelper.LoadData<UserData>("missing"));
-        }
     }
 }

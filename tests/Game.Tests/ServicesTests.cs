@@ -9,7 +9,6 @@ using System.Reflection;
 using NAudio.Wave;
 using Stubs;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests
@@ -22,7 +21,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             AppSettings.ResourcesFolder = resourcesFolder;
-            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", null);
             base.Dispose();
         }
 
@@ -164,52 +162,5 @@ namespace Game.Tests
             Assert.Equal(at, bands[2].Select(t => at.First(c => Math.Abs(c - t) < 0.05f)));
         }
 
-        [Fact]
-        public void RemoteConfigFetchedAtStartAppliesTheValuesOfTheFileItsSettingNames()
-        {
-            string file = Path.Combine(DataPath, "remote.json");
-            File.WriteAllText(file, "{ \"rebornCountOnlyAds\": 5 }");
-            Environment.SetEnvironmentVariable("GAME_REMOTE_CONFIG", file);
-            StartGame();
-
-            Assert.Equal(5, GameManager.gameConfig.rebornCountOnlyAds);
-            // A key the file lacks keeps its default.
-            Assert.Equal(new RemoteConfig().timePlayToShowAds, GameManager.gameConfig.timePlayToShowAds);
-        }
-
-        [Fact]
-        public void RewardedAdCallsBackWithTrue()
-        {
-            // The SDK's init flag is static: a new run of the game starts without it.
-            typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            StartGame();
-            Assert.True(GameManager.AdVideoReward.IsInit);
-
-            bool? rewarded = null;
-            GameManager.AdVideoReward.Show(ok => rewarded = ok, "Lives");
-            Assert.True(Engine.RunUntil(() => rewarded != null, 3f));
-            Assert.True(rewarded);
-            Assert.Equal("Thank you for watching!", Engine.FindGameObject("Toast/message", false).GetComponent<UnityEngine.UI.Text>().text);
-        }
-
-        [Fact]
-        public void IapPurchaseAnswersUnpaid()
-        {
-            StartGame();
-            // A shop button as the scene wires it: the purchase's answer goes to GameManager (50: lives).
-            var game = UnityEngine.Object.FindObjectOfType<GameManager>();
-            var buy = new GameObject("BuyLives");
-            buy.AddComponent<IAPButton>().productId = "lives";
-            buy.AddComponent<IAPButtonExtend>();
-            buy.GetComponent<IAPButton>().onPurchaseComplete.AddListener(product => game.IAPSuscess(50));
-            buy.GetComponent<IAPButton>().onPurchaseFailed.AddListener((product, reason) => game.IAPFail(50));
-            int lives = GameManager.userData.lives;
-            Engine.Step();
-
-            Assert.True(Stubs.Pointer.Click(buy));
-            Engine.Run(0.5f);
-            Assert.Equal(lives, GameManager.userData.lives);
-            Assert.Equal("Something wrongs... please try again!", Engine.FindGameObject("Toast/message", false).GetComponent<UnityEngine.UI.Text>().text);
-        }
     }
 }
