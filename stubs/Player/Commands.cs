@@ -67,7 +67,7 @@ namespace Player
         {
             if (!go.activeInHierarchy) return false;
             if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return false;
-            if (go.GetComponent<Image>() is Image image && image.sprite != null) return true;
+            if (go.GetComponent<Image>() is Image image && image.sprite != null && image.color.a > 0) return true;
             if (go.GetComponent<Text>() != null || go.GetComponent<TextMesh>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
             foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
             return false;
@@ -113,7 +113,7 @@ namespace Player
             if (go.GetComponent<InputField>() is InputField input) line.Append(" [input \"" + input.text + "\"]");
             else if (go.GetComponent<Text>() is Text text && text.enabled) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
             else if (go.GetComponent<TextMesh>() is TextMesh mesh) line.Append(" \"" + mesh.text + "\"");
-            if (go.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) line.Append(" [" + image.sprite.name + "]");
+            if (go.GetComponent<Image>() is Image image && image.enabled && image.sprite != null && image.color.a > 0) line.Append(" [" + image.sprite.name + "]");
             if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
             if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
             if (go.GetComponent<Dropdown>() is Dropdown dd && dd.value < dd.options.Count) line.Append(" [dropdown \"" + dd.options[dd.value].text + "\"]");
