@@ -10,7 +10,7 @@ namespace Stubs
     {
         /// <summary>The folder Resources.Load reads (the build copies src/Resources next to the program).</summary>
         public static string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static string Identifier = "com.melderia.rhythmgame";
+        public static string Identifier = "com.example.rhythmgame";
         public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         static AppSettings()
