@@ -1448,6 +1448,7 @@ public class GameManager : MonoBehaviour
 		// assigns the final indexes.
 		stages.Insert(stage.index, stage);
 		ReOrderStage();
+		StageListView.ResetView();
 		StageListView.FillData(true);
 	}
 	public static void UpdateCurrentStage()
@@ -1505,13 +1506,13 @@ public class GameManager : MonoBehaviour
 			  {
 				  if (check.urlAudio.Contains("http://"))
 				  {
-					  if (File.Exists(check.id + ".mp3"))
+					  if (File.Exists(Application.persistentDataPath + "/" + check.id + ".mp3"))
 					  {
-						  File.Delete(check.id + ".mp3");
+						  File.Delete(Application.persistentDataPath + "/" + check.id + ".mp3");
 					  }
-					  if (File.Exists(check.id + ".mid"))
+					  if (File.Exists(Application.persistentDataPath + "/" + check.id + ".mid"))
 					  {
-						  File.Delete(check.id + ".mid");
+						  File.Delete(Application.persistentDataPath + "/" + check.id + ".mid");
 					  }
 				  }
 				  else

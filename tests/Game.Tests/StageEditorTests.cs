@@ -28,14 +28,6 @@ namespace Game.Tests
             StageListView.listView.Clear();
         }
 
-        /// <summary>A second start: the stage list's rows and the loaded song are gone with the first.</summary>
-        private new void Restart()
-        {
-            StageListView.listView.Clear();
-            GameManager.clip = null;
-            base.Restart();
-        }
-
         public override void Dispose()
         {
             Environment.SetEnvironmentVariable("GAME_PICK_FILE", null);
@@ -77,16 +69,16 @@ namespace Game.Tests
                 .Select(n => n.AbsoluteTime / (double)MidiUtils.TicksPerSecond).OrderBy(t => t).ToList();
         }
 
-        /// <summary>Scrolls the stage list down until the row of the stage is on screen, and clicks one of its buttons.</summary>
+        /// <summary>Scrolls the stage list down until the row of the stage is the centred one, and clicks one of its buttons.</summary>
         private static void ClickRow(Func<Stage, bool> pick, string button)
         {
-            GameObject target = UnityEngine.Object.FindObjectsOfType<StageView>().Single(v => pick(v.stage)).transform.Find("View/" + button).gameObject;
-            for (int i = 0; i < 12 && !target.activeInHierarchy; i++)
+            StageView row = StageListView.listView.Single(v => pick(v.stage));
+            for (int i = 0; i < 12 && StageListView.listView.IndexOf(row) != StageListView.currentIndex; i++)
             {
                 Do("click ScrollDownButton");
                 Engine.RunUntil(() => !StageListView.isChanging, 3f);
             }
-            Assert.True(Pointer.Click(target));
+            Assert.True(Pointer.Click(row.transform.Find("View/" + button).gameObject));
         }
 
         private static string Field(string name) { return Engine.FindGameObject("StageEdit/" + name, true).GetComponent<InputField>().text; }
@@ -104,7 +96,7 @@ namespace Game.Tests
         }
 
         /// <summary>Taps the stage's play, waits until it is loaded with the stage's song and notes, and
-        /// starts it.</summary>
+        /// auto-plays it to the game-over screen.</summary>
         private static void Play(string id, int notes)
         {
             ClickRow(s => s.id == id, "buttonPlay");
@@ -112,8 +104,18 @@ namespace Game.Tests
             Assert.Equal(id, GameManager.clip.name);
             Assert.InRange(GameManager.clip.length, 2.9f, 3.2f);
             Assert.Equal(notes, GameManager.notes.Count);
-            Do("click playButton");
-            Assert.True(Engine.RunUntil(() => GameManager.GameStatus == GameStatus.PLAY, 3f));
+            Do("toggle Auto", "click playButton");
+            Assert.True(Engine.RunUntil(() => Player.Commands.Screen().Contains("buttonBack [button]"), 20f), "no game over");
+        }
+
+        /// <summary>Deletes the stage from its row's editor, confirmed.</summary>
+        private static void Delete(string id)
+        {
+            ClickRow(s => s.id == id, "buttonEdit");
+            Do("click deleteButton");
+            Engine.Run(0.5f);
+            Do("click confirmButton");
+            Engine.Run(1f);
         }
 
         private static string UIToastText() { return Engine.FindGameObject("Toast/message", true).GetComponent<Text>().text; }
@@ -126,7 +128,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStageMadeFromPickedFilesIsListedSavedAndPlays()
+        public void AStageMadeFromPickedFilesIsListedSavedAndPlaysFromItsRow()
         {
             StartGame();
             string mp3 = Song("Night Song.mp3");
@@ -148,7 +150,6 @@ namespace Game.Tests
             Assert.False(Engine.FindGameObject("StageEdit", false));
             Assert.Equal("Night Song is added...!", UIToastText());
             Assert.Equal("NIGHT SONG", RowName(s => s.id == "night_song"));
-            Restart();
             Stage saved = GameManager.stages.Single(s => s.id == "night_song");
             Assert.Equal(Path.Combine(DataPath, "picked", "Night Song.mp3"), saved.urlAudio);
             Assert.Equal("Made here", saved.nameSub);
@@ -200,11 +201,7 @@ namespace Game.Tests
             StartGame();
             string wav = Song("a.wav"), mid = Midi("a.mid", 1f);
             NewStage("Gone", "gone", wav, mid);
-            ClickRow(s => s.id == "gone", "buttonEdit");
-            Do("click deleteButton");
-            Engine.Run(0.5f);
-            Do("click confirmButton");
-            Engine.Run(1f);
+            Delete("gone");
 
             Assert.Null(RowName(s => s.id == "gone"));
             Assert.Equal("COMINGSOON", RowName(s => s.index == 9999));
@@ -215,7 +212,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStageFromUrlsDownloadsOnceThenPlaysFromTheCache()
+        public void AStageFromUrlsDownloadsOnceThenPlaysFromTheCacheAndIsDeletedWithItsDownloads()
         {
             var served = new Dictionary<string, byte[]>
             {
@@ -241,6 +238,10 @@ namespace Game.Tests
                 Restart();
                 Play("web", Beats.Length);
                 Assert.Equal(2, server.Requests);
+                Do("click buttonBack");
+                Engine.Run(2f);
+                Delete("web");
+                Assert.False(File.Exists(Path.Combine(DataPath, "web.mp3")) || File.Exists(Path.Combine(DataPath, "web.mid")));
             }
         }
 
