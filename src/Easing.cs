@@ -23,18 +23,10 @@ public static class Easing
     {
         switch (type)
         {
-            case EasingType.Step:
-                return t < 1f ? 0f : 1f;
             case EasingType.Sine:
                 return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-            case EasingType.Quadratic:
-                return t * t;
             case EasingType.Cubic:
                 return t * t * t;
-            case EasingType.Quartic:
-                return t * t * t * t;
-            case EasingType.Quintic:
-                return t * t * t * t * t;
             default:
                 return t;
         }

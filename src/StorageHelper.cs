@@ -42,17 +42,13 @@ public static class StorageHelper
         }
     }
 
-    /// <summary>Writes to a temporary file first, so a failed write leaves the old save whole.</summary>
     public static void SaveData(string key, object data)
     {
         string path = PathOf(key);
         try
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            string temp = path + ".tmp";
-            File.WriteAllText(temp, JsonConvert.SerializeObject(data, settings));
-            File.Copy(temp, path, true);
-            File.Delete(temp);
+            File.WriteAllText(path, JsonConvert.SerializeObject(data, settings));
         }
         catch (Exception ex)
         {

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows and hides a UI object with a tween (fade on its CanvasGroup, scale or move). Hidden means
+/// Shows and hides a UI object with a fade on its CanvasGroup. Hidden means
 /// the GameObject is inactive; while a tween runs the status is IsAnimation. Popups and screens
 /// (by navigation) are listed in UIManager, and a shown popup becomes UIManager.CurPopup.
 /// </summary>
@@ -18,12 +18,11 @@ public class UIAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Fade, scale and move each have an In and an Out name; either may be used for showing or
-    /// hiding, the direction comes from Show or Hide.
+    /// Either fade may be used for showing or hiding, the direction comes from Show or Hide.
     /// </summary>
     public enum Type
     {
-        None, FadeIn, FadeOut, ScaleIn, ScaleOut, MoveIn, MoveOut
+        FadeIn, FadeOut
     }
 
     public NavigationType navigation = NavigationType.None;
@@ -33,8 +32,6 @@ public class UIAnimation : MonoBehaviour
     public float timeOut = 0.2f;
     public float timeDelayIn;
     public float timeDelayOut;
-    /// <summary>Offset (anchored position) the object moves from when shown and to when hidden.</summary>
-    public Vector2 moveOffset = new Vector2(0, -400);
     /// <summary>When false, a parent UIAnimation replays this object's show tween with its own.</summary>
     public bool dontPlayWithParent;
 
@@ -46,8 +43,6 @@ public class UIAnimation : MonoBehaviour
     private bool isAnimating;
     private bool initialized;
     private CanvasGroup canvasGroup;
-    private Vector3 baseScale;
-    private Vector2 basePosition;
 
     /// <summary>
     /// IsAnimation while a show or hide tween runs; otherwise follows the GameObject's own active
@@ -86,9 +81,6 @@ public class UIAnimation : MonoBehaviour
         if (initialized) return;
         initialized = true;
         canvasGroup = GetComponent<CanvasGroup>();
-        baseScale = transform.localScale;
-        RectTransform rect = transform as RectTransform;
-        if (rect) basePosition = rect.anchoredPosition;
         UIManager.Register(this);
     }
 
@@ -129,11 +121,11 @@ public class UIAnimation : MonoBehaviour
             if (child != this && !child.dontPlayWithParent && child.gameObject.activeSelf && child.Status == UIAnimStatus.IsShow)
             {
                 child.Init();
-                child.Play(child.animationIn, true, child.timeIn, child.timeDelayIn, null);
+                child.Play(true, child.timeIn, child.timeDelayIn, null);
             }
         }
 
-        Play(animationIn, true, timeIn, timeDelayIn, () =>
+        Play(true, timeIn, timeDelayIn, () =>
         {
             SetStatus(false);
             OnShowCompleted.Invoke();
@@ -156,10 +148,10 @@ public class UIAnimation : MonoBehaviour
 
         DOTween.Kill(this);
         SetStatus(true);
-        Play(animationOut, false, timeOut, timeDelayOut, () =>
+        Play(false, timeOut, timeDelayOut, () =>
         {
             gameObject.SetActive(false);
-            Apply(animationOut, 1f);
+            Apply(1f);
             SetStatus(false);
             UIManager.Hidden(this);
             OnHideCompleted.Invoke();
@@ -168,14 +160,14 @@ public class UIAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Tweens the look from hidden (0) to shown (1) when showing, or back when hiding. Type None
+    /// Tweens the look from hidden (0) to shown (1) when showing, or back when hiding. No time
     /// with no delay ends at once.
     /// </summary>
-    private void Play(Type type, bool show, float time, float delay, TweenCallback onComplete)
+    private void Play(bool show, float time, float delay, TweenCallback onComplete)
     {
-        if (type == Type.None || time <= 0)
+        if (time <= 0)
         {
-            Apply(type, 1f);
+            Apply(1f);
             if (delay <= 0)
             {
                 if (onComplete != null) onComplete();
@@ -187,32 +179,16 @@ public class UIAnimation : MonoBehaviour
             return;
         }
 
-        Apply(type, show ? 0f : 1f);
-        Ease ease = type == Type.ScaleIn || type == Type.ScaleOut ? (show ? Ease.OutBack : Ease.InBack) : Ease.OutQuad;
-        Tween tween = DOVirtual.Float(show ? 0f : 1f, show ? 1f : 0f, time, v => Apply(type, v))
-            .SetDelay(delay).SetEase(ease).SetId(this);
+        Apply(show ? 0f : 1f);
+        Tween tween = DOVirtual.Float(show ? 0f : 1f, show ? 1f : 0f, time, v => Apply(v))
+            .SetDelay(delay).SetEase(Ease.OutQuad).SetId(this);
         if (onComplete != null) tween.OnComplete(onComplete);
     }
 
     /// <summary>Sets the look: 1 is fully shown, 0 fully hidden.</summary>
-    private void Apply(Type type, float visible)
+    private void Apply(float visible)
     {
-        switch (type)
-        {
-            case Type.FadeIn:
-            case Type.FadeOut:
-                if (canvasGroup) canvasGroup.alpha = visible;
-                break;
-            case Type.ScaleIn:
-            case Type.ScaleOut:
-                transform.localScale = baseScale * visible;
-                break;
-            case Type.MoveIn:
-            case Type.MoveOut:
-                RectTransform rect = transform as RectTransform;
-                if (rect) rect.anchoredPosition = basePosition + moveOffset * (1f - visible);
-                break;
-        }
+        if (canvasGroup) canvasGroup.alpha = visible;
     }
 
     #region Helpers

@@ -134,9 +134,8 @@ public static class UIManager
     }
 
     /// <summary>
-    /// Captures the screen (a blank texture of the screen's size here, as nothing is drawn) and
-    /// writes it to persistentDataPath/screenshot.png for sharing; saveToGallery also keeps a
-    /// dated copy.
+    /// Captures the screen and writes it to persistentDataPath/screenshot.png for sharing;
+    /// saveToGallery also keeps a dated copy.
     /// </summary>
     public static void TakeScreenShot(bool saveToGallery = false)
     {

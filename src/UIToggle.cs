@@ -42,11 +42,6 @@ public class UIToggle : MonoBehaviour
         set { toggle.isOn = value; }
     }
 
-    protected virtual void Awake()
-    {
-        Load();
-    }
-
     public virtual void Start()
     {
         Load();

@@ -8,7 +8,7 @@ namespace LorvoTor
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
-        private static T _instance;
+        protected static T _instance;
 
         public static T instance
         {

@@ -1,25 +1,12 @@
-using UnityEngine;
-
 namespace YoExts
 {
     /// <summary>
     /// A scene object with one live instance: set when it wakes, cleared when it is destroyed, so a
-    /// screen can be closed and opened again.
+    /// screen can be closed and opened again. The lookup is LorvoTor.Singleton's, so both reach the
+    /// same instance.
     /// </summary>
-    public class Singleton<T> : MonoBehaviour where T : Singleton<T>
+    public class Singleton<T> : LorvoTor.Singleton<T> where T : Singleton<T>
     {
-        private static T _instance;
-
-        public static T instance
-        {
-            get
-            {
-                if (_instance == null)
-                    _instance = FindObjectOfType<T>();
-                return _instance;
-            }
-        }
-
         protected virtual void Awake()
         {
             _instance = (T)this;

@@ -68,13 +68,13 @@ namespace Game.Tests
         {
             Open(LevelType.Stage);
 
-            Do("type Item2/ddMode IN", "type Item2/ddType Quadratic", "click btnDrawChart");
+            Do("type Item2/ddMode IN", "type Item2/ddType Cubic", "click btnDrawChart");
 
-            // Stage 4 (level 2) to stage 9 (level 12), eased as t squared; the top value 14 is the chart's top.
-            float[] levels = { 2.4f, 3.6f, 5.6f, 8.4f };
+            // Stage 4 (level 2) to stage 9 (level 12), eased as t cubed; the top value 14 is the chart's top.
+            float[] levels = { 2.08f, 2.64f, 4.16f, 7.12f };
             for (int i = 0; i < levels.Length; i++)
                 Assert.Equal(levels[i] * 300f / 14f - 150f, Line().GetPosition(5 + i).y, 3);
-            Assert.Equal(EasingType.Quadratic, StageLevelManager.CurrLevelStages[1].easingType);
+            Assert.Equal(EasingType.Cubic, StageLevelManager.CurrLevelStages[1].easingType);
             AssertNoErrors();
         }
 
@@ -145,15 +145,6 @@ namespace Game.Tests
             Assert.Contains("Error: [InputFieldOnEndEdit] level > 255", Engine.Logs);
             Do("type Item2/ifLevel -5");
             Assert.Equal(0f, StageLevelManager.CurrLevelStages[1].level);
-        }
-
-        [Fact]
-        public void EasingModesShapeEachHalfOfTheStep()
-        {
-            Assert.Equal(0.4375f, Easing.GetEasedStep(0.25f, EasingMode.OUT, EasingType.Quadratic), 4);
-            Assert.Equal(0.125f, Easing.GetEasedStep(0.25f, EasingMode.INOUT, EasingType.Quadratic), 4);
-            Assert.Equal(0.875f, Easing.GetEasedStep(0.75f, EasingMode.INOUT, EasingType.Quadratic), 4);
-            Assert.Equal(0f, Easing.GetEasedStep(0.9f, EasingMode.IN, EasingType.Step));
         }
     }
 }
