@@ -38,10 +38,15 @@ namespace Player
             }
         }
 
-        /// <summary>The beat helper listens to the music that is heard (its time moves the progress bar).</summary>
+        /// <summary>The beat helper listens to the music that is heard (its time moves the progress bar);
+        /// its beat analysis is tuned to the bundled tracks (8 kHz, little below 600 Hz) within the
+        /// Inspector's ranges.</summary>
         static partial void GameplayLoaded()
         {
-            Set(UnityEngine.Object.FindObjectOfType<RhythmHelper>(), "audioSource", UnityEngine.Object.FindObjectOfType<RhythmTool>().audioSourceReal);
+            var rhythm = UnityEngine.Object.FindObjectOfType<RhythmHelper>();
+            Set(rhythm, "audioSource", UnityEngine.Object.FindObjectOfType<RhythmTool>().audioSourceReal);
+            Set(rhythm, "sensibility", 20f);
+            Set(rhythm, "minValue", 0.2f);
         }
 
         /// <summary>A map prefab, made by hand so the settings of other kinds stay empty: MapScript

@@ -1,5 +1,4 @@
 // The MIDI maker's scene (`-- midimaker`): the tool with the services it calls through statics.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,7 +30,7 @@ namespace Player
         {
             Button button = Child<Button>(owner.transform, field);
             Child<Text>(button.transform, "Text").text = label;
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, button);
+            Set(owner, field, button);
         }
     }
 }

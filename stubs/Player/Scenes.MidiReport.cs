@@ -1,6 +1,5 @@
 // The MIDI report tool's scene (the host's part, standing in for Unity's scene file): the report
 // screen and the analytics example; the inputs the code parses hold their default text.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -23,7 +22,7 @@ namespace Player
         {
             InputField input = Child<InputField>(owner.transform, field);
             input.text = text;
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, input);
+            Set(owner, field, input);
         }
     }
 }

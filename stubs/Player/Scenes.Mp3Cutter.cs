@@ -1,6 +1,5 @@
 // The MP3 cutter's scene (`-- mp3cutter`): the tool, its services and the device folder it writes to.
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 namespace Player
@@ -17,10 +16,9 @@ namespace Player
             LabelledButton(cutter, "btnPause", "Pause");
             var loading = Child<Mp3Helper.UILoadingController>(cutter.transform, "UILoading");
             loading.gameObject.SetActive(false);
-            typeof(UIMp3CutterController).GetField("UILoading", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cutter, loading);
+            Set(cutter, "UILoading", loading);
             // The device folder the cuts go to, made when missing.
-            Directory.CreateDirectory((string)typeof(UIMp3CutterController)
-                .GetField("saveFolderPathAndroid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cutter));
+            Directory.CreateDirectory((string)Get(cutter, "saveFolderPathAndroid"));
         }
     }
 }

@@ -71,22 +71,6 @@ namespace Player
             Nest(gift, (Component)Get(gift, "x2Button"), n => n == "x2ButtonContent");
             Nest(gift, box.transform, n => n == "clampButton" || n == "x2Button" || n == "livesParticle");
             Nest(gift, ((GameObject)Get(gift, "giftGroup")).transform, n => n == "fadeImage" || n == "hideButton" || n == "closeButton" || n == "giftGameObject");
-
-            // The background colours the scene's camera.
-            Set(Object.FindObjectOfType<UIBackgroundColor>(), "targetCamera", Camera.main);
-
-            // A stage snapped to the centre becomes the current one.
-            var snap = Object.FindObjectOfType<UIVerticalScrollSnap>();
-            snap.OnSelectionPageChangedEvent.AddPersistentListener(snap.GetComponent<StageListView>(), "GetCurrentStage");
-
-            // The music has a switch of its own (the fill gave it the vibrate one).
-            var music = Object.FindObjectOfType<MusicController>();
-            Set(music, "musicToggle", Child<Toggle>(music.transform, "musicToggle").gameObject.AddComponent<UIToggle>());
-            // The beat analysis, tuned to the bundled tracks (8 kHz, little below 600 Hz) within the
-            // Inspector's ranges.
-            var rhythm = Object.FindObjectOfType<RhythmHelper>();
-            Set(rhythm, "sensibility", 20f);
-            Set(rhythm, "minValue", 0.2f);
         }
     }
 }

@@ -1,5 +1,4 @@
 // The start's prefab of the level-curve popup (the host's part, standing in for Unity's prefab file).
-using System.Reflection;
 using Stubs;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,7 +23,7 @@ namespace Player
 
             GameObject PrefabOf(Component c, string field)
             {
-                object value = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+                object value = Get(c, field);
                 return value as GameObject ?? ((Component)value).gameObject;
             }
         }
