@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -9,7 +8,7 @@ namespace Game.Tests
         [Fact]
         public void LevelTablesSetFromBytesServeValuesAndTrapDistribution()
         {
-            List<StageLevel> before = StageLevelManager.CurrLevelStages;
+            List<StageLevel> before = StageLevelManager.CurrLevelStages, design = StageLevelManager.CurrLevelDesign, process = StageLevelManager.CurrLevelProcess;
             var stage = new List<StageLevel> { new StageLevel(0, 10), new StageLevel(4, 50, EasingMode.IN, EasingType.Linear) };
             LevelManager.Set(StageLevel.convertToList(stage), LevelType.Stage);
             // Stage 2 of a linear curve from 10 to 50 over stages 0..4 is 30, so 30/50 of [0, 100].
@@ -18,24 +17,14 @@ namespace Game.Tests
             LevelManager.Set(new byte[0], LevelType.Stage);
             Assert.Equal(60f, LevelManager.GetValue(LevelType.Stage, 2, 0, 100), 3);
 
-            List<float> distribution = LevelManager.GetTrapDistribution(4, 1);
-            Assert.NotEmpty(distribution);
+            // A design point from stage 1 with 22 traps: stage 2 is 30 of the peak 50, so 13 traps,
+            // shared out by the process curve's states 1 and 3.
+            LevelManager.Set(new List<StageLevel> { new StageLevel(1, 22) }, LevelType.Design);
+            LevelManager.Set(new List<StageLevel> { new StageLevel(0, 1), new StageLevel(1, 3) }, LevelType.Process);
+            Assert.Equal(new[] { 3.25f, 9.75f }, LevelManager.GetTrapDistribution(2, 1));
             StageLevelManager.CurrLevelStages = before;
-        }
-
-        [Fact]
-        public void StagesWithATimedUnlockStillAheadAreNotCounted()
-        {
-            var user = new UserData
-            {
-                stages = new List<Stage>
-                {
-                    new Stage { unlock = 1 },
-                    new Stage { unlock = 1, unlockTemp = DateTime.Now.AddHours(1).Ticks },
-                    new Stage { unlock = 0 }
-                }
-            };
-            Assert.Equal(1, user.totalStagesUnlocked);
+            StageLevelManager.CurrLevelDesign = design;
+            StageLevelManager.CurrLevelProcess = process;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Stubs;
 using Xunit;
@@ -24,13 +25,16 @@ namespace Game.Tests
         }
 
         /// <summary>The game's static state a new start would not have: the song (a clip of an earlier
-        /// engine plays nothing), the ad network's set-up flag, the gift, the stage list's rows.</summary>
+        /// engine plays nothing), the ad network's set-up flag, the gift, the stage list's rows, the
+        /// picker's events (held by the screens of an earlier engine).</summary>
         protected static void ResetStatics()
         {
             GameManager.clip = null;
             typeof(IronSourceHelper).GetProperty("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(UIGift).GetField("gift", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             StageListView.listView.Clear();
+            foreach (string e in new[] { "OnPickCompleted", "OnPickFailed" })
+                typeof(PickerHelper).GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>The start: the splash loads the main scene, which loads the save and shows the menu.</summary>
@@ -48,6 +52,15 @@ namespace Game.Tests
             var output = new StringWriter();
             foreach (string line in lines) Player.Commands.Execute(line, output);
             Assert.Equal("", output.ToString());
+        }
+
+        /// <summary>Runs until the run ends and the game-over screen's reborn panel or result buttons
+        /// take clicks.</summary>
+        protected static void RunToGameOver()
+        {
+            Assert.True(Engine.RunUntil(() => GameManager.GameStatus == GameStatus.GAMEOVER, 20f), "the run did not end");
+            Assert.True(Engine.RunUntil(() => new[] { "buttonRebornLives", "buttonRebornAds", "buttonRestart" }.Any(b => Player.Commands.Screen().Contains(b + " [button]")), 10f));
+            Engine.Run(1f);
         }
 
         /// <summary>Quits and starts again on the same save folder, as a second start does.</summary>

@@ -41,15 +41,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Runs until the run ends and the game-over screen's reborn panel or result buttons
-        /// take clicks.</summary>
-        private static void RunToGameOver()
-        {
-            Assert.True(Engine.RunUntil(() => GameManager.GameStatus == GameStatus.GAMEOVER, 20f), "the run did not end");
-            Assert.True(Engine.RunUntil(() => Shown("buttonRebornLives") || Player.Commands.Screen().Contains("buttonRestart [button]"), 10f));
-            Engine.Run(1f);
-        }
-
         [Fact]
         public void AutoPlayCompletesTheStageWithStarsAndUnlocksTheNext()
         {
@@ -64,6 +55,7 @@ namespace Game.Tests
             Assert.Equal(3, GameManager.stages.First(s => s.index == 0).stars);
             Assert.Equal(1, GameManager.stages.First(s => s.index == 1).unlock);
             Assert.Contains("comboTxt \"<size=14>x</size>15\"", Player.Commands.Screen());
+            Assert.Contains("[IronSource] interstitial shown: DefaultRewardedVideo", Engine.Logs);
         }
 
         [Fact]
@@ -79,6 +71,9 @@ namespace Game.Tests
             Assert.Equal(0, GameStatistics.Stars);
             Assert.True(Shown("buttonRestart"));
             Assert.False(Shown("buttonRebornLives"));
+            // No stars: the pass offer instead of an interstitial.
+            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("[IronSource] interstitial shown"));
+            Assert.Contains("panelUnlimitedPass12h", Player.Commands.Screen());
         }
 
         [Fact]

@@ -10,11 +10,6 @@ namespace Game.Tests
     /// <summary>The happy-time gift and the local notifications, from the main menu.</summary>
     public class GiftNotificationTests : GameTest
     {
-        public GiftNotificationTests()
-        {
-            ResetStatics();
-        }
-
         private static void GiftTimeHasCome()
         {
             PlayerPrefs.SetString("timeClamp", DateTime.Now.AddMinutes(-1).ToString());
@@ -28,10 +23,9 @@ namespace Game.Tests
             StartGame();
             Assert.Contains("showButtonStatus \"infinite live\"", Shown);
 
-            Click("showButton");
+            Do("click showButton", "run 0.5");
             Assert.Contains("clampButtonStatus \"infinite live in 15 minutes\"", Shown);
-            Click("clampButton");
-            Engine.Run(1.5f);
+            Do("click clampButton", "run 2");
 
             Assert.InRange(GameManager.userData.liveInfinityCountDown, 890, 900);
             Assert.Contains("liveText \"999+\\n<size=16>00:14:5", Shown);
@@ -46,10 +40,9 @@ namespace Game.Tests
         {
             GiftTimeHasCome();
             StartGame();
-            Click("showButton");
+            Do("click showButton", "run 0.5");
             Assert.Contains("x2ButtonContent \"X2 +15 minutes\"", Shown);
-            Click("x2Button");
-            Engine.Run(3f);
+            Do("click x2Button", "run 3.5");
 
             Assert.InRange(GameManager.userData.liveInfinityCountDown, 1790, 1800);
         }
@@ -89,7 +82,6 @@ namespace Game.Tests
 
             Due("RemiderTwo", 1, RewardType.LiveInfinite, 15);
             Device.FireNotifications();
-            ResetStatics();
             Restart();
             Engine.Run(1f);
 
@@ -107,7 +99,6 @@ namespace Game.Tests
             Due("LiveIsFull", 10, RewardType.LiveInfinite, 0);
             Due("RemiderOne", 5, RewardType.LiveInfinite, 15);
             Device.FireNotifications();
-            ResetStatics();
             Restart();
             Engine.Run(1f);
 

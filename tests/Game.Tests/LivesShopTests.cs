@@ -12,24 +12,11 @@ namespace Game.Tests
     /// <summary>Lives, the shop and its offers, and stage unlocks, from the main menu.</summary>
     public class LivesShopTests : GameTest
     {
-        public LivesShopTests()
-        {
-            ResetStatics();
-        }
-
-        internal static void Click(string name)
-        {
-            var output = new StringWriter();
-            Player.Commands.Execute("click " + name, output);
-            Assert.Equal("", output.ToString());
-            Engine.Run(0.5f);
-        }
-
         /// <summary>Scrolls the list to the stage with the arrow buttons, as a person does, and taps its play button.</summary>
         internal static void TapStage(int index)
         {
             for (int i = 0; i < 20 && StageListView.currentIndex != index; i++)
-                Click(StageListView.currentIndex < index ? "ScrollDownButton" : "ScrollUpButton");
+                Do("click " + (StageListView.currentIndex < index ? "ScrollDownButton" : "ScrollUpButton"), "run 0.5");
             StageView view = StageListView.listView.First(v => v.stage.index == index);
             Assert.True(Stubs.Pointer.Click(view.GetComponentsInChildren<Button>().First(b => b.name == "buttonPlay").gameObject));
             Engine.Run(0.5f);
@@ -51,7 +38,7 @@ namespace Game.Tests
             StartGame();
             Assert.Contains("liveText \"0/15\\n<size=16>00:0", Shown);
 
-            Click("buttonPlay");
+            Do("click buttonPlay", "run 0.5");
             Assert.Contains("message \"Not enough lives to play!\"", Shown);
             Assert.Contains("buttonLiveByAds", Shown);
             Assert.Equal(GameStatus.IDLE, GameManager.GameStatus);
@@ -83,10 +70,9 @@ namespace Game.Tests
         public void APassCountsDownAndLivesAreNotSpentMeanwhile()
         {
             StartGame();
-            Click("liveButton");
+            Do("click liveButton", "run 0.5");
             Store.SucceedNextPurchaseForTest();
-            Click("buyUnlimitedPass24h");
-            Engine.Run(2f);
+            Do("click buyUnlimitedPass24h", "run 2.5");
 
             Assert.Contains("Limited</size>\\n<size=16>23:59:5", Shown);
             GameManager.UILive.AddLife(-1);
@@ -99,17 +85,19 @@ namespace Game.Tests
         public void APurchaseIsRefusedUnpaidAndGrantedOnlyWhenPaid()
         {
             StartGame();
-            Click("liveButton");
+            Do("click liveButton", "run 0.5");
             Assert.Contains("title \"Lives\"", Shown);
             Assert.Contains("title \"Get 15 lives free\"", Shown);
 
-            Click("buyLives");
+            Do("click buyLives", "run 0.5");
             Assert.Equal(15, GameManager.userData.lives);
             Assert.Contains("message \"Something wrongs... please try again!\"", Shown);
             Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] IAP") && l.EndsWith("productId=Lives action=fail"));
+            Do("run 3");
+            Assert.DoesNotContain("Something wrongs", Shown);
 
             Store.SucceedNextPurchaseForTest();
-            Click("buyLives");
+            Do("click buyLives", "run 0.5");
             Assert.Equal(65, GameManager.userData.lives);
             Assert.Contains("message \"Thanks for loving me!\"", Shown);
             Assert.Equal(65, StorageHelper.LoadData<UserData>("userData").lives);
@@ -120,9 +108,8 @@ namespace Game.Tests
         public void AVideoInTheShopGivesLives()
         {
             StartGame();
-            Click("liveButton");
-            Click("buttonLiveByAds");
-            Engine.Run(2f);
+            Do("click liveButton", "run 0.5");
+            Do("click buttonLiveByAds", "run 2.5");
 
             Assert.Equal(30, GameManager.userData.lives);
             Assert.DoesNotContain("buttonLiveByAds", Shown);
@@ -149,57 +136,8 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.DoesNotContain("panelUnlimitedPass", Shown);
 
-            Click("limitedTimeButton");
+            Do("click limitedTimeButton", "run 0.5");
             Assert.Contains("panelUnlimitedPass6h", Shown);
-        }
-
-        /// <summary>Opens the first stage from the menu and starts the run (auto-play when asked).</summary>
-        private static void PlayFirstStage(bool auto)
-        {
-            Click("buttonPlay");
-            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 10f), "the stage did not load");
-            if (auto) Player.Commands.Execute("toggle Auto", TextWriter.Null);
-            Click("playButton");
-        }
-
-        /// <summary>Runs until the game-over screen shows the reborn panel or the result's buttons.</summary>
-        private static void RunToGameOver()
-        {
-            Assert.True(Engine.RunUntil(() => Shown.Contains("buttonRebornAds [button]") || Shown.Contains("buttonRestart [button]"), 30f));
-            Engine.Run(1f);
-        }
-
-        [Fact]
-        public void APlaySpendsALife()
-        {
-            StartGame();
-            PlayFirstStage(false);
-
-            Assert.Equal(14, GameManager.userData.lives);
-            Assert.Contains("liveText \"14/15\\n<size=16>04:5", Shown);
-        }
-
-        [Fact]
-        public void AThreeStarRunIsFollowedByAnInterstitial()
-        {
-            StartGame();
-            PlayFirstStage(true);
-            RunToGameOver();
-
-            Assert.Equal(3, GameStatistics.Stars);
-            Assert.Contains("[IronSource] interstitial shown: DefaultRewardedVideo", Engine.Logs);
-            Assert.Contains(Engine.Logs, l => l.StartsWith("[Analytics] Ad_Interstitial") && l.EndsWith("action=Succeeded"));
-        }
-
-        [Fact]
-        public void AShortRunWithoutStarsShowsTheOfferInsteadOfAnInterstitial()
-        {
-            StartGame();
-            PlayFirstStage(false);
-            RunToGameOver();
-
-            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("[IronSource] interstitial shown"));
-            Assert.Contains("panelUnlimitedPass12h", Shown);
         }
 
         [Fact]
@@ -208,7 +146,9 @@ namespace Game.Tests
             StartGame();
             // Three reborns by lives already used on this stage: only the video is offered.
             typeof(UIGameOver).GetField("rebornCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, GameManager.gameConfig.rebornCountOnlyAds);
-            PlayFirstStage(false);
+            Do("click buttonPlay", "run 0.5");
+            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 10f), "the stage did not load");
+            Do("click playButton", "run 0.5");
             var maps = GameController.Circles.spawnMapDatas;
             int checkpoint = maps.FindIndex(m => m.checkPoint == 1);
             for (int i = 0; i <= checkpoint; i++)
@@ -219,7 +159,7 @@ namespace Game.Tests
             RunToGameOver();
             int lives = GameManager.userData.lives;
 
-            Click("buttonRebornAds");
+            Do("click buttonRebornAds", "run 0.5");
             Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 5f));
             Assert.Equal(GameStatus.REBORNCHECKPOINT, GameManager.GameStatus);
             Assert.Equal(lives, GameManager.userData.lives);
@@ -232,8 +172,7 @@ namespace Game.Tests
             StartGame();
             TapStage(4);
             Assert.Contains("Do you want to unlock\\n\\n<size=32>“FALLING RAIN„", Shown);
-            Click("watchAdsButton");
-            Engine.Run(2f);
+            Do("click watchAdsButton", "run 2.5");
             Assert.Equal(1, GameManager.stages[4].unlock);
 
             TapStage(1);

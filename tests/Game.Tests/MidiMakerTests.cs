@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using NAudio.Midi;
 using Player;
@@ -25,12 +24,10 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        /// <summary>Opens the tool's scene with a generated 3 s song for the picker (the picker's static
-        /// events cleared of the screens earlier tests opened); the path the pick gives, less ".wav".</summary>
+        /// <summary>Opens the tool's scene with a generated 3 s song for the picker; the path the pick
+        /// gives, less ".wav".</summary>
         internal static string OpenTool(string tool, string dataPath)
         {
-            foreach (string e in new[] { "OnPickCompleted", "OnPickFailed" })
-                typeof(PickerHelper).GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             string song = Wav(Path.Combine(dataPath, "in"), "song" + Guid.NewGuid().ToString("N").Substring(0, 6), 3f);
             Environment.SetEnvironmentVariable("GAME_PICK_FILE", song);
             Engine.LoadSceneNow(Scenes.ToolScene(tool));

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -49,8 +48,9 @@ namespace Game.Tests
             string log = Process(bad);
 
             Assert.Contains("Error: [GetNotes] Ex: MidiFile Null", Engine.Logs);
-            Assert.EndsWith(new NullReferenceException().Message + "\n", log);
-            Assert.IsType<NullReferenceException>(Assert.Single(Engine.Exceptions));
+            Assert.DoesNotContain("Finished process!", log);
+            // The report's file is made, then the missing notes stop the export before anything is written.
+            Assert.Equal("", File.ReadAllText(Directory.GetFiles(Path.Combine(DataPath, "reports"), "*.csv").Single()));
         }
     }
 }

@@ -12,17 +12,6 @@ namespace Game.Tests
     /// <summary>Saving, the settings of the main scene, remote config and analytics, and the looks.</summary>
     public class SaveLooksTests : GameTest
     {
-        public SaveLooksTests()
-        {
-            ResetStatics();
-        }
-
-        private void RestartFresh()
-        {
-            ResetStatics();
-            Restart();
-        }
-
         [Fact]
         public void ProgressSavedOnPauseComesBackAtTheNextStart()
         {
@@ -33,7 +22,7 @@ namespace Game.Tests
             Engine.Broadcast("OnApplicationPause", true);
             Assert.Equal(7, StorageHelper.LoadData<UserData>("userData").lives);
 
-            RestartFresh();
+            Restart();
             Assert.Equal(7, GameManager.userData.lives);
             Assert.Equal(3, GameManager.stages[0].stars);
             Assert.Equal(1, GameManager.stages[1].unlock);
@@ -48,9 +37,9 @@ namespace Game.Tests
             GameManager.stages[0].stars = 3;
             GameManager.SaveUserData(false);
 
-            Click("ResetData");
+            Do("click ResetData", "run 0.5");
             Assert.Contains("title \"<size=32>RESET ALL DATA!?</size>\"", Shown);
-            Click("confirmButton");
+            Do("click confirmButton", "run 0.5");
             Assert.True(Engine.RunUntil(() => GameManager.userData != null && GameManager.GameStatus == GameStatus.IDLE, 5f));
             Engine.Run(1f);
 
@@ -65,17 +54,17 @@ namespace Game.Tests
             StartGame();
             string group = GameManager.userData.ABTesting;
             string next = group == "A" ? "B" : group == "B" ? "C" : "A";
-            Click("buttonAB");
+            Do("click buttonAB", "run 0.5");
             Assert.Equal(next, GameManager.userData.ABTesting);
             Assert.Contains("buttonABContent \"" + next + "\"", Shown);
             Assert.Equal(next == "A" ? 1.175f : 1.2f, GameManager.gameConfig.gameSpeedMin);
 
-            Click("UnlockStages");
+            Do("click UnlockStages", "run 0.5");
             Assert.All(GameManager.stages, s => Assert.Equal(1, s.unlock));
-            Click("UnlockStages");
+            Do("click UnlockStages", "run 0.5");
             Assert.Equal(new[] { 1, 0 }, GameManager.stages.Take(2).Select(s => s.unlock));
 
-            RestartFresh();
+            Restart();
             Assert.Equal(next, GameManager.userData.ABTesting);
         }
 
@@ -96,11 +85,11 @@ namespace Game.Tests
                 Assert.Contains(Engine.Logs, l => l.StartsWith("[Appsflyer] user"));
 
                 File.WriteAllText(file, "{ \"timePlayToShowAds\": 60 }");
-                RestartFresh();
+                Restart();
                 Assert.Equal(45, GameManager.gameConfig.timePlayToShowAds);
 
                 GameManager.gameConfig.lastCheckConfig = DateTime.Now.AddHours(-13).ToString();
-                RestartFresh();
+                Restart();
                 Assert.Equal(60, GameManager.gameConfig.timePlayToShowAds);
                 // Absent from the fetched values: the default.
                 Assert.Equal(3, GameManager.gameConfig.rebornCountOnlyAds);
@@ -133,8 +122,7 @@ namespace Game.Tests
                 }
                 Assert.True(pulses > 0 && beats > 0 && scale > 1.01f, pulses + " " + beats + " " + scale);
 
-                Click("ScrollDownButton");
-                Engine.Run(1f);
+                Do("click ScrollDownButton", "run 1.5");
                 Assert.Same(GameManager.stages[1], GameManager.curStage);
                 Color background = Camera.main.backgroundColor;
                 Assert.Equal(new[] { 50f, 0f, 110f }, new[] { background.r, background.g, background.b }.Select(c => (float)Math.Round(c * 255)));

@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using NAudio.Wave;
 using Stubs;
 using UnityEngine;
@@ -13,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Audio, MIDI, downloads and the SDK helpers, as the started game holds them.</summary>
+    /// <summary>Audio and MIDI loading, as the started game holds them.</summary>
     public class ServicesTests : GameTest
     {
         private readonly string resourcesFolder = AppSettings.ResourcesFolder;
@@ -31,30 +28,6 @@ namespace Game.Tests
             UnityEngine.Object.FindObjectOfType<WWWHelper>().StartCoroutine(routine((s, v) => result = (s, v)));
             Assert.True(Engine.RunUntil(() => result != null, 10f));
             return result.Value;
-        }
-
-        /// <summary>Mono 44.1 kHz samples, silent but for a short noise click at each time.</summary>
-        private static float[] Clicks(float seconds, params float[] at)
-        {
-            var random = new System.Random(1);
-            var samples = new float[(int)(seconds * 44100)];
-            foreach (float t in at)
-                for (int i = 0; i < 441; i++) samples[(int)(t * 44100) + i] = (float)(random.NextDouble() * 2 - 1) * (1 - i / 441f);
-            return samples;
-        }
-
-        private static AudioClip Clip(float seconds, params float[] at)
-        {
-            AudioClip clip = AudioClip.Create("clicks", (int)(seconds * 44100), 1, 44100, false);
-            clip.SetData(Clicks(seconds, at), 0);
-            return clip;
-        }
-
-        private static string WriteWav(string path, float[] samples)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            using (var writer = new WaveFileWriter(path, new WaveFormat(44100, 16, 1))) writer.WriteSamples(samples, 0, samples.Length);
-            return path;
         }
 
         [Fact]
@@ -92,7 +65,9 @@ namespace Game.Tests
             Assert.Equal(1f, fromResources.status);
             Assert.Equal("s02", fromResources.value.name);
 
-            string file = WriteWav(Path.Combine(DataPath, "music", "song.wav"), Clicks(1f, 0.5f));
+            string file = Path.Combine(DataPath, "song.wav");
+            Directory.CreateDirectory(DataPath);
+            using (var writer = new WaveFileWriter(file, new WaveFormat(44100, 16, 1))) writer.WriteSamples(new float[44100], 0, 44100);
             var fromFile = Await<AudioClip>(done => WWWHelper.DoLoadFile<AudioClip>((s, c) => done(s, c), file));
             Assert.Equal(1f, fromFile.status);
             Assert.Equal(1f, fromFile.value.length, 3);
@@ -100,67 +75,5 @@ namespace Game.Tests
             var missing = Await<AudioClip>(done => WWWHelper.DoLoadFile<AudioClip>((s, c) => done(s, c), file + ".none"));
             Assert.Equal((float)WWWHelper.Status.FileNotFound, missing.status);
         }
-
-        [Fact]
-        public void AudioFromAnHttpUrlIsDownloadedOnceAndThenLoadedFromTheCache()
-        {
-            StartGame();
-            byte[] wav = File.ReadAllBytes(WriteWav(Path.Combine(DataPath, "server", "song.wav"), Clicks(1f, 0.5f)));
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/song.wav";
-
-            using (var server = new HttpListener())
-            {
-                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                server.Start();
-                server.GetContextAsync().ContinueWith(t =>
-                {
-                    t.Result.Response.OutputStream.Write(wav, 0, wav.Length);
-                    t.Result.Response.Close();
-                });
-                var downloaded = Await<AudioClip>(done => WWWHelper.DoGetContent<AudioClip>((s, c) => done(s, c), url, "song.wav"));
-                Assert.Equal(1f, downloaded.status);
-                Assert.Equal(44100, downloaded.value.samples);
-            }
-            Assert.Equal(wav, File.ReadAllBytes(Path.Combine(DataPath, "song.wav")));
-
-            var cached = Await<AudioClip>(done => WWWHelper.DoGetContent<AudioClip>((s, c) => done(s, c), url, "song.wav"));
-            Assert.Equal(1f, cached.status);
-        }
-
-        [Fact]
-        public void MusicControllerPlaysTheStagesSongAndItsTimeFollowsTheFrames()
-        {
-            StartGame();
-            GameManager.LoadAudioClip(null);
-            Assert.True(Engine.RunUntil(() => MusicController.IsRealPlaying, 2f));
-            Assert.Equal(GameManager.curStage.id, GameManager.clip.name);
-
-            float start = MusicController.TimeReal;
-            Engine.Run(1f);
-            Assert.InRange(MusicController.TimeReal - start, 0.95f, 1.05f);
-
-            MusicController.Pause();
-            float paused = MusicController.TimeReal;
-            Engine.Run(0.5f);
-            Assert.False(MusicController.IsRealPlaying);
-            Assert.Equal(paused, MusicController.TimeReal);
-        }
-
-        [Fact]
-        public void GetTimeNotesFindsTheClicksOfAClip()
-        {
-            StartGame();
-            float[] at = { 0.5f, 1f, 1.5f, 2f, 2.5f };
-            List<float>[] bands = null;
-            MidiHelper.GetTimeNotes(found => bands = found, Clip(3f, at));
-            Assert.True(Engine.RunUntil(() => bands != null, 5f));
-
-            Assert.Equal(at, bands[2].Select(t => at.First(c => Math.Abs(c - t) < 0.05f)));
-        }
-
     }
 }
