@@ -13,7 +13,6 @@ public static class MidiUtils
 {
     public const int TicksPerQuarter = 480;
     public const int BaseNote = 60;
-    public const float TicksPerSecond = TicksPerQuarter * 2f;
     private const double DefaultDuration = 0.1;
 
     /// <summary>Onset times of each band (list index = NoteKey) as notes in time order.</summary>

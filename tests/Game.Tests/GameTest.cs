@@ -75,6 +75,7 @@ namespace Game.Tests
 
         public virtual void Dispose()
         {
+            Environment.SetEnvironmentVariable("GAME_PICK_FILE", null);
             Engine.Reset();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }

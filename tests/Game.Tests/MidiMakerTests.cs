@@ -18,12 +18,6 @@ namespace Game.Tests
 
         public MidiMakerTests() { picked = OpenTool("midimaker", DataPath); }
 
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_PICK_FILE", null);
-            base.Dispose();
-        }
-
         /// <summary>Opens the tool's scene with a generated 3 s song for the picker; the path the pick
         /// gives, less ".wav".</summary>
         internal static string OpenTool(string tool, string dataPath)
@@ -60,7 +54,7 @@ namespace Game.Tests
         private static List<double> SavedNotes(string path)
         {
             return new MidiFile(path, false).Events[0].OfType<NoteOnEvent>()
-                .Select(n => n.AbsoluteTime / (double)MidiUtils.TicksPerSecond).ToList();
+                .Select(n => n.AbsoluteTime / (MidiUtils.TicksPerQuarter * 2.0)).ToList();
         }
 
         [Fact]

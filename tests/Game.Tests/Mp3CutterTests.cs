@@ -22,7 +22,6 @@ namespace Game.Tests
 
         public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("GAME_PICK_FILE", null);
             foreach (string cut in Directory.GetFiles(Folder, name + "*")) File.Delete(cut);
             base.Dispose();
         }

@@ -19,21 +19,6 @@ namespace Game.Tests
     {
         private static readonly float[] Beats = { 0.5f, 1f, 1.5f, 2f, 2.5f };
 
-        /// <summary>The picker's static events and the stage list's rows are cleared of the screens
-        /// earlier tests opened.</summary>
-        public StageEditorTests()
-        {
-            foreach (string e in new[] { "OnPickCompleted", "OnPickFailed" })
-                typeof(PickerHelper).GetField(e, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            StageListView.listView.Clear();
-        }
-
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_PICK_FILE", null);
-            base.Dispose();
-        }
-
         /// <summary>A 3 s song of short clicks at the beats: a WAV, or an MP3 (encoded by lame).</summary>
         private string Song(string name)
         {
@@ -66,7 +51,7 @@ namespace Game.Tests
         private static List<double> Notes(string path)
         {
             return new MidiFile(path, false).Events.SelectMany(t => t).OfType<NoteOnEvent>()
-                .Select(n => n.AbsoluteTime / (double)MidiUtils.TicksPerSecond).OrderBy(t => t).ToList();
+                .Select(n => n.AbsoluteTime / (MidiUtils.TicksPerQuarter * 2.0)).OrderBy(t => t).ToList();
         }
 
         /// <summary>Scrolls the stage list down until the row of the stage is the centred one, and clicks one of its buttons.</summary>
