@@ -99,8 +99,9 @@ namespace Stubs
             }
         }
 
-        /// <summary>The file picker: answers with the file GAME_PICK_FILE names (copied under
-        /// persistentDataPath/picked when asked), or the failure callback when there is none.</summary>
+        /// <summary>The file picker: answers with the file GAME_PICK_FILE names (when asked, a copy of
+        /// its own: persistentDataPath/picked/NAME, or picked/N/NAME once that is taken), or the
+        /// failure callback when there is none.</summary>
         private static void Pick((string obj, string success, string failure) cb, bool copyToLocal, string copyName)
         {
             string file = Environment.GetEnvironmentVariable("GAME_PICK_FILE");
@@ -114,11 +115,9 @@ namespace Stubs
             {
                 string name = string.IsNullOrEmpty(copyName) ? Path.GetFileName(path) : Path.HasExtension(copyName) ? copyName : copyName + Path.GetExtension(path);
                 string local = Path.Combine(Engine.PersistentDataPath, "picked", name);
-                if (local != path)
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(local));
-                    File.Copy(path, local, true);
-                }
+                for (int n = 2; File.Exists(local); n++) local = Path.Combine(Engine.PersistentDataPath, "picked", n.ToString(), name);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                File.Copy(path, local);
                 path = local;
             }
             SendMessage(cb.obj, cb.success, path);

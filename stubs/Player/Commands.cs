@@ -1,5 +1,5 @@
-// The start's typed commands (run, click, toggle, type, tap, key, screen, quit): the renderer and
-// the player's fingers, as text. Tests drive the game with the same commands.
+// The start's typed commands (run, click, toggle, type, tap, key, background, screen, quit): the
+// renderer and the player's fingers, as text. Tests drive the game with the same commands.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,6 +34,12 @@ namespace Player
                 case "screen":
                     output.Write(Screen());
                     return true;
+                case "background":
+                    // The player switches to another app and comes back.
+                    Engine.Broadcast("OnApplicationPause", true);
+                    Engine.Broadcast("OnApplicationPause", false);
+                    Engine.Step();
+                    return true;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                     Engine.Step();
@@ -57,7 +63,7 @@ namespace Player
                     return true;
                 }
                 default:
-                    output.WriteLine("Unknown command: " + cmd + " (run S, click NAME, toggle NAME, type NAME TEXT, tap NAME, key CODE, screen, quit)");
+                    output.WriteLine("Unknown command: " + cmd + " (run S, click NAME, toggle NAME, type NAME TEXT, tap NAME, key CODE, background, screen, quit)");
                     return true;
             }
         }
@@ -68,6 +74,7 @@ namespace Player
             if (!go.activeInHierarchy) return false;
             if (go.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha <= 0) return false;
             if (go.GetComponent<Image>() is Image image && image.sprite != null && image.color.a > 0) return true;
+            if (go.GetComponent<LineRenderer>() is LineRenderer line && line.enabled && line.positionCount > 0) return true;
             if (go.GetComponent<Text>() != null || go.GetComponent<TextMesh>() != null || go.GetComponent<Selectable>() != null || go.GetComponent<InputField>() != null) return true;
             foreach (Transform child in go.transform) if (Shows(child.gameObject)) return true;
             return false;
@@ -117,7 +124,7 @@ namespace Player
             if (go.GetComponent<Button>() is Button button) line.Append(button.interactable ? " [button]" : " [button, off]");
             if (go.GetComponent<Toggle>() is Toggle toggle) line.Append(toggle.isOn ? " [on]" : " [off]");
             if (go.GetComponent<Dropdown>() is Dropdown dd && dd.value < dd.options.Count) line.Append(" [dropdown \"" + dd.options[dd.value].text + "\"]");
-            if (go.GetComponent<LineRenderer>() is LineRenderer lr)
+            if (go.GetComponent<LineRenderer>() is LineRenderer lr && lr.enabled)
                 for (int i = 0; i < lr.positionCount; i++) line.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0},{1:0})", lr.GetPosition(i).x, lr.GetPosition(i).y));
             if (go.GetComponent<Slider>() is Slider slider) line.Append(" [slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
             sb.AppendLine(line.ToString());

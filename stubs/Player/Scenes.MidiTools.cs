@@ -1,5 +1,6 @@
 // The start's MIDI tools hub of the main scene and the prefabs it opens (the host's part, standing
 // in for Unity's scene and prefab files).
+using System.Linq;
 using MidiEditor;
 using MidiLevel;
 using Stubs;
@@ -25,7 +26,8 @@ namespace Player
         }
 
         /// <summary>The editor's popup: its menu and its note editor (both hidden on start, after they
-        /// woke, as the editor shows them by their instances) and its scene objects' prefab.</summary>
+        /// woke, as the editor shows them by their instances; the note editor's drop-downs hold their
+        /// options, which the markers read when first drawn) and its scene objects' prefab.</summary>
         private static GameObject MidiEditorPopup()
         {
             GameObject popup = SceneFill.Prefab("PopupMidiEditor", typeof(UIMidiEditorController));
@@ -36,6 +38,9 @@ namespace Player
             noteEditor.transform.SetParent(popup.transform, false);
             var ui = noteEditor.GetComponent<UINoteEditor>();
             Child<Text>(((Button)Get(ui, "btnUpdate")).transform, "Text");
+            // The drop-downs' options as the prefab holds them, before Start fills them again.
+            ((Dropdown)Get(ui, "ddNoteType")).AddOptions(new[] { "Select One" }.Concat(System.Enum.GetNames(typeof(NoteType))).ToList());
+            ((Dropdown)Get(ui, "ddNoteKey")).AddOptions(new[] { "Select One" }.Concat(System.Enum.GetNames(typeof(NoteKey))).ToList());
             Set(popup.GetComponent<UIMidiEditorController>(), "prefabMidiEditorGameObjects", MidiEditorObjects());
             return popup;
         }

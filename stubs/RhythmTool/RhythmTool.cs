@@ -111,10 +111,13 @@ public class RhythmTool : MonoBehaviour
                 block[j] = sum / ch;
             }
             Stubs.Spectrum.Magnitudes(block, FFTWindow.Hanning, magnitudes);
+            // A block running past the clip's end is cut off by its zero padding, which no flux may
+            // read as an onset.
+            bool cut = first + FftSize > clip.samples;
             for (int b = 0; b < 3; b++)
             {
                 float flux = 0;
-                for (int k = bands[b].from; k < bands[b].to; k++) flux += Math.Max(0f, magnitudes[k] - previous[k]);
+                for (int k = bands[b].from; k < bands[b].to && !cut; k++) flux += Math.Max(0f, magnitudes[k] - previous[k]);
                 analyses[b].flux.Add(flux);
             }
             (previous, magnitudes) = (magnitudes, previous);

@@ -47,6 +47,8 @@ namespace Game.Tests
             // A start marker at 0 and an end marker 3 s after the last note bracket the notes.
             var times = new[] { 0f }.Concat(notes.Select(n => n.atTime)).Concat(new[] { notes.Last().atTime + 3 });
             Assert.Equal(times.Select(t => $"timeNote \"{t:0.##}\""), MarkerTimes());
+            string[] shown = Commands.Screen().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("typeNote ") || l.StartsWith("keyNote ")).ToArray();
+            Assert.Equal(notes.SelectMany(n => new[] { $"typeNote \"{(NoteType)n.noteType}\"", $"keyNote \"{(NoteKey)n.noteKey}\"" }), shown.Skip(2).SkipLast(2));
             Assert.Null(Engine.FindGameObject("MidiTools", false));
             Assert.Null(Engine.FindGameObject("StageList", false));
         }

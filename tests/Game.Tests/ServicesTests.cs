@@ -160,6 +160,9 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => bands != null, 5f));
 
             Assert.Equal(at, bands[2].Select(t => at.First(c => Math.Abs(c - t) < 0.05f)));
+            List<float>[] demo = null; // a song sounding to its end (10 s): no note at the clip's end
+            MidiHelper.GetTimeNotes(found => demo = found, Resources.Load<AudioClip>("tracks/s01"));
+            Assert.True(Engine.RunUntil(() => demo != null, 5f) && demo.All(b => b.All(t => t < 9.9f)));
         }
 
     }

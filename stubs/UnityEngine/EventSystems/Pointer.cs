@@ -2,6 +2,7 @@
 // type on UI objects. Events go to the components of the object, or of its nearest parent that
 // handles them, as Unity's event system sends them; exceptions in handlers are logged.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -71,8 +72,9 @@ namespace Stubs
         }
 
         /// <summary>Types text into the object's InputField: sets its text (onValueChanged) and ends the
-        /// edit (onEndEdit); on a Dropdown, picks the option of that text (onValueChanged). False when
-        /// there is no active, interactable InputField or Dropdown option.</summary>
+        /// edit (onEndEdit); on a Dropdown, picks the option of that text (onValueChanged); on a Slider,
+        /// sets the value of that number as a drag would (onValueChanged). False when there is no
+        /// active, interactable InputField, Dropdown option or Slider.</summary>
         public static bool Type(GameObject go, string text)
         {
             if (!Reachable(go)) return false;
@@ -81,6 +83,12 @@ namespace Stubs
                 int i = dd.options.FindIndex(o => o.text == text);
                 try { if (i >= 0) dd.value = i; } catch (Exception e) { Engine.ReportException(e); }
                 return i >= 0;
+            }
+            if (go.GetComponent<Slider>() is Slider slider && slider.IsActive() && slider.IsInteractable())
+            {
+                if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) return false;
+                try { slider.value = v; } catch (Exception e) { Engine.ReportException(e); }
+                return true;
             }
             InputField field = go.GetComponent<InputField>();
             if (field == null || !field.IsActive() || !field.IsInteractable()) return false;
