@@ -178,6 +178,11 @@ namespace Game.Tests
             Assert.NotEmpty(notes);
             Assert.All(notes, n => Assert.Contains(Beats, b => Math.Abs(b - n) < 0.06));
             Assert.All(Beats, b => Assert.Contains(notes, n => Math.Abs(b - n) < 0.06));
+
+            // A song that sounds to its end (a 10 s demo track) gets no note at the clip's end.
+            Do("type id demo", "type mp3Url " + Path.Combine(AppContext.BaseDirectory, "Resources", "tracks", "s01.wav"), "click createMidiButton");
+            Assert.True(Engine.RunUntil(() => Field("midUrl").EndsWith("demo.mid"), 10f));
+            Assert.All(Notes(Path.Combine(DataPath, "demo.mid")), n => Assert.True(n < 9.9, "note at " + n));
         }
 
         [Fact]
