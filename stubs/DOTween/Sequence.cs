@@ -81,7 +81,7 @@ namespace DG.Tweening
         internal override void Apply(int loopIndex, float frac, bool callbacks)
         {
             if (loopType == LoopType.Yoyo && loopIndex % 2 == 1) frac = 1 - frac;
-            double local = duration * EaseCurve.Evaluate(ease, frac, overshoot);
+            double local = duration * EaseCurve.Evaluate(ease, frac);
             if (loopIndex != lastLoop)
             {
                 if (lastLoop >= 0 && loopIndex > lastLoop)

@@ -17,7 +17,6 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease;
-        internal float overshoot = 1.70158f;
         internal bool autoKill = true, independentUpdate, isRelative, isSpeedBased;
         internal Sequence parent;
 
@@ -152,7 +151,7 @@ namespace DG.Tweening
         internal override void Apply(int loopIndex, float frac, bool callbacks)
         {
             if (loopType == LoopType.Yoyo && loopIndex % 2 == 1) frac = 1 - frac;
-            float x = EaseCurve.Evaluate(ease, frac, overshoot);
+            float x = EaseCurve.Evaluate(ease, frac);
             if (loopType == LoopType.Incremental) x += loopIndex;
             apply?.Invoke(x);
         }
