@@ -161,6 +161,23 @@ namespace Game.Tests
             Assert.Equal(3, GameManager.stages.First(s => s.index == 0).stars);
         }
 
+        [Fact]
+        public void AutoPlayOfALaterStageMeetsRunFallAndFakeTrapsAndCompletes()
+        {
+            StartGame();
+            Do("toggle UnlockStages");
+            LivesShopTests.TapStage(7);
+            Assert.True(Engine.RunUntil(() => Shown("playButton"), 10f), "the stage did not load");
+            Do("toggle Auto");
+            Play();
+            RunToGameOver();
+
+            Assert.Equal(new[] { MapKind.SPIKE_RUN_RIGHT, MapKind.SPIKE_FAKE_ACTION, MapKind.SPIKE_FALL_DOWN, MapKind.SPIKE_FAKE_ACTION, MapKind.SPIKE_FALL_DOWN },
+                Maps.Select(m => m.mapKind).Where(k => k != MapKind.SPIKE_NORMAL));
+            Assert.True(GameController.instance.isGameComplete);
+            Assert.Equal(3, GameStatistics.Stars);
+        }
+
         // ---- the rules these rest on ----
 
         [Fact]

@@ -155,5 +155,26 @@ namespace Game.Tests
             Assert.Equal(0.875f, Easing.GetEasedStep(0.75f, EasingMode.INOUT, EasingType.Quadratic), 4);
             Assert.Equal(0f, Easing.GetEasedStep(0.9f, EasingMode.IN, EasingType.Step));
         }
+
+        /// <summary>Taps the stage's play from the menu and counts the fall traps of the level it builds.</summary>
+        private static int FallsOfStage(int index)
+        {
+            LivesShopTests.TapStage(index);
+            Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 10f), "the stage did not load");
+            return GameController.Circles.spawnMapDatas.Count(m => m.mapKind == MapKind.SPIKE_FALL_DOWN);
+        }
+
+        [Fact]
+        public void MoreTrapsOfAKindInTheDesignTableGiveAStageMoreOfThem()
+        {
+            Do("toggle UnlockStages");
+            int falls = FallsOfStage(7);
+            Do("click playButton", "run 0.5", "click pauseButton", "click backButton", "click confirmButton", "run 1");
+
+            Open(LevelType.Design);
+            Do("click Item3", "type Item3/ifLevel 255", "click btnSave", "click btnClose", "run 0.5");
+
+            Assert.Equal(falls + 1, FallsOfStage(7));
+        }
     }
 }
