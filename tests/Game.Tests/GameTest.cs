@@ -54,6 +54,16 @@ namespace Game.Tests
             Assert.Equal("", output.ToString());
         }
 
+        /// <summary>Scrolls the list to the stage with the arrow buttons, as a person does, and taps its play button.</summary>
+        protected static void TapStage(int index)
+        {
+            for (int i = 0; i < 20 && StageListView.currentIndex != index; i++)
+                Do("click " + (StageListView.currentIndex < index ? "ScrollDownButton" : "ScrollUpButton"), "run 0.5");
+            StageView view = StageListView.listView.First(v => v.stage.index == index);
+            Assert.True(Stubs.Pointer.Click(view.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "buttonPlay").gameObject));
+            Engine.Run(0.5f);
+        }
+
         /// <summary>Runs until the run ends and the game-over screen's reborn panel or result buttons
         /// take clicks.</summary>
         protected static void RunToGameOver()

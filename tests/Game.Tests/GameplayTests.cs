@@ -161,7 +161,7 @@ namespace Game.Tests
         {
             StartGame();
             Do("toggle UnlockStages");
-            LivesShopTests.TapStage(7);
+            TapStage(7);
             Assert.True(Engine.RunUntil(() => Shown("playButton"), 10f), "the stage did not load");
             Do("toggle Auto");
             Play();

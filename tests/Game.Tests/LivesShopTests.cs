@@ -12,16 +12,6 @@ namespace Game.Tests
     /// <summary>Lives, the shop and its offers, and stage unlocks, from the main menu.</summary>
     public class LivesShopTests : GameTest
     {
-        /// <summary>Scrolls the list to the stage with the arrow buttons, as a person does, and taps its play button.</summary>
-        internal static void TapStage(int index)
-        {
-            for (int i = 0; i < 20 && StageListView.currentIndex != index; i++)
-                Do("click " + (StageListView.currentIndex < index ? "ScrollDownButton" : "ScrollUpButton"), "run 0.5");
-            StageView view = StageListView.listView.First(v => v.stage.index == index);
-            Assert.True(Stubs.Pointer.Click(view.GetComponentsInChildren<Button>().First(b => b.name == "buttonPlay").gameObject));
-            Engine.Run(0.5f);
-        }
-
         internal static string Shown { get { return Player.Commands.Screen(); } }
 
         internal static void SaveUser(Action<UserData> edit)

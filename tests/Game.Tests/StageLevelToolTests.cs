@@ -150,7 +150,7 @@ namespace Game.Tests
         /// <summary>Taps the stage's play from the menu and counts the fall traps of the level it builds.</summary>
         private static int FallsOfStage(int index)
         {
-            LivesShopTests.TapStage(index);
+            TapStage(index);
             Assert.True(Engine.RunUntil(() => Engine.FindGameObject("playButton", false) != null, 10f), "the stage did not load");
             return GameController.Circles.spawnMapDatas.Count(m => m.mapKind == MapKind.SPIKE_FALL_DOWN);
         }
