@@ -90,7 +90,7 @@ public class EffectController : MonoBehaviour {
 		float scale = GameController.CircleRadius;
 
 		float begin = currRot % 360f  - 15f;
-		float end = GameController.Player.jumpDistance + jumpPosition % 360f;
+		float end = (GameController.Player.jumpDistance + jumpPosition) % 360f;
 		// The end wraps by 360° so the sweep always moves forward. For example, begin 340 and end
 		// 20 gives end 380, a 40° sweep.
 		if (end < begin) end += 360f;

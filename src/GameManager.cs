@@ -609,7 +609,7 @@ public class GameManager : MonoBehaviour
 			bool isTimeToUpdate = lastCheckConfig.AddHours(12) < System.DateTime.Now;
 			if (status == FirebaseStatus.Initialized && isTimeToUpdate)
 			{
-				FirebaseHelper.FetchRemoteData(result =>
+				yield return FirebaseHelper.DoFetchRemoteData(result =>
 				{
 					if (result == FirebaseStatus.Completed)
 					{
@@ -664,7 +664,7 @@ public class GameManager : MonoBehaviour
 						logMes += "\nFAILED-------------------------------------------";
 					}
 					UILog.Log(logMes);
-				}, 12);
+				}, 12, 9);
 			}
 		}
 	}
@@ -1265,7 +1265,7 @@ public class GameManager : MonoBehaviour
 				}
 			}, curStage.id + ".mid", curStage.midiType);
 		}
-		else if (curStage.urlAudio.Contains("http"))
+		else if (curStage.urlMidi.Contains("http"))
 		{
 			yield return MidiHelper.DoLoadMidiOnline((s, e) =>
 			{
@@ -1294,7 +1294,7 @@ public class GameManager : MonoBehaviour
 			   {
 				   status?.Invoke(-1);
 			   }
-		   }, url);
+		   }, url, curStage.midiType);
 		}
 
 	}
@@ -1504,7 +1504,7 @@ public class GameManager : MonoBehaviour
 		{
 			UIMesBox.Show("Delete", "Do you want delete " + check.name + " ???", null, "Confirm", () =>
 			  {
-				  if (check.urlAudio.Contains("http://"))
+				  if (check.urlAudio.Contains("http"))
 				  {
 					  if (File.Exists(Application.persistentDataPath + "/" + check.id + ".mp3"))
 					  {
@@ -1870,11 +1870,11 @@ public class GameManager : MonoBehaviour
 				{
 					if (isFirstOpen)
 					{
-						AnalyticsHelper.Comback("Organic");
+						AnalyticsHelper.Comback("First");
 					}
 					else
 					{
-						AnalyticsHelper.Comback("First");
+						AnalyticsHelper.Comback("Organic");
 					}
 
 				}

@@ -318,7 +318,7 @@ public class GameStatistics : GameData
 
     /// <summary>
     /// Checkpoint restores the snapshot taken in SetCheckPoint. Any other reborn type lowers each
-    /// counter by one instead.
+    /// counter by one instead, down to 0.
     /// </summary>
     public static void GetCheckPoint(RebornType type = RebornType.Checkpoint)
     {
@@ -331,11 +331,10 @@ public class GameStatistics : GameData
         }
         else
         {
-            // These decrements have no lower bound.
-            Score -= 1;
-            Combo -= 1;
-            scaleScore -= 1;
-            perfect -= 1;
+            Score = Mathf.Max(0, Score - 1);
+            Combo = Mathf.Max(0, Combo - 1);
+            scaleScore = Mathf.Max(0, scaleScore - 1);
+            perfect = Mathf.Max(0, perfect - 1);
         }
         GameManager.UIProcess.SetCheckPoint(checkpoint);
 

@@ -260,9 +260,8 @@ public class StageLevelManager
         //[CMS][Process progression] --> Stage
         var values = new List<float>();
         var diffcultState = getDiffcultState();
-        // The sum is truncated to int before dividing, so shares can add up to slightly more than
-        // total; a sum below 1 truncates to 0 and gives Infinity or NaN.
-        var sumValueStage = (int)diffcultState.Sum();
+        // Shares add up to total; only states that sum to 0 give NaN.
+        var sumValueStage = diffcultState.Sum();
 
         for (var i = 0; i < diffcultState.Length; i++)
         {

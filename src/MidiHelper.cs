@@ -144,20 +144,20 @@ public class MidiHelper : MonoBehaviour
     public static IEnumerator GetNoteDatas(Track track, Action<List<NoteData>> notes)
     {
         var fileName = track.id + ".mid";
-        // No MIDI URL means a bundled resource named after the track id; an http audio URL means
+        // No MIDI URL means a bundled resource named after the track id; an http MIDI URL means
         // download; otherwise urlMidi is a local path.
         if (string.IsNullOrEmpty(track.urlMidi))
         {
             yield return DoLoadMidiResource((s, e) => { notes.Invoke(e); }, fileName, track.midiType);
         }
-        else if (track.urlAudio.Contains("http"))
+        else if (track.urlMidi.Contains("http"))
         {
             yield return DoLoadMidiOnline((s, e) => { notes.Invoke(e); }, track.urlMidi, fileName, track.midiType);
         }
         else
         {
             var pathFile = track.urlMidi;
-            yield return DoLoadMidiOffline((s, e) => { notes.Invoke(e); }, pathFile);
+            yield return DoLoadMidiOffline((s, e) => { notes.Invoke(e); }, pathFile, track.midiType);
         }
     }
 
@@ -284,12 +284,11 @@ public class MidiHelper : MonoBehaviour
     {
         Evvezo.Data.NoteGeneration.LoadFileContent(data, (Evvezo.Data.Difficulty)midiType, result =>
          {
-             // result.Count is read before the null check below, so a null result throws here.
-             if (result.Count > 0)
+             if (result != null && result.Count > 0)
                  UILog.Log("[GetNotesByAma]: Total: " + result.Count + " Difficulty: " + ((MidiType)midiType)
                  + " MultiCount: " + result.Count(x => x.type == Evvezo.Data.NoteDataType.Multi));
              else
-                 UILog.LogError("[GetNotesByAma]: Total: " + result.Count + " Difficulty: " + ((MidiType)midiType));
+                 UILog.LogError("[GetNotesByAma]: Total: " + (result == null ? 0 : result.Count) + " Difficulty: " + ((MidiType)midiType));
              if (result != null && result.Any())
                  actionOnDone.Invoke(result.MidiToNoteData());
              else

@@ -62,7 +62,7 @@ public class ScaleSpeed
     {
         float totalScale = 0f;
         float stepCount = Mathf.FloorToInt(time / step);
-        float remainder = time - stepCount;
+        float remainder = time / step - stepCount;
         int segmentIndex = 0;
         float segmentStart = 0f;
         float segmentElapsed = 0f;
@@ -92,7 +92,7 @@ public class ScaleSpeed
             segmentElapsed += 1f;
         }
         // With step 1 and time 2.5, two whole steps are summed, then 0.5 times the second step's
-        // scale.
+        // scale; with step 2 and time 5, the same with 0.5 of a step.
         totalScale += remainder * scale;
         return totalScale;
     }

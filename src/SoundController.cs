@@ -150,13 +150,11 @@ public class SoundController : MonoBehaviour
 		//add an audio source
 		AudioSource audioSource = tempAudio.AddComponent<AudioSource>();
 
-		//delay
+		//play the clip after the delay
+		audioSource.clip = clip;
 		audioSource.PlayDelayed(delay);
 
-		//play the clip
-		audioSource.PlayOneShot(clip);
-
 		//destroy
-		GameObject.Destroy(tempAudio, clip.length);
+		GameObject.Destroy(tempAudio, clip.length + delay);
 	}
 }

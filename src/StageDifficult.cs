@@ -19,6 +19,8 @@ public class StageDifficult
         // stage + 1. Stages before the first point stay 0.
         int lastIndex = _stageLevels[_stageLevels.Count - 1].stage;
         float[] difficultOfStage = new float[lastIndex + 1];
+        // A single point starts no segment, so its level is written here.
+        difficultOfStage[lastIndex] = _stageLevels[_stageLevels.Count - 1].level;
         // Each point's easing shapes the segment to the next point. Shared endpoints are written
         // twice with the same level.
         for (int i = 0; i < _stageLevels.Count - 1; i++)

@@ -116,6 +116,8 @@ public class StageListView : GameData
         StageView view = listView.FirstOrDefault(x => x.stage == stage);
         listView.Remove(view);
         instance.scrollView.RemoveChild(instance.scrollView.items.FindIndex(x => x.component == view));
+
+        if (updateLayout) instance.scrollView.UpdateLayout();
     }
 
     static public void ResetView()

@@ -130,6 +130,11 @@ public class StageView : MonoBehaviour
                     sub = GameManager.musicSlogan;
                     stageSubName.text = "<color=#" + ColorHelper.RGBConverter(colorNomal, 200) + ">" + sub.ToUpper() + "</color>";
                 }
+                else
+                {
+                    // The slogan kept from a locked fill takes the normal colour.
+                    stageSubName.text = stageSubName.text.Replace(ColorHelper.RGBConverter(colorLock, 200), ColorHelper.RGBConverter(colorNomal, 200));
+                }
             }
             else
             {
@@ -161,6 +166,13 @@ public class StageView : MonoBehaviour
                 stageNumber.color = colorLock;
                 sub = GameManager.musicSlogan;
                 stageSubName.text = "<color=#" + ColorHelper.RGBConverter(colorLock, 200) + ">" + sub.ToUpper() + "</color>";
+            }
+            else
+            {
+                // A row filled unlocked before keeps its subtitle, in the lock colour.
+                stageName.color = colorLock;
+                stageNumber.color = colorLock;
+                stageSubName.text = stageSubName.text.Replace(ColorHelper.RGBConverter(colorNomal, 200), ColorHelper.RGBConverter(colorLock, 200));
             }
         }
 

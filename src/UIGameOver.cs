@@ -158,10 +158,9 @@ public class UIGameOver : GameData {
 		// Update statistic first
 		totalTimePlay += GameStatistics.TimePlay;
 		// totalTimePlay is cumulative across rounds until an interstitial or rewarded ad resets
-		// it, so the whole running total is added to stage and user totals on every game over, not
-		// just this round's time.
-		GameData.curStage.totalTimePlay += totalTimePlay;
-		GameData.userData.totalTimePlay += totalTimePlay;
+		// it, so only this round's time goes to the stage and user totals.
+		GameData.curStage.totalTimePlay += GameStatistics.TimePlay;
+		GameData.userData.totalTimePlay += GameStatistics.TimePlay;
 		GameData.userData.totalPlay++;
 
 		// Check time to suggestion remove ads

@@ -155,12 +155,13 @@ public class UIGift : MonoBehaviour
                 TimeSpan countDownData = gift.countDown;
 
                 title = gift.title.ToUpper();
-                // Hours is only the hour component. Example: 1h 5m 9s left shows "Clamp in -
-                // 01:05:09", while 4m 9s left shows "Clamp in - 04:09".
-                if (countDownData.Hours > 0)
+                // Hours count whole hours, days included. Example: 1h 5m 9s left shows "Clamp in -
+                // 01:05:09", 25h 30m "Clamp in - 25:30:00", while 4m 9s left shows "Clamp in -
+                // 04:09".
+                if (countDownData.TotalHours >= 1)
                 {
                     status = "Clamp in - "
-                        + countDownData.Hours.ToString("00")
+                        + ((int)countDownData.TotalHours).ToString("00")
                         + ":" + countDownData.Minutes.ToString("00")
                         + ":" + countDownData.Seconds.ToString("00");
                 }
@@ -471,8 +472,8 @@ public class Gift
 
     /// <summary>
     /// Picks the next reward time. With 19:30: after 19:30 it is tomorrow 11:30 with Live; between
-    /// 11:30 and 19:30 it is today 19:30 with LiveInfinite; before 11:30 it is tomorrow 11:30 with
-    /// LiveInfinite.
+    /// 11:30 and 19:30 it is today 19:30 with LiveInfinite; before 11:30 it is today 11:30 with
+    /// Live.
     /// </summary>
     public static Gift SetHappyTime(int hourClamp = 0, int minuteClamp = 0, int rewardValue = 15, bool save = false)
     {
@@ -498,10 +499,10 @@ public class Gift
         {
             DataType type0 = DataType.HappyTime;
 
-            // Ngày mai (trừ UTC +8)
-            DateTime timeClamp = DateTime.Today.AddDays(1).AddHours(hourClamp - 8);
+            // Hôm nay (trừ UTC +8)
+            DateTime timeClamp = DateTime.Today.AddHours(hourClamp - 8);
 
-            return Set(type0, timeClamp.AddMinutes(minuteClamp), RewardType.LiveInfinite, rewardValue, save);
+            return Set(type0, timeClamp.AddMinutes(minuteClamp), RewardType.Live, rewardValue, save);
         }
     }
     /// <summary>
@@ -589,8 +590,8 @@ public class Gift
                 }
                 else
                 {
-                    // Ngày mai (trừ UTC +8)
-                    data.timeClamp = DateTime.Today.AddDays(1).AddHours(hourClamp - 8).AddMinutes(minuteClamp);
+                    // Hôm nay (trừ UTC +8)
+                    data.timeClamp = DateTime.Today.AddHours(hourClamp - 8).AddMinutes(minuteClamp);
                 }
 
                 PlayerPrefs.SetString("timeClamp", data.timeClamp.ToString());

@@ -203,6 +203,11 @@ public class UIIAP : MonoBehaviour {
 
 		//------------------
 
+		// Show stopped the countdown above; OnEnable starts it again only when the panel was hidden.
+		if (isActiveAndEnabled && IsLimitedTimeOffer) {
+			StartCoroutine(UpateLimitedTimeOfffer());
+		}
+
 		anim.Show (onStart, onDone);
 	}
 
@@ -218,8 +223,8 @@ public class UIIAP : MonoBehaviour {
 	}
 
 	private void OnEnable() {
-		// The countdown coroutine starts only when the object is enabled. An offer started by Show
-		// while already active won't tick until the next enable.
+		// The countdown coroutine starts when the object is enabled; Show starts it when the object
+		// is already active.
 		if (IsLimitedTimeOffer) {
 			StartCoroutine(UpateLimitedTimeOfffer());
 		}

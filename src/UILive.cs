@@ -110,13 +110,14 @@ public class UILive : MonoBehaviour {
             }
             userData.liveCountDown = userData.lives >= gameConfig.liveMax ? 
                                          0 : 
-                                         Mathf.Clamp(userData.liveCountDown - passTime % gameConfig.liveBySeconds, 0, gameConfig.liveBySeconds);
+                                         Mathf.Clamp(userData.liveCountDown, 0, gameConfig.liveBySeconds);
             // With no lives and no countdown running, a full interval is started.
             if (userData.lives == 0 && userData.liveCountDown == 0) {
                 userData.liveCountDown = gameConfig.liveBySeconds;
             }
-            if (userData.liveCountDown > passTime) {
-                userData.liveCountDown -= passTime;
+            // The time left over after the whole intervals above comes off the countdown once.
+            if (userData.liveCountDown > passTime % gameConfig.liveBySeconds) {
+                userData.liveCountDown -= passTime % gameConfig.liveBySeconds;
             } else {
                 userData.liveCountDown = 0;
             }

@@ -36,6 +36,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGiftClaimedBeforeTheMorningSlotComesBackThatSameMorning()
+        {
+            // A happy time nine hours after this hour puts its morning slot, eight hours before it,
+            // within the coming hour.
+            int hour = DateTime.Now.Hour + 9;
+            DateTime morning = DateTime.Today.AddHours(hour - 8);
+            Gift next = Gift.SetHappyTime(hour, 0, 15, true);
+            Assert.Equal(morning, next.timeClamp);
+            Assert.Equal(RewardType.Live, next.rewardType);
+
+            PlayerPrefs.SetString("timeClamp", "not a time");
+            Assert.Equal(morning, Gift.GetHappyTime(hour, 0).timeClamp);
+        }
+
+        [Fact]
         public void AVideoDoublesTheGift()
         {
             GiftTimeHasCome();

@@ -57,6 +57,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TimeAwayShortensARunningCountdownOnce()
+        {
+            SaveUser(u => { u.lives = 3; u.liveCountDown = 200; u.updateTime = DateTime.Now.AddSeconds(-50).ToString(); });
+            StartGame();
+            // 200 s left less 50 s away, less the start's own seconds.
+            Assert.Equal(3, GameManager.userData.lives);
+            Assert.InRange(GameManager.userData.liveCountDown, 140, 150);
+        }
+
+        [Fact]
         public void APassCountsDownAndLivesAreNotSpentMeanwhile()
         {
             StartGame();

@@ -198,5 +198,25 @@ namespace Game.Tests
             Assert.Contains("> Default: " + NotesOf(stage).Count + " notes", levels.text);
             Assert.Contains("SuperHard: " + hardNotes + " notes", levels.text);
         }
+
+        [Fact]
+        public void MidiLevelPopupReadsALocalMidiAtEachLevel()
+        {
+            StartGame();
+            Stage stage = GameManager.curStage;
+            var easy = Stage.Clone(stage);
+            easy.midiType = (int)MidiHelper.MidiType.SuperEasy;
+            int easyNotes = NotesOf(easy).Count;
+            Assert.NotEqual(NotesOf(stage).Count, easyNotes);
+            // The same song and MIDI as local files, as the stage editor saves them.
+            string tracks = Path.Combine(System.AppContext.BaseDirectory, "Resources", "tracks", stage.id);
+            GameManager.UpdateStage(stage.id, stage.name, stage.nameSub, tracks + ".wav", tracks + ".mid.bytes");
+
+            Do("click btnMidiLevel");
+            Text levels = Object.FindObjectOfType<PopupMidiLevelController>().GetComponentInChildren<Text>();
+            Assert.True(Engine.RunUntil(() => levels.text.Contains("Default"), 3f));
+
+            Assert.Contains("SuperEasy: " + easyNotes + " notes", levels.text);
+        }
     }
 }

@@ -236,6 +236,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStageWithALocalSongAndAMidiUrlPlaysTheDownloadedMidi()
+        {
+            var served = new Dictionary<string, byte[]> { ["/mixed.mid"] = File.ReadAllBytes(Midi("mixed.mid", Beats)) };
+            using (var server = new Server(served))
+            {
+                StartGame();
+                NewStage("Mixed", "mixed", Song("mixed.wav"), server.Url + "mixed.mid");
+                Play("mixed", Beats.Length);
+                Assert.Equal(served["/mixed.mid"], File.ReadAllBytes(Path.Combine(DataPath, "mixed.mid")));
+            }
+        }
+
+        [Fact]
         public void AMissingSongReportsItsErrorAndReturnsToTheList()
         {
             StartGame();
