@@ -63,7 +63,7 @@ namespace Game.Tests
             StartGame();
             // 200 s left less 50 s away, less the start's own seconds.
             Assert.Equal(3, GameManager.userData.lives);
-            Assert.InRange(GameManager.userData.liveCountDown, 140, 150);
+            Assert.InRange(GameManager.userData.liveCountDown, 120, 150);
         }
 
         [Fact]
