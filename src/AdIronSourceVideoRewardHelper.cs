@@ -72,8 +72,8 @@ public class AdIronSourceVideoRewardHelper : IronSourceBase
 
                 if (IronSourceHelper.IsInit && IsInit)
                 {
-                    // Held until RewardedEvent arrives from the SDK. A second Show replaces an
-                    // earlier pending callback.
+                    // Held until RewardedEvent or ShowFailedEvent arrives from the SDK. A second
+                    // Show replaces an earlier pending callback.
                     ShowSuccess = onSuccess;
                     placementName = placement;
                     // The Windows Editor shows no real ad. The reward is granted at once, and the
@@ -153,6 +153,14 @@ public class AdIronSourceVideoRewardHelper : IronSourceBase
 
     private void ShowFailedEvent(IronSourceError obj)
     {
+        available = false;
+        IronSourceHelper.IsShowing = false;
+        if (ShowSuccess != null)
+        {
+            ShowSuccess(false);
+            ShowSuccess = null;
+        }
+
         if (obj != null)
             UILog.LogError("[IronSource] RewardedVideoShowFailedEvent: " + obj.getErrorCode() + " - Description: " + obj.getDescription());
         else

@@ -107,6 +107,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AVideoTheNetworkFailsToShowAnswersNo()
+        {
+            StartGame();
+            // The network still shows an interstitial, so it refuses the video it had ready.
+            GameManager.AdInterstitial.Load();
+            Engine.Run(0.5f);
+            GameManager.AdInterstitial.Show(ok => { });
+            Engine.Run(0.1f);
+            bool? rewarded = null;
+            GameManager.AdVideoReward.Show(ok => rewarded = ok, "Lives");
+
+            Assert.True(Engine.RunUntil(() => rewarded != null, 3f), "the video's caller got no answer");
+            Assert.False(rewarded.Value);
+        }
+
+        [Fact]
         public void TheAutoOfferPicksItsPassByThePlayersCountersAndWaitsBeforeTheNext()
         {
             StartGame();
