@@ -32,6 +32,7 @@ public class NotifiHelper : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        SetListener();
     }
 
     private void SetListener()
@@ -41,7 +42,7 @@ public class NotifiHelper : MonoBehaviour
             // The Java side calls back by GameObject name, so this object must be named
             // "NotifiHelper".
             Ajc.CallStatic("SetCallbackObject", "NotifiHelper");
-            Ajc.CallStatic("SetCallbackMethodSuccess", new object[] { nameof(OnNotifiReceice) });
+            Ajc.CallStatic("SetCallbackMethodSuccess", new object[] { nameof(OnReceive) });
         }
     }
 
@@ -71,9 +72,9 @@ public class NotifiHelper : MonoBehaviour
             time = time.AddDays(1);
         }
 
-        // The delay is measured from midnight, not from now; an int holds about 24.8 days of
-        // milliseconds, which covers these offsets.
-        var milliseconds = (int)(time - DateTime.Today).TotalMilliseconds;
+        // The delay is measured from now; an int holds about 24.8 days of milliseconds, which
+        // covers these offsets.
+        var milliseconds = (int)(time - DateTime.Now).TotalMilliseconds;
         SetNotification(new NotiData(DataType.RemiderOne, time, RewardType.LiveInfinite, 15),
             milliseconds,
             "😎 HEY... did you miss something?",
@@ -88,7 +89,7 @@ public class NotifiHelper : MonoBehaviour
             time = time.AddDays(1);
         }
 
-        var milliseconds = (int)(time - DateTime.Today).TotalMilliseconds;
+        var milliseconds = (int)(time - DateTime.Now).TotalMilliseconds;
         SetNotification(new NotiData(DataType.RemiderTwo, time, RewardType.LiveInfinite, 15),
             milliseconds,
             "Someone send you a 🎁 with love!",
@@ -102,7 +103,7 @@ public class NotifiHelper : MonoBehaviour
             time = time.AddDays(1);
         }
 
-        var milliseconds = (int)(time - DateTime.Today).TotalMilliseconds;
+        var milliseconds = (int)(time - DateTime.Now).TotalMilliseconds;
         SetNotification(new NotiData(DataType.RemiderThree, time, RewardType.LiveInfinite, 15),
             milliseconds,
             "🎁 You've got 15 minutes UNLIMITED live!",

@@ -91,6 +91,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RemindersSetOnPauseFireAtHalfPastFiveOfTheirDay()
+        {
+            StartGame();
+            Engine.Broadcast("OnApplicationPause", true);
+            foreach (var (name, days) in new[] { ("RemiderOne", 1), ("RemiderTwo", 2), ("RemiderThree", 3) })
+            {
+                DateTime fireAt = Device.Notifications.Single(n => n.Name == name).FireAt;
+                Assert.InRange(fireAt - DateTime.Today.AddDays(days).AddHours(17.5), TimeSpan.FromSeconds(-5), TimeSpan.FromSeconds(5));
+            }
+        }
+
+        [Fact]
+        public void ANotificationReceivedWhileRunningReachesItsSubscribers()
+        {
+            StartGame();
+            NotiData received = null;
+            NotifiHelper.instance.OnNotifiReceice += n => received = n;
+
+            // The plugin answers as UnitySendMessage does, through the object and method the game registered.
+            var calls = Device.Calls.Where(c => c.ClassName == NotifiHelper.javaClass).ToList();
+            string receiver = (string)calls.Last(c => c.Method == "SetCallbackObject").Args[0];
+            string method = (string)calls.Last(c => c.Method == "SetCallbackMethodSuccess").Args[0];
+            GameObject.Find(receiver).SendMessage(method, JsonUtility.ToJson(new NotiData(DataType.HappyTime, DateTime.Now, RewardType.Live, 15)));
+
+            Assert.Equal(DataType.HappyTime, received?.id);
+        }
+
+        [Fact]
         public void TheOldestDueNotificationDecidesAndOneWithoutRewardShowsTheOffer()
         {
             StartGame();
