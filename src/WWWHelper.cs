@@ -345,9 +345,6 @@ public class WWWHelper : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Invokes nothing when the file is missing, so the caller never gets a callback for that case.
-    /// </summary>
     public static IEnumerator DoLoadSprite(string path, Action<Sprite> result)
     {
         UILog.Log(TAG + "DoLoadFile " + path + "\n" + File.Exists(path), false);
@@ -379,6 +376,10 @@ public class WWWHelper : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            result.Invoke(null);
+        }
     }
 
     public static void LoadFile<T>(System.Action<int, T> result, string path, bool deleteIfError = false, float timeOut = 5f) where T : class
@@ -406,9 +407,7 @@ public class WWWHelper : MonoBehaviour
         {
             using (WWW localWWW = new WWW("file://" + path))
             {
-                // The stall timer resets when progress changes, but lastProcess is never updated
-                // here, so after the first change each later frame counts as a change and the
-                // event reports the initial 0 progress.
+                // The stall timer resets when progress changes, as in DoGetContent.
                 while (!localWWW.isDone || localWWW.progress < 1f)
                 {
                     if(lastProcess == localWWW.progress)
@@ -418,6 +417,7 @@ public class WWWHelper : MonoBehaviour
                     else
                     {
                         elapsedTime = 0f;
+                        lastProcess = localWWW.progress;
                         OnProcessChanged?.Invoke(Status.Opening, lastProcess);
                     }
 
@@ -503,6 +503,8 @@ public class WWWHelper : MonoBehaviour
                         yield break;
                     }
                 }
+                // An empty or unreadable file kept (deleteIfError false), or an unsupported T.
+                result.Invoke((int)Status.UnknowError, null);
             }
         }
         else
@@ -513,9 +515,8 @@ public class WWWHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Supported T: TextAsset, AudioClip and byte[]. For byte[] the TextAsset is loaded, and asset
-    /// as T gives null, so the callback reports Success with a null value. Any other T leaves
-    /// request null.
+    /// Supported T: TextAsset, AudioClip and byte[]. For byte[] the TextAsset is loaded and its
+    /// bytes are passed. Any other T leaves request null.
     /// </summary>
     public static IEnumerator DoLoadResource<T>(Action<int, T> result, string fileName) where T : class
     {
@@ -532,7 +533,7 @@ public class WWWHelper : MonoBehaviour
         if(request.isDone && request.asset != null)
         {            
             Debug.Log(TAG + "DoLoadResource " + fileName + " Success");
-            result.Invoke((int)Status.Success, request.asset as T);
+            result.Invoke((int)Status.Success, typeof(T) == typeof(byte[]) ? ((TextAsset)request.asset).bytes as T : request.asset as T);
         }
         else
         {
@@ -544,7 +545,7 @@ public class WWWHelper : MonoBehaviour
 
     /// <summary>
     /// Synchronous load wrapped as a coroutine so callers can yield it like DoLoadResource. The
-    /// byte[] case gives null through as T in the same way.
+    /// byte[] case passes the TextAsset's bytes in the same way.
     /// </summary>
     public static IEnumerator DoLoadResourceSync<T>(Action<int, T> result, string fileName) where T : class
     {
@@ -559,7 +560,7 @@ public class WWWHelper : MonoBehaviour
         }
         if (response != null)
         {
-            result.Invoke((int)Status.Success, response as T);
+            result.Invoke((int)Status.Success, typeof(T) == typeof(byte[]) ? ((TextAsset)response).bytes as T : response as T);
         }
         else
         {

@@ -58,6 +58,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyMidiFileIsReportedAsAFailure()
+        {
+            StartGame();
+            string file = Path.Combine(DataPath, "empty.mid");
+            Directory.CreateDirectory(DataPath);
+            File.WriteAllBytes(file, new byte[0]);
+
+            var empty = Await<List<NoteData>>(done => MidiHelper.DoLoadMidiOffline(done, file));
+            Assert.Equal(-1f, empty.status);
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void ATextResourceLoadsAsItsBytes()
+        {
+            StartGame();
+            byte[] expected = Resources.Load<TextAsset>("tracks/s02.mid").bytes;
+            var loaded = Await<byte[]>(done => WWWHelper.DoLoadResource<byte[]>((s, b) => done(s, b), "tracks/s02.mid"));
+            var loadedSync = Await<byte[]>(done => WWWHelper.DoLoadResourceSync<byte[]>((s, b) => done(s, b), "tracks/s02.mid"));
+
+            Assert.Equal(1f, loaded.status);
+            Assert.Equal(expected, loaded.value);
+            Assert.Equal(1f, loadedSync.status);
+            Assert.Equal(expected, loadedSync.value);
+        }
+
+        [Fact]
         public void AudioClipLoadsFromResourcesAndFromAFile()
         {
             StartGame();
