@@ -373,14 +373,14 @@ public class FirebaseHelper : GameData
                 if (fetchTask.IsCanceled)
                 {
                     Debug.LogError("Fetch canceled.");
-                    status(FirebaseStatus.Canceled);
+                    if (isProcess) status(FirebaseStatus.Canceled);
                     isProcess = false;
                     return;
                 }
                 else if (fetchTask.IsFaulted)
                 {
                     Debug.LogError("Fetch encountered an error.");
-                    status(FirebaseStatus.UnkownError);
+                    if (isProcess) status(FirebaseStatus.UnkownError);
                     isProcess = false;
                     return;
                 }
@@ -396,9 +396,9 @@ public class FirebaseHelper : GameData
                         FirebaseRemoteConfig.ActivateFetched();
                         Debug.Log(String.Format("[Firebase] DoFetchRemoteData Remote data loaded and ready (last fetch time {0}).", remoteConfig.FetchTime));
 
-                        // Completed is reported only while the wait loop is still running. After a
-                        // timeout has already been reported, a late success activates the values
-                        // silently.
+                        // Completed, like every status here, is reported only while the wait loop is
+                        // still running. After a timeout has already been reported, a late success
+                        // activates the values silently.
                         if (isProcess)
                         {
                             status(FirebaseStatus.Completed);
@@ -409,17 +409,17 @@ public class FirebaseHelper : GameData
                         {
                             case FetchFailureReason.Throttled:
                                 Debug.LogError("[Firebase] DoFetchRemoteData Fetch throttled until " + remoteConfig.ThrottledEndTime);
-                                status(FirebaseStatus.TimeOut);
+                                if (isProcess) status(FirebaseStatus.TimeOut);
                                 break;
                             case FetchFailureReason.Error:
                                 Debug.LogError("[Firebase] DoFetchRemoteData Fetch failed for unknown reason");
-                                status(FirebaseStatus.UnkownError);
+                                if (isProcess) status(FirebaseStatus.UnkownError);
                                 break;
                         }
                         break;
                     case LastFetchStatus.Pending:
                         Debug.Log("[Firebase] DoFetchRemoteData Latest Fetch call still pending.");
-                        status(FirebaseStatus.Getting);
+                        if (isProcess) status(FirebaseStatus.Getting);
                         break;
                 }
 
