@@ -24,9 +24,8 @@ public class ChartController : MonoBehaviour
         height = rtb.sizeDelta.y;
         width = rtb.sizeDelta.x;
 
-        // Logs only when both sides are zero; a single zero side still gives a flat or collapsed
-        // chart.
-        if (height <= 0 && width <= 0)
+        // Logs when either side is zero, which gives a flat or collapsed chart.
+        if (height <= 0 || width <= 0)
             Debug.LogError("[ChartController] size of chart is zero!");
     }
 

@@ -35,8 +35,8 @@ public class ItemStepController : MonoBehaviour
     /// <param name="arg0"></param>
     private void InputFieldOnEndEdit(string arg0)
     {
-        // Non-numeric text or a null stageLevel throws here and is only logged. If the level fails
-        // to parse, the stage may already have been written.
+        // Non-numeric text or a null stageLevel throws here and is logged; the fields then show
+        // the values the point keeps (the stage may already have been written).
         try
         {
             if (ifStage != null && !string.IsNullOrEmpty(ifStage.text))
@@ -72,6 +72,8 @@ public class ItemStepController : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogWarning(e);
+            ifStage.text = "" + stageLevel.stage;
+            ifLevel.text = "" + stageLevel.level;
         }
     }
 

@@ -165,15 +165,14 @@ public class MidiAnalytics
 
     public float getMinDelta()
     {
-        // Starting from the first note's atTime means a song with a late first note but close
-        // later notes still gets the smallest gap, yet with one note the result is that note's
-        // time. Empty gives 0.
+        // Starts from the first gap, so the first note's own time never counts as a gap. One
+        // note or none gives 0.
         float minDelta = 0f;
-        for (int i = 0; i < noteDatas.Count; i++)
+        for (int i = 1; i < noteDatas.Count; i++)
         {
-            if (i == 0)
+            if (i == 1)
             {
-                minDelta = noteDatas[i].atTime;
+                minDelta = noteDatas[i].atTime - noteDatas[i - 1].atTime;
             }
             else
             {
@@ -206,10 +205,9 @@ public class MidiAnalytics
     public List<NoteData[]> getChainNotes(int totalNote, float deltaTime)
     {
         List<NoteData[]> chainNotes = new List<NoteData[]>();
-        // The bound leaves out the final window, e.g. with 10 notes and totalNote 3 the start
-        // indices run 0 to 6, while 7 would also fit. Windows overlap, so a run of 4 fast notes
-        // gives two X3 chains.
-        for (int i = 0; i < noteDatas.Count - totalNote; i++)
+        // With 10 notes and totalNote 3 the start indices run 0 to 7, so the final window ends on
+        // the last note. Windows overlap, so a run of 4 fast notes gives two X3 chains.
+        for (int i = 0; i <= noteDatas.Count - totalNote; i++)
         {
             if (checkPartChain(i, totalNote, deltaTime))
             {

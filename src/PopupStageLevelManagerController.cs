@@ -235,16 +235,16 @@ public class PopupStageLevelManagerController : SceneBehaviour<PopupStageLevelMa
 
     bool validateData(List<StageLevel> data)
     {
-        for (var i = 0; i < data.Count - 1; i++)
+        for (var i = 0; i < data.Count; i++)
         {
             // Stages must strictly increase; duplicates or reordering are rejected.
-            if (data[i].stage >= data[i + 1].stage)
+            if (i < data.Count - 1 && data[i].stage >= data[i + 1].stage)
             {
                 Debug.LogWarning("[validateData] data stageLevel " + i + ">=" + (i + 1));
                 return false;
             }
 
-            // The last point is never range-checked, since the loop stops one short of the end.
+            // Every point, the last one too, is range-checked.
             if (data[i].stage < 0 || data[i].level < 0)
             {
                 Debug.LogWarning("[validateData] data stageLevel < 0");

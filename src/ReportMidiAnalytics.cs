@@ -16,13 +16,19 @@ public static class ReportMidiAnalytics
     public static void exportFile(string filePath, List<MidiAnalytics> midiAnalyticses)
     {
         StreamWriter outStream = new StreamWriter(filePath, false);
-        exportHeader(outStream);
-        for (int i = 0; i < midiAnalyticses.Count; i++)
+        try
         {
-            exportMidi(i, outStream, midiAnalyticses[i]);
+            exportHeader(outStream);
+            for (int i = 0; i < midiAnalyticses.Count; i++)
+            {
+                exportMidi(i, outStream, midiAnalyticses[i]);
 
+            }
         }
-        outStream.Close();
+        finally
+        {
+            outStream.Close();
+        }
     }
     static void exportHeader(StreamWriter writer)
     {

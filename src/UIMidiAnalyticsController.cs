@@ -96,9 +96,8 @@ public class UIMidiAnalyticsController : Singleton<UIMidiAnalyticsController>
             ReportMidiAnalytics.timeScale = Convert.ToSingle(ifTimeScale.text.Trim());
             List<MidiAnalytics> filesAnalytics = new List<MidiAnalytics>();
             MidiAnalytics ana = new MidiAnalytics(File.ReadAllBytes(filesPath));
-            // Only a backslash is treated as the separator; a path using forward slashes keeps its
-            // directory part in the name.
-            ana.fileName = filesPath.Substring(filesPath.LastIndexOf("\\", StringComparison.Ordinal) + 1);
+            // Both a backslash and a forward slash end the directory part of the name.
+            ana.fileName = filesPath.Substring(filesPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             
             filesAnalytics.Add(ana);
             string exportFolder = urlReport.text.Trim();

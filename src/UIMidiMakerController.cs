@@ -74,12 +74,16 @@ public class SliderValueController : MonoBehaviour {
     }
 
     private void ifValueOnEndEdit(string valueStr) {
-        // Convert.ToSingle uses the current culture and throws on text that is not a number.
-        // Numbers outside the range are clamped, not rejected.
-        var realValue = Convert.ToSingle(valueStr);
+        // Parsed with the current culture; text that is not a number is replaced by the slider's
+        // value. Numbers outside the range are clamped, not rejected.
+        float realValue;
+        if (!float.TryParse(valueStr, out realValue)) {
+            ifValue.text = string.Format(formatTime, beginValue + sliderValue.value * (endValue - beginValue));
+            return;
+        }
         realValue = Mathf.Clamp(realValue, beginValue, endValue);
-        // Example: with range 0..120, typing 30 gives slider 0.25.
-        var value = (realValue - beginValue) / (endValue - beginValue);
+        // Example: with range 0..120, typing 30 gives slider 0.25. Equal bounds give slider 0.
+        var value = endValue > beginValue ? (realValue - beginValue) / (endValue - beginValue) : 0;
         if (sliderValue.value == value) {
             return;
         }
@@ -111,7 +115,7 @@ public class SliderValueController : MonoBehaviour {
     }
     
     public float getValue() {
-        return Convert.ToSingle(ifValue.text);
+        return Convert.ToSingle(getValueStr());
     }
 
     /// <summary>
@@ -168,6 +172,11 @@ public class UIMidiMakerController : MonoBehaviour {
 
         PickerHelper.OnPickCompleted += OnPickerCompleted;
         PickerHelper.OnPickFailed    += OnPickerFailed;
+    }
+
+    private void OnDestroy() {
+        PickerHelper.OnPickCompleted -= OnPickerCompleted;
+        PickerHelper.OnPickFailed    -= OnPickerFailed;
     }
 
     private void Update() {
@@ -275,7 +284,8 @@ public class UIMidiMakerController : MonoBehaviour {
             isRunning                                           = false;
             btnPause.GetComponentInChildren<Text>().text = "Resume";
         }
-        else {
+        // Resumes only what Pause held; with nothing playing or paused there is nothing to resume.
+        else if (btnPause.GetComponentInChildren<Text>().text == "Resume") {
             MusicController.Pause(false);
             isRunning                                           = true;
             btnPause.GetComponentInChildren<Text>().text = "Pause";
@@ -292,6 +302,7 @@ public class UIMidiMakerController : MonoBehaviour {
         // recording stops.
         MusicController.Stop(null, true, 1.5f);
         isRunning = false;
+        btnPause.GetComponentInChildren<Text>().text = "Pause";
         timePlayerController.setCurrTime(0f);
 
         timeNotesRunning = MergeNote(timeNotesRunning);

@@ -47,6 +47,11 @@ public class UIMp3CutterController : MonoBehaviour {
         endValue.onValueChanged      += endValueOnValueChanged;
     }
 
+    private void OnDestroy() {
+        PickerHelper.OnPickCompleted -= OnPickerCompleted;
+        PickerHelper.OnPickFailed    -= OnPickerFailed;
+    }
+
     private void Update() {
         // Uses the real playback position, so preview stops once it reaches endTrimTime.
         if (!MusicController.IsRealPlaying)

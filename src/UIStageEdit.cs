@@ -213,6 +213,17 @@ public class UIStageEdit : UIPopup
 		MidiHelper.OnProcessChanged += OnProcessChanged;
 	}
 
+	/// <summary>
+	/// Unity calls only this OnDestroy, not UIAnimation's, so it also unregisters the popup.
+	/// </summary>
+	private void OnDestroy()
+	{
+		UIManager.Unregister(this);
+		PickerHelper.OnPickCompleted -= OnPickerCompleted;
+		PickerHelper.OnPickFailed -= OnPickerFailed;
+		MidiHelper.OnProcessChanged -= OnProcessChanged;
+	}
+
 	private void CreateMidiClick()
 	{
 		// The file name comes from stage.id, which ValidateToMidi has just copied from the id

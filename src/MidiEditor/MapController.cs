@@ -136,15 +136,15 @@ namespace MidiEditor
         }
 
         /// <summary>
-        /// Drops the start marker at index 0 before saving; the end marker at the last index is
-        /// kept, so it is written too.
+        /// Drops the start marker at index 0 and the end marker at the last index before saving,
+        /// so only the notes are written.
         /// </summary>
         private List<NoteData> getNoteSave(List<NoteData> _notes)
         {
             var noteDatas = new List<NoteData>();
             for (var i = 0; i < _notes.Count; i++)
             {
-                if (i == 0) continue;
+                if (i == 0 || i == _notes.Count - 1) continue;
 
                 noteDatas.Add(_notes[i]);
             }

@@ -78,8 +78,9 @@ namespace MidiEditor
         private void btnSaveClick()
         {
             // Saving writes a new timestamped file each time, and the stage is pointed at that
-            // newest path; when nothing is saved the path becomes empty and is still stored.
+            // newest path; when nothing is saved the stage keeps its path.
             var url = MapController.instance.UpdateMidiFile();
+            if (string.IsNullOrEmpty(url)) return;
             GameManager.curStage.urlMidi = url;
             GameManager.SaveUserData(false);
         }

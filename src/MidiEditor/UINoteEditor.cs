@@ -142,14 +142,16 @@ namespace MidiEditor
 
         private void btnUpdate_onClick()
         {
-            var hasChange = false;
+            // A new note is always added, even with its default values.
+            var hasChange = type == Type.Add;
 
             // Throws on text that is not a number.
             var time = Convert.ToSingle(ifTime.text.Trim());
 
-            // A note whose time, type and key are all unchanged is neither added nor updated, and
-            // the popup stays open; that includes a new note saved with its default values.
-            if (noteData.atTime != time)
+            // An existing note whose time, type and key are all unchanged is not updated, and the
+            // popup stays open. The time counts as changed only when its shown, rounded text was
+            // edited, so an untouched field keeps the note's exact time.
+            if (ifTime.text.Trim() != $"{noteData.atTime:0.##}")
             {
                 hasChange = true;
                 noteData.atTime = time;

@@ -26,7 +26,7 @@ namespace Game.Tests
 
         /// <summary>The game's static state a new start would not have: the song (a clip of an earlier
         /// engine plays nothing), the ad network's set-up flag, the gift, the stage list's rows, the
-        /// picker's events (held by the screens of an earlier engine).</summary>
+        /// picker's events and the MIDI editor's taps (held by the screens of an earlier engine).</summary>
         protected static void ResetStatics()
         {
             GameManager.clip = null;
@@ -35,6 +35,7 @@ namespace Game.Tests
             StageListView.listView.Clear();
             foreach (string e in new[] { "OnPickCompleted", "OnPickFailed" })
                 typeof(PickerHelper).GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            MidiEditor.InputController.doMouseDown = null;
         }
 
         /// <summary>The start: the splash loads the main scene, which loads the save and shows the menu.</summary>

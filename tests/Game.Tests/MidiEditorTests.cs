@@ -78,6 +78,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SavedMapReadsBackWithoutItsMarkers()
+        {
+            StartGame();
+            Stage stage = GameManager.curStage;
+            List<NoteData> notes = NotesOf(stage);
+            OpenEditor();
+
+            Do("click btnSave");
+
+            List<NoteData> saved = NotesOf(stage);
+            Assert.Equal(notes.Count, saved.Count);
+            Assert.Equal(notes.Last().atTime, saved.Last().atTime, 2);
+        }
+
+        [Fact]
+        public void SaveWithNoMapLoadedKeepsTheStagesMidi()
+        {
+            StartGame();
+            Stage stage = GameManager.curStage;
+            string missing = stage.urlMidi = Path.Combine(DataPath, "gone.mid");
+            Do("click btnMidiEditor", "run 1");
+
+            Do("click btnSave");
+
+            Assert.Equal(missing, stage.urlMidi);
+        }
+
+        [Fact]
         public void ClosingAndReopeningTheEditorWorks()
         {
             StartGame();

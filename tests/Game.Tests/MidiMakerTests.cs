@@ -89,6 +89,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PauseAfterAStopStartsNoClock()
+        {
+            Record();
+            Do("click btnPause");
+            Do("click btnStop");
+            Assert.Equal("Pause", TextOf("btnPause/Text"));
+
+            Do("click btnPause");
+            Do("run 0.5");
+            Assert.Equal(0f, Clock());
+        }
+
+        [Fact]
         public void TapsCloserThanATenthOfASecondBecomeOneNoteAtTheirMidpoint()
         {
             Record();

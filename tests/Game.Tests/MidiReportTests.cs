@@ -34,8 +34,20 @@ namespace Game.Tests
             Assert.Equal("index,File Name,Total notes,Length,Min Delta,Min Count,Notes per Percent,,,,X3,X5,X9", csv[0]);
             Assert.Equal(",,,,,,1,2,3,4,", csv[1]);
             // Parts of 1 s share their boundary notes; X3 and X5 count overlapping fast windows.
-            Assert.Equal("0," + Path.Combine(DataPath, "gaps") + ",7,4,0.25,4,1,4,3,2,3,1,0,", csv[2]);
+            Assert.Equal("0,gaps,7,4,0.25,4,1,4,3,2,3,1,0,", csv[2]);
             Assert.True(Engine.FindGameObject("btnOpenReport", false).GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void MinDeltaOfASongStartingAtZeroIsItsSmallestGap()
+        {
+            string midi = Path.Combine(DataPath, "zero.mid");
+            MidiUtils.NoteDataToFileMidi(null, midi, new[] { 0f, 0.5f, 0.75f, 1.5f }.Select(t => new NoteData { atTime = t }).ToList());
+
+            Process(midi);
+
+            string[] row = File.ReadAllLines(Directory.GetFiles(Path.Combine(DataPath, "reports"), "*.csv").Single())[2].Split(',');
+            Assert.Equal("0.25", row[4]);
         }
 
         [Fact]
@@ -49,8 +61,9 @@ namespace Game.Tests
 
             Assert.Contains("Error: [GetNotes] Ex: MidiFile Null", Engine.Logs);
             Assert.DoesNotContain("Finished process!", log);
-            // The report's file is made, then the missing notes stop the export before anything is written.
-            Assert.Equal("", File.ReadAllText(Directory.GetFiles(Path.Combine(DataPath, "reports"), "*.csv").Single()));
+            // The report's file is made, then the missing notes stop the export at the row's length.
+            string csv = Directory.GetFiles(Path.Combine(DataPath, "reports"), "*.csv").Single();
+            Assert.EndsWith("\n0,bad,0,", File.ReadAllText(csv));
         }
     }
 }

@@ -56,6 +56,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APickInAnotherSceneLeavesTheClosedCutterAlone()
+        {
+            string first = InputOf("ifMp3Url");
+
+            OpenTool("midimaker", DataPath);
+            Do("click btnOpenMp3", "run 1");
+
+            Assert.True(File.Exists(first));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void BeginPastEndDragsEndAlong()
         {
             Do("type endValue/ifValue 1");

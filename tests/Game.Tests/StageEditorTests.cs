@@ -262,6 +262,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APickInAnotherSceneLeavesTheClosedEditorAlone()
+        {
+            StartGame();
+            ClickRow(s => s.index == 9999, "buttonEdit");
+            UIStageEdit.audioFile = null;
+
+            OpenTool("midimaker", DataPath);
+            Do("click btnOpenMp3", "run 1");
+
+            Assert.Null(UIStageEdit.audioFile);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void NoPickedFileIsReportedInTheEditor()
         {
             StartGame();
