@@ -8,7 +8,7 @@ public class CircleShapeScript : MonoBehaviour
 {
     public float radius = 3.0f; // circle radius
     public float speed = 1.0f; // circle's angle velocity (angle per second)
-    public float direction = -1; // 1 for counter-clockwise, -1 for clockwise
+    public float direction = 1; // 1 for counter-clockwise, -1 for clockwise
 
     public SpriteShapeController spriteShapeController;
 

@@ -137,6 +137,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARebornDrawsTheFakeLightAlongTheCircle()
+        {
+            OpenFirstStage();
+            Play();
+            TapOnBeats(Maps.FindIndex(m => m.checkPoint == 1));
+            RunToGameOver();
+            UnityEngine.U2D.Spline light = Object.FindObjectOfType<EffectController>().playerFakeLight.spriteShapeController.spline;
+
+            Do("click buttonRebornLives");
+            Assert.True(Engine.RunUntil(() => Shown("playButton"), 5f));
+            Engine.Run(2f);
+            Assert.True(light.GetPointCount() > 2, "points: " + light.GetPointCount());
+        }
+
+        [Fact]
         public void APlayAfterACompletedRunStartsWithoutItsScoreAndStars()
         {
             OpenFirstStage();
