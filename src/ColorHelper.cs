@@ -42,7 +42,7 @@ public class ColorHelper : MonoBehaviour
         }
     }
     
-    [SerializeField] private Gradient accentGradient = new Gradient(){colorKeys = new GradientColorKey[]{new GradientColorKey(new Color(165,0,75), 0f), new GradientColorKey(new Color(200, 25, 25), 1f)}};
+    [SerializeField] private Gradient accentGradient = new Gradient(){colorKeys = new GradientColorKey[]{new GradientColorKey(new Color32(165,0,75,255), 0f), new GradientColorKey(new Color32(200, 25, 25, 255), 1f)}};
     public static Gradient AccentGradient
     {
         get
@@ -50,7 +50,7 @@ public class ColorHelper : MonoBehaviour
             if (instance != null && instance.accentGradient != null) return instance.accentGradient;
             
             Gradient g = new Gradient();
-            g.colorKeys = new GradientColorKey[]{new GradientColorKey(new Color(165,0,75), 0f), new GradientColorKey(new Color(200, 25, 25), 1f)};
+            g.colorKeys = new GradientColorKey[]{new GradientColorKey(new Color32(165,0,75,255), 0f), new GradientColorKey(new Color32(200, 25, 25, 255), 1f)};
             return g;
         }
         set
@@ -78,6 +78,10 @@ public class ColorHelper : MonoBehaviour
 
     public static void UpdateColor(Color color = new Color())
     {
+        // Images and texts destroyed since they were added (for example on a scene change) are
+        // dropped.
+        images.RemoveAll(x => !x.image);
+        texts.RemoveAll(x => !x.text);
         Debug.Log("UpdateColor - images: " + images.Count +"- texts: "+ texts.Count);
         AccentColor = color;
         

@@ -130,7 +130,7 @@ public class UIBackgroundColor : MonoBehaviour
         // While green screen is on, colour changes are dropped.
         if (isGreenScreen) return;
         
-        // The same index is used for CenterColors below, so it must be valid there too.
+        // ColorByIndex wraps the same index to the CenterColors, which may be fewer.
         if (index >= MainColors.Length) index = 0;
 
         // A duration of 0 means the default 0.5 s, so this never applies a colour instantly.
@@ -146,7 +146,7 @@ public class UIBackgroundColor : MonoBehaviour
 
     public static Color ColorByIndex(int index, float alpha = -1)
     {
-        return ColorToAlpha(CenterColors[index], alpha);
+        return ColorToAlpha(CenterColors[index % CenterColors.Length], alpha);
     }
     
     public static Color ColorToAlpha(Color color, float alpha = -1)

@@ -148,8 +148,8 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
         minDistance = Mathf.Min(distance);
         distReposition = new float[elementLength];
         centerY = centerTransform.position.y;
-        topY = topTransform.position.y + centerTransform.position.y;
-        bottomY = bottomTransform.position.y + centerTransform.position.y;
+        topY = topTransform.position.y - centerTransform.position.y;
+        bottomY = bottomTransform.position.y - centerTransform.position.y;
         scrollRect.transform.position = centerTransform.position;
 
         // Every item is taken to be as tall as the detailView template.
@@ -263,10 +263,10 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
             OnSelectionPageChangingEvent?.Invoke(isChanging);
 
             currentIndex = index;
-            // Stops the running tween and pending delayed call, so an old completion cannot clear
-            // isChanging or report a stale index.
+            // Stops the running tween and this list's pending delayed call, so an old completion
+            // cannot clear isChanging or report a stale index.
             contents.DOKill();
-            DOTween.Kill("delayTime");
+            DOTween.Kill(this);
             scrollRect.vertical = !disableScroll;
 
             // Anchored y that centres the item: itemHeight 100, index 2 gives 250.
@@ -287,7 +287,7 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
                     // Marks this index as snapped so LateUpdate's rest check does not restart it.
                     this.indexToSnap = currentIndex;
                     onDone?.Invoke();
-                }).SetId("delayTime");
+                }).SetId(this);
             });
         }
     }
@@ -321,7 +321,7 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
     {
         // The drag takes over from any snap tween in progress.
         contents.DOKill();
-        DOTween.Kill("delayTime");
+        DOTween.Kill(this);
         isChanging = true;
         scrollRect.vertical = true;
         OnSelectionPageChangingEvent?.Invoke(isChanging);
@@ -367,8 +367,10 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
     {
         if(obj == null && detailView != null)
         {
-            // Without an object, the detailView template is copied.
+            // Without an object, the detailView template is copied and shown, as Awake may have
+            // hidden the template.
             obj = Instantiate(detailView);
+            obj.SetActive(true);
         }
         AddChild(obj, false, updateLayout);
     }
@@ -403,6 +405,7 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
         items.RemoveAt(index);
         itemsRect.RemoveAt(index);
         itemsCanvasGroup.RemoveAt(index);
+        UpdateLayout();
         // The caller owns the detached object; it is destroyed only by RemoveAllChildren with
         // destroy set.
         childRemoved = obj;

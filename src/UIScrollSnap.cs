@@ -91,7 +91,7 @@ public class UIScrollSnap : MonoBehaviour
         // Walks backwards so removals do not shift the indices still to visit.
         for (int i = items.Count - 1; i >= 0; i--)
         {
-            RemoveChild(i, true);
+            RemoveChild(i, destroy);
         }
     }
 

@@ -42,6 +42,6 @@ public class UITab : UIToggle
 
     private void Reset()
     {
-        animPanel.dontPlayWithParent = true;
+        if (animPanel) animPanel.dontPlayWithParent = true;
     }
 }

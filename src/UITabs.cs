@@ -11,15 +11,12 @@ public class UITabs : MonoBehaviour
     {
         get
         {
-            // -1 means unset; the first selected tab is cached, and while none is selected every
-            // read searches again.
-            if (currentIndex == -1)
+            // -1 means unset; the first selected tab is cached, and once the cached tab is no
+            // longer selected (another clicked, or hidden) every read searches again.
+            if (currentIndex < 0 || currentIndex >= toggles.Count || !toggles[currentIndex].IsSelect)
             {
                 var tab = toggles.FirstOrDefault(x => x.IsSelect);
-                if (tab != null)
-                {
-                    currentIndex = toggles.IndexOf(tab);
-                }
+                currentIndex = tab != null ? toggles.IndexOf(tab) : -1;
             }
 
             return currentIndex;
@@ -42,7 +39,7 @@ public class UITabs : MonoBehaviour
     }
 
     /// <summary>
-    /// currentIndex is kept, so Select still returns this tab.
+    /// Select then returns another selected tab, or -1.
     /// </summary>
     public virtual void Hide(int tab)
     {

@@ -177,14 +177,14 @@ public class UIVerticalScrollSnap : UIScrollSnap, IBeginDragHandler, IEndDragHan
         itemHeight = detailViewRectTransform.rect.height + verticalLayoutGroupSpacing;
         if (topTransform != null && centerTransform != null)
         {
-            topY = topTransform.position.y + centerTransform.position.y;
+            topY = topTransform.position.y - centerTransform.position.y;
         }
         else
             topY = itemHeight * 3f;
 
         if (bottomTransform != null && centerTransform != null)
         {
-            bottomY = bottomTransform.position.y + centerTransform.position.y;
+            bottomY = bottomTransform.position.y - centerTransform.position.y;
         }
         else
             bottomY = -itemHeight * 3f;

@@ -15,8 +15,8 @@ public class UIVibrate : MonoBehaviour
     }
 
     /// <summary>
-    /// Static so that Vibrate can be called without a reference. It is set in Start, so Vibrate
-    /// needs a UIVibrate to have started first.
+    /// Static so that Vibrate can be called without a reference. It is set in Start; until a
+    /// UIVibrate has started, Vibrate does nothing.
     /// </summary>
     private static UIToggle vibrateToggle;
     private static UIVibrate instance { get; set; }
@@ -43,7 +43,7 @@ public class UIVibrate : MonoBehaviour
 
     public static void Vibrate()
     {
-        if (vibrateToggle.isOn)
+        if (vibrateToggle && vibrateToggle.isOn)
         {
             Handheld.Vibrate();
         }
