@@ -24,7 +24,8 @@ namespace Game.Tests
         [Fact]
         public void LivesRefillOnTheirOwnAndNoLifeLeftOpensTheShop()
         {
-            SaveUser(u => u.gameConfig.liveBySeconds = 2);
+            // Three seconds a life: the save's time is kept to the second, so up to one of them may count as passed.
+            SaveUser(u => u.gameConfig.liveBySeconds = 3);
             StartGame();
             Assert.Contains("liveText \"0/15\\n<size=16>00:0", Shown);
 
