@@ -544,6 +544,7 @@ public class FirebaseHelper : GameData
     public static void LogAmaSong(EvvezoEvent eventName, string obstacle = "")
     {
         // Reads the current stage from shared game data, so call this only while curStage is set.
+        // Without an obstacle argument the run's own obstacle is logged.
         Dictionary<string, object> paramater = new Dictionary<string, object>
         {
             { "id", curStage.id },
@@ -552,7 +553,7 @@ public class FirebaseHelper : GameData
             { "progress", curStage.process },
             { "score", curStage.score },
             { "playtime", curStage.totalTimePlay },
-            { "obstacle", GameStatistics.Obstacle }
+            { "obstacle", string.IsNullOrEmpty(obstacle) ? GameStatistics.Obstacle : obstacle }
         };
         LogEvent(eventName.ToString(), paramater);
     }
