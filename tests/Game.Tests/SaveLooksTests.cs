@@ -147,7 +147,7 @@ namespace Game.Tests
             Assert.Same(GameManager.stages[1], GameManager.curStage);
             Color background = Camera.main.backgroundColor;
             Assert.Equal(new[] { 110f, 0f, 50f }, new[] { background.r, background.g, background.b }.Select(c => (float)Math.Round(c * 255)));
-            var sprite = (SpriteRenderer)GetField(UnityEngine.Object.FindObjectOfType<UIBackgroundColor>(), "targetSprite");
+            var sprite = (SpriteRenderer)Player.Scenes.Get(UnityEngine.Object.FindObjectOfType<UIBackgroundColor>(), "targetSprite");
             Assert.Equal(new[] { 200f, 100f, 0f, 65f }, new[] { sprite.color.r, sprite.color.g, sprite.color.b, sprite.color.a }.Select(c => (float)Math.Round(c * 255)));
         }
 
@@ -164,10 +164,10 @@ namespace Game.Tests
                 foreach (string f in new[] { "main0", "main1", "main2", "sub0" })
                     File.WriteAllBytes(Path.Combine(AppSettings.ResourcesFolder, "bg", f + ".png"), new byte[0]);
                 UIBackgroundSprite background = GameManager.UIBackgroundSprite;
-                SetField(background, "resourcesPath", "bg");
-                SetField(background, "spritesListMain", new[] { "main0", "main1", "main2" });
-                SetField(background, "spritesListSub", new[] { "sub0" });
-                SpriteRenderer main = (SpriteRenderer)GetField(background, "spriteRendererMain"), sub = (SpriteRenderer)GetField(background, "spriteRendererSub");
+                Player.Scenes.Set(background, "resourcesPath", "bg");
+                Player.Scenes.Set(background, "spritesListMain", new[] { "main0", "main1", "main2" });
+                Player.Scenes.Set(background, "spritesListSub", new[] { "sub0" });
+                SpriteRenderer main = (SpriteRenderer)Player.Scenes.Get(background, "spriteRendererMain"), sub = (SpriteRenderer)Player.Scenes.Get(background, "spriteRendererSub");
 
                 background.Set(0);
                 background.Next();
@@ -256,46 +256,24 @@ namespace Game.Tests
             var panel = new GameObject("Panel");
             panel.SetActive(false);
             ((RectTransform)panel.transform).anchoredPosition = new Vector2(0, 500);
-            T snap = Child<T>(panel.transform, "List");
-            var content = (RectTransform)Child<VerticalLayoutGroup>(snap.transform, "Content").transform;
+            T snap = Player.Scenes.Child<T>(panel.transform, "List");
+            var content = (RectTransform)Player.Scenes.Child<VerticalLayoutGroup>(snap.transform, "Content").transform;
             content.GetComponent<VerticalLayoutGroup>().spacing = 20;
             snap.GetComponent<ScrollRect>().content = content;
             foreach (var (field, y) in new[] { ("topTransform", 660f), ("centerTransform", 0f), ("bottomTransform", -660f) })
             {
-                var mark = Child<RectTransform>(snap.transform, field);
+                var mark = Player.Scenes.Child<RectTransform>(snap.transform, field);
                 mark.anchoredPosition = new Vector2(0, y);
-                SetField(snap, field, mark);
+                Player.Scenes.Set(snap, field, mark);
             }
-            var item = (RectTransform)Child<CanvasGroup>(content, "Item").transform;
+            var item = (RectTransform)Player.Scenes.Child<CanvasGroup>(content, "Item").transform;
             item.sizeDelta = new Vector2(900, 200);
             new GameObject("View").transform.SetParent(item, false);
-            SetField(snap, "detailView", item.gameObject);
+            Player.Scenes.Set(snap, "detailView", item.gameObject);
             if (snap is UIScrollSnap list) list.detailViewRectTransform = item;
             panel.SetActive(true);
             return snap;
         }
-
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        /// <summary>A serialized field, as the scene's data sets it (private ones included).</summary>
-        private static FieldInfo Field(object target, string name)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
-
-        private static void SetField(object target, string name, object value) { Field(target, name).SetValue(target, value); }
-
-        private static object GetField(object target, string name) { return Field(target, name).GetValue(target); }
 
         [Fact]
         public void TheTabsSelectionFollowsAClickedTabAndHideAll()
@@ -309,12 +287,12 @@ namespace Game.Tests
             var pages = new GameObject[2];
             for (int i = 0; i < 2; i++)
             {
-                UITab tab = Child<UITab>(bar.transform, "Tab" + i);
+                UITab tab = Player.Scenes.Child<UITab>(bar.transform, "Tab" + i);
                 tab.GetComponent<Toggle>().group = group;
-                SetField(tab, "panel", pages[i] = new GameObject("Page" + i));
+                Player.Scenes.Set(tab, "panel", pages[i] = new GameObject("Page" + i));
                 toggles.Add(tab);
             }
-            SetField(tabs, "toggles", toggles);
+            Player.Scenes.Set(tabs, "toggles", toggles);
             bar.SetActive(true);
             Engine.Step();
 
@@ -332,7 +310,7 @@ namespace Game.Tests
         {
             var settings = new GameObject("Settings");
             settings.SetActive(false);
-            Child<UIVibrate>(settings.transform, "UIVibrate");
+            Player.Scenes.Child<UIVibrate>(settings.transform, "UIVibrate");
 
             Assert.Null(Record.Exception(() => UIVibrate.Vibrate()));
             Assert.DoesNotContain("Vibrate", Engine.Logs);
