@@ -364,7 +364,7 @@ public class GameManager : MonoBehaviour
 			{
 				IronSource.Agent.onApplicationPause(pause);
 			}
-			LogOnPauseOrPause("OnApplicationPause");
+			LogOnPauseOrQuit("OnApplicationPause");
 		}
 	}
 
@@ -372,14 +372,14 @@ public class GameManager : MonoBehaviour
 	{
 		try
 		{
-			LogOnPauseOrPause("OnApplicationQuit");
+			LogOnPauseOrQuit("OnApplicationQuit");
 		}
 		catch (System.Exception ex)
 		{
 			Debug.LogError("[OnApplicationQuit]" + ex.Message + "\n" + ex.StackTrace);
 		}
 	}
-	private void LogOnPauseOrPause(string scence)
+	private void LogOnPauseOrQuit(string scence)
 	{
 		try
 		{
@@ -426,7 +426,7 @@ public class GameManager : MonoBehaviour
 		}
 		catch (System.Exception ex)
 		{
-			Debug.LogError("LogOnPauseOrPause: " + ex.Message);
+			Debug.LogError("LogOnPauseOrQuit: " + ex.Message);
 		}
 
 	}
@@ -1399,8 +1399,8 @@ public class GameManager : MonoBehaviour
 				{
 					// A stage missing its audio or MIDI URL is kept only if a bundled MIDI
 					// resource for its id exists and is not empty.
-					var midMN = Resources.Load<TextAsset>("tracks/" + item.id + ".mid");
-					if (midMN == null || midMN.bytes == null || midMN.bytes.Length == 0)
+					var midiAsset = Resources.Load<TextAsset>("tracks/" + item.id + ".mid");
+					if (midiAsset == null || midiAsset.bytes == null || midiAsset.bytes.Length == 0)
 					{
 						var stageToRemove = stages.FirstOrDefault(x => x.id == item.id);
 						if (stageToRemove != null)
@@ -1473,22 +1473,22 @@ public class GameManager : MonoBehaviour
 		}
 		StageListView.curStageView.FillData();
 	}
-	public static void UpdateStage(string id, string name, string nameSub, string urlAudio, string ulrMidi, string updateTime = null)
+	public static void UpdateStage(string id, string name, string nameSub, string urlAudio, string urlMidi, string updateTime = null)
 	{
-		Stage stagfe = GetStage(id);
-		if (stagfe != null)
+		Stage stage = GetStage(id);
+		if (stage != null)
 		{
-			stagfe.name = name;
-			stagfe.nameSub = nameSub;
-			stagfe.urlAudio = urlAudio;
-			stagfe.urlMidi = ulrMidi;
+			stage.name = name;
+			stage.nameSub = nameSub;
+			stage.urlAudio = urlAudio;
+			stage.urlMidi = urlMidi;
 			if (string.IsNullOrEmpty(updateTime))
 			{
-				stagfe.updateTime = System.DateTime.Now.ToString();
+				stage.updateTime = System.DateTime.Now.ToString();
 			}
 			else
 			{
-				stagfe.updateTime = updateTime;
+				stage.updateTime = updateTime;
 			}
 			StageListView.UpdateStageView(id);
 		}
@@ -1548,7 +1548,7 @@ public class GameManager : MonoBehaviour
 	}
 	#endregion
 	#region SAVE AND LOAD DATA
-	static int indexNameSub = 0;
+	static int indexSlogan = 0;
 	static string[] musicSlogans = {
 		"With music we are the one !",
 		"Let's the music !",
@@ -1564,11 +1564,11 @@ public class GameManager : MonoBehaviour
 		{
 			// Each read returns the next slogan and wraps after the last, so slogans rotate
 			// between loading screens.
-			var slogan = musicSlogans[indexNameSub];
-			indexNameSub++;
-			if (indexNameSub >= musicSlogans.Length)
+			var slogan = musicSlogans[indexSlogan];
+			indexSlogan++;
+			if (indexSlogan >= musicSlogans.Length)
 			{
-				indexNameSub = 0;
+				indexSlogan = 0;
 			}
 			return slogan;
 		}
@@ -1578,7 +1578,7 @@ public class GameManager : MonoBehaviour
 		UserData data = new UserData();
 		try
 		{
-			data = StorageHelper.LoadData<UserData>("userData") as UserData;
+			data = StorageHelper.LoadData<UserData>("userData");
 			if (data == null)
 			{
 				data = new UserData();
