@@ -1741,35 +1741,35 @@ public class GameManager : MonoBehaviour
 	#region IAP
 	public void IAPSuscess(int type)
 	{
-		if (type == 50)
+		if (type == (int)IAPType.Lives)
 		{
 			UILive.AddLife(gameConfig.liveEachPurchase);
 		}
-		else if (type == 903)
+		else if (type == (int)IAPType.UnlimitedPass3h)
 		{
 			UILive.LimitedPass(180);
 		}
-		else if (type == 906)
+		else if (type == (int)IAPType.UnlimitedPass6h)
 		{
 			UILive.LimitedPass(360);
 		}
-		else if (type == 912)
+		else if (type == (int)IAPType.UnlimitedPass12h)
 		{
 			UILive.LimitedPass(720);
 		}
-		else if (type == 924)
+		else if (type == (int)IAPType.UnlimitedPass24h)
 		{
 			UILive.LimitedPass(1440);
 		}
-		else if (type == 24)
+		else if (type == (int)IAPType.InfiniteLife24h)
 		{
 			UILive.InfiniteLife(1440);
 		}
-		else if (type == 900)
+		else if (type == (int)IAPType.RemoveAds)
 		{
 			userData.isRemovedAds = type;
 		}
-		else if (type == 999)
+		else if (type == (int)IAPType.RemoveAdsPremium)
 		{
 			userData.isRemovedAds = type;
 		}
