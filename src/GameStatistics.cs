@@ -79,7 +79,7 @@ public class GameStatistics : GameData
     //==============
     static int perfect { get; set; }
     static int scaleScore { get; set; }
-    static string rerfectRank { get; set; }
+    static string perfectRank { get; set; }
     //======
     static float timeProcess { get; set; }
     static int checkpoint { get; set; }
@@ -201,7 +201,7 @@ public class GameStatistics : GameData
         scaleScore = 0;
         checkPointScaleScore = 0;
 
-        rerfectRank = "";
+        perfectRank = "";
 
         totalAction = 0;
         ObstacleIndex = 0;
@@ -296,8 +296,8 @@ public class GameStatistics : GameData
                     {
                         rankScoreMax = indexRank;
                     }
-                    rerfectRank = pefectRankScoreString[indexRank];
-                    GameManager.UIScore.ShowToastPerfect(rerfectRank.ToUpper(), 1.5f);
+                    perfectRank = pefectRankScoreString[indexRank];
+                    GameManager.UIScore.ShowToastPerfect(perfectRank.ToUpper(), 1.5f);
 
                     UIBackgroundColor.CheckToChange(true, 0.25f);
                 }

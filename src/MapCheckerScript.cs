@@ -28,7 +28,7 @@ public class MapCheckerScript : MonoBehaviour
         checkedOut = false;
     }
 
-    public void EnableCheckOunt(bool enable)
+    public void EnableCheckOut(bool enable)
     {
         checkOutEnabled = enable;
     }

@@ -121,7 +121,7 @@ public class MapScript : MonoBehaviour
 
     public virtual void Action()
     {
-        checker.EnableCheckOunt(true);
+        checker.EnableCheckOut(true);
 
         if (fakeSetting)
         {

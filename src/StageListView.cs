@@ -89,8 +89,8 @@ public class StageListView : GameData
     {
         if (stage.unlockType == UnlockType.Default)
         {
-            var nextStage = stages.FirstOrDefault(x => x.index == stage.index - 1 && x.stars >= gameConfig.unlockWithStars);
-            if (nextStage != null && !string.IsNullOrEmpty(nextStage.id) && nextStage.unlockTemp < DateTime.Now.Ticks)
+            var prevStage = stages.FirstOrDefault(x => x.index == stage.index - 1 && x.stars >= gameConfig.unlockWithStars);
+            if (prevStage != null && !string.IsNullOrEmpty(prevStage.id) && prevStage.unlockTemp < DateTime.Now.Ticks)
             {
                 // This only ever sets unlock; it never relocks.
                 stage.unlock = 1;
