@@ -95,9 +95,9 @@ public class CircleManager : MonoBehaviour
         spawnMapDatas.Clear();
         int[] trapLevel = new int[] {0, 1, 2, 3, 4};
         
-        // v is the time the ball needs to turn fakeRotate degrees; at speed 2 and 90 degrees that
-        // is 90 / 120 = 0.75 s.
-        float v = fakeRotate / (GameController.Player.currSpeed * 60f);
+        // fakeStepTime is the time the ball needs to turn fakeRotate degrees; at speed 2 and 90
+        // degrees that is 90 / 120 = 0.75 s.
+        float fakeStepTime = fakeRotate / (GameController.Player.currSpeed * 60f);
         int cameraType = 0;
         float lastTime = 0f;
         MapState preState = new MapState();
@@ -145,12 +145,12 @@ public class CircleManager : MonoBehaviour
             // Number of whole fake steps that fit between the last segment and this beat, less one
             // when the remainder is 0.5 or below, so a fake is never placed right next to the real
             // beat. For 2.3 steps this gives 1; for 2.7 it gives 2.
-            float vv = (atTime - lastState.atTime) / v;
-            vv = ((vv - Mathf.FloorToInt(vv)) > 0.5f) ? Mathf.FloorToInt(vv) : Mathf.FloorToInt(vv) - 1;
+            float fakeCount = (atTime - lastState.atTime) / fakeStepTime;
+            fakeCount = ((fakeCount - Mathf.FloorToInt(fakeCount)) > 0.5f) ? Mathf.FloorToInt(fakeCount) : Mathf.FloorToInt(fakeCount) - 1;
             // The first beat skips j = 0, because the first fake would sit on the starting point.
-            for (int j = (i == 0 ? 1 : 0); j < vv; j++)
+            for (int j = (i == 0 ? 1 : 0); j < fakeCount; j++)
             {
-                var fakeAtTime = (lastState.atTime + v * (j + 1));
+                var fakeAtTime = (lastState.atTime + fakeStepTime * (j + 1));
                 // Beat times match within 0.1 s, as float and double times are not exactly equal.
                 bool fakeValid = fakeRotateValids.Any(at => Mathf.Abs((float) at - fakeAtTime) < 0.1f);
                 var fakeMapState = new MapState()
