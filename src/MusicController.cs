@@ -153,8 +153,7 @@ public class MusicController : MonoBehaviour
     {
         get
         {
-            var audioSource = instance.rhythmTool.audioSourceReal;
-            return audioSource;
+            return instance.rhythmTool.audioSourceReal;
         }
     }
 
@@ -162,8 +161,7 @@ public class MusicController : MonoBehaviour
     {
         get
         {
-            var audioSource = instance.rhythmTool.audioSourceFake;
-            return audioSource;
+            return instance.rhythmTool.audioSourceFake;
         }
     }
 
