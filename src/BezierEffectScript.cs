@@ -71,14 +71,14 @@ public class BezierEffectScript : EffectScript
     public override void UpdatePosition(float delta)
     {
         if (space == Space.World)
-            transform.position = CalculateCubicBezierPoint(delta, fromData.position, (fromData.position + topOfBeizer), toData.position);
-        else transform.localPosition = CalculateCubicBezierPoint(delta, fromData.position, (fromData.position + topOfBeizer), toData.position);
+            transform.position = CalculateQuadraticBezierPoint(delta, fromData.position, (fromData.position + topOfBeizer), toData.position);
+        else transform.localPosition = CalculateQuadraticBezierPoint(delta, fromData.position, (fromData.position + topOfBeizer), toData.position);
     }
 
     /// <summary>
-    /// Despite the name this is quadratic: (1-t)²·p0 + 2(1-t)t·p1 + t²·p2.
+    /// The point at t: (1-t)²·p0 + 2(1-t)t·p1 + t²·p2.
     /// </summary>
-    private Vector3 CalculateCubicBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
+    private Vector3 CalculateQuadraticBezierPoint(float t, Vector3 p0, Vector3 p1, Vector3 p2)
     {
         float u = 1 - t;
         float tt = t * t;

@@ -87,9 +87,9 @@ public class CameraFollower : MonoBehaviour
         }
         // A plain difference with no wrap to 360, so it only makes sense while currRot.z and the
         // ball's rotation stay on the same turn.
-        float normaIn180 = (currRot.z - player.currRotation);
-        if ((normaIn180 >= 25f && playerRotateAtChanged < 180f) ||
-            (normaIn180 <= 25f && playerRotateAtChanged > 180f)) //if angle dif is 25f. Force it to follow player
+        float angleDiff = (currRot.z - player.currRotation);
+        if ((angleDiff >= 25f && playerRotateAtChanged < 180f) ||
+            (angleDiff <= 25f && playerRotateAtChanged > 180f)) //if angle dif is 25f. Force it to follow player
         {
             currRot.z = (player.currRotation + 25f);
             velRot = 0f;

@@ -95,15 +95,15 @@ public class EffectController : MonoBehaviour {
 		// 20 gives end 380, a 40° sweep.
 		if (end < begin) end += 360f;
 
-		float duration = 5f;
+		float offset = 5f;
 
 		// The hide delay is the swept angle, less the length and margin, divided by degrees per
 		// second, which assumes currSpeed is in degrees per frame at 60 fps.
-		playerFakeLightShowTime = (end - begin - duration - 15f) / (speed * 60f );
+		playerFakeLightShowTime = (end - begin - offset - 15f) / (speed * 60f );
 
 		playerFakeLight.transform.SetLocalZ(0);
-		playerFakeLight.transform.SetRotation2D(begin + duration * .5f);
-		playerFakeLight.Init(ShapeKind.MOVE, scale, speed, end - begin - duration);
+		playerFakeLight.transform.SetRotation2D(begin + offset * .5f);
+		playerFakeLight.Init(ShapeKind.MOVE, scale, speed, end - begin - offset);
 
 		playerFakeLight.Play();
 	}
