@@ -379,7 +379,7 @@ public class GameManager : MonoBehaviour
 			Debug.LogError("[OnApplicationQuit]" + ex.Message + "\n" + ex.StackTrace);
 		}
 	}
-	private void LogOnPauseOrQuit(string scence)
+	private void LogOnPauseOrQuit(string onAction)
 	{
 		try
 		{
@@ -421,7 +421,7 @@ public class GameManager : MonoBehaviour
 				}
 				FirebaseHelper.SetUserData(userData);
 				AppsflyerHelper.LogUser(userData);
-				SetNotification(scence);
+				SetNotification(onAction);
 			}
 		}
 		catch (System.Exception ex)

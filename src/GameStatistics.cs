@@ -18,7 +18,7 @@ public class GameStatistics : GameData
         45,
         50
     };
-    static string[] pefectRankScoreString = new string[]
+    static string[] perfectRankScoreString = new string[]
     {
         "Nice",
         "Good",
@@ -110,7 +110,7 @@ public class GameStatistics : GameData
     }
     public static string RankMax
     {
-        get { return pefectRankScoreString[rankScoreMax]; }
+        get { return perfectRankScoreString[rankScoreMax]; }
     }
     //==============
 
@@ -296,7 +296,7 @@ public class GameStatistics : GameData
                     {
                         rankScoreMax = indexRank;
                     }
-                    perfectRank = pefectRankScoreString[indexRank];
+                    perfectRank = perfectRankScoreString[indexRank];
                     GameManager.UIScore.ShowToastPerfect(perfectRank.ToUpper(), 1.5f);
 
                     UIBackgroundColor.CheckToChange(true, 0.25f);
