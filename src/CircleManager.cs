@@ -365,34 +365,34 @@ public class CircleManager : MonoBehaviour
     {
         int currSpawnIndexNew = currSpawnIndex + 1;
         if (currSpawnIndexNew >= spawnMapDatas.Count) return;
-        var other = spawnMapDatas[currSpawnIndexNew];
-        if (other.point - GameController.Player.currRotation < 180f)
+        var mapState = spawnMapDatas[currSpawnIndexNew];
+        if (mapState.point - GameController.Player.currRotation < 180f)
         {
-            if (other.mapKind == MapKind.SPIKE_NORMAL)
+            if (mapState.mapKind == MapKind.SPIKE_NORMAL)
             {
                 var map = mapNormalPrefab.Spawn(transform);
-                map.Run(other, 6f);
+                map.Run(mapState, 6f);
                 // Keyed by beat time, so Add throws if two segments share the same atTime.
-                allMaps.Add(other.atTime, map);
+                allMaps.Add(mapState.atTime, map);
             }
-            else if (other.mapKind == MapKind.SPIKE_FAKE_NONE || other.mapKind == MapKind.SPIKE_FAKE_ACTION)
+            else if (mapState.mapKind == MapKind.SPIKE_FAKE_NONE || mapState.mapKind == MapKind.SPIKE_FAKE_ACTION)
             {
                 var map = mapFakePrefab.Spawn(transform);
-                map.Run(other, 6f);
-                allMaps.Add(other.atTime, map);
+                map.Run(mapState, 6f);
+                allMaps.Add(mapState.atTime, map);
             }
-            else if (other.mapKind == MapKind.SPIKE_RUN_LEFT || other.mapKind == MapKind.SPIKE_RUN_RIGHT)
+            else if (mapState.mapKind == MapKind.SPIKE_RUN_LEFT || mapState.mapKind == MapKind.SPIKE_RUN_RIGHT)
             {
                 var map = mapRunPrefab.Spawn(transform);
-                map.Run(other, 6f);
-                allMaps.Add(other.atTime, map);
+                map.Run(mapState, 6f);
+                allMaps.Add(mapState.atTime, map);
             }
-            else if (other.mapKind == MapKind.SPIKE_FALL_DOWN)
+            else if (mapState.mapKind == MapKind.SPIKE_FALL_DOWN)
             {
                 var map = mapFallPrefab.Spawn(transform);
-                map.Run(other, 6f);
+                map.Run(mapState, 6f);
 
-                allMaps.Add(other.atTime, map);
+                allMaps.Add(mapState.atTime, map);
             }
 
             currSpawnIndex = currSpawnIndexNew;

@@ -87,7 +87,7 @@ public class EffectController : MonoBehaviour {
 		// A respawn index of 0 or 1 both use the first spawn point.
 		float jumpPosition = rebornIndex <= 1 ? GameController.Circles.spawnMapDatas[0].point : GameController.Circles.spawnMapDatas[rebornIndex - 1].point;
 		float speed = GameController.Player.currSpeed;
-		float scale = GameController.CircleRadius;
+		float radius = GameController.CircleRadius;
 
 		float begin = currRot % 360f  - 15f;
 		float end = (GameController.Player.jumpDistance + jumpPosition) % 360f;
@@ -103,7 +103,7 @@ public class EffectController : MonoBehaviour {
 
 		playerFakeLight.transform.SetLocalZ(0);
 		playerFakeLight.transform.SetRotation2D(begin + offset * .5f);
-		playerFakeLight.Init(ShapeKind.MOVE, scale, speed, end - begin - offset);
+		playerFakeLight.Init(ShapeKind.MOVE, radius, speed, end - begin - offset);
 
 		playerFakeLight.Play();
 	}
