@@ -1741,35 +1741,35 @@ public class GameManager : MonoBehaviour
 	#region IAP
 	public void IAPSuscess(int type)
 	{
-		if (type == (int)IAPType.Lives)
+		if (type == 50)
 		{
 			UILive.AddLife(gameConfig.liveEachPurchase);
 		}
-		else if (type == (int)IAPType.UnlimitedPass3h)
+		else if (type == 903)
 		{
 			UILive.LimitedPass(180);
 		}
-		else if (type == (int)IAPType.UnlimitedPass6h)
+		else if (type == 906)
 		{
 			UILive.LimitedPass(360);
 		}
-		else if (type == (int)IAPType.UnlimitedPass12h)
+		else if (type == 912)
 		{
 			UILive.LimitedPass(720);
 		}
-		else if (type == (int)IAPType.UnlimitedPass24h)
+		else if (type == 924)
 		{
 			UILive.LimitedPass(1440);
 		}
-		else if (type == (int)IAPType.InfiniteLife24h)
+		else if (type == 24)
 		{
 			UILive.InfiniteLife(1440);
 		}
-		else if (type == (int)IAPType.RemoveAds)
+		else if (type == 900)
 		{
 			userData.isRemovedAds = type;
 		}
-		else if (type == (int)IAPType.RemoveAdsPremium)
+		else if (type == 999)
 		{
 			userData.isRemovedAds = type;
 		}

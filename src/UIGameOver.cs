@@ -447,7 +447,7 @@ public class UIGameOver : GameData {
 	private void CheckTimePlayToShowAds() {
 		// Holders of an unlimited pass and the two ad-removal purchase codes checked here never
 		// see interstitials from this screen.
-		if (GameData.userData.isUnLimitedPass || GameData.userData.isRemovedAds == (int)IAPType.RemoveAds || GameData.userData.isRemovedAds == (int)IAPType.RemoveAdsPremium) {
+		if (GameData.userData.isUnLimitedPass || GameData.userData.isRemovedAds == 900 || GameData.userData.isRemovedAds == 999) {
 			Debug.Log($"isUnLimitedPass: {GameData.userData.isUnLimitedPass} isRemovedAds: {(IAPType)GameData.userData.isRemovedAds}");
 			return;
 		}
