@@ -81,12 +81,12 @@ public class WWWHelper : MonoBehaviour
             status = s;
             // Without autoRetry every outcome goes to the caller; with it, only a non-null success
             // does, so a failure is not reported twice.
-            if(!autoRetry || (s == 1 && o != null))
+            if(!autoRetry || (s == (int)Status.Success && o != null))
             {
                 result.Invoke(s, o);
             }            
         }), url, fileName, 2.5f);
-        if (status != 1 && autoRetry)
+        if (status != (int)Status.Success && autoRetry)
         {
             float timeRetry = 3f;
             while (timeRetry > 0)
@@ -267,7 +267,7 @@ public class WWWHelper : MonoBehaviour
                         T data = JsonUtility.FromJson<T>(www.text);
                         if (data != null)
                         {
-                            result.Invoke(1, data);
+                            result.Invoke((int)Status.Success, data);
                             yield break;
                         }                       
                     }
@@ -440,8 +440,7 @@ public class WWWHelper : MonoBehaviour
                     AudioClip clip = localWWW.GetAudioClipCompressed();
                     if (clip != null && clip.length > 0)
                     {
-                        T t = clip as T;
-                        result.Invoke(1, t);
+                        result.Invoke((int)Status.Success, clip as T);
                         yield break;
                     }
                     else if (deleteIfError == true)
@@ -457,8 +456,7 @@ public class WWWHelper : MonoBehaviour
                     byte[] bytes = localWWW.bytes;
                     if (bytes.Length > 0)
                     {
-                        T t = bytes as T;
-                        result.Invoke(1, t);
+                        result.Invoke((int)Status.Success, bytes as T);
                         yield break;
                     }
                     else if (deleteIfError == true)
@@ -474,8 +472,7 @@ public class WWWHelper : MonoBehaviour
                     string text = localWWW.text;
                     if (string.IsNullOrEmpty(text) == false)
                     {
-                        T t = text as T;
-                        result.Invoke(1, t);
+                        result.Invoke((int)Status.Success, text as T);
                         yield break;
                     }
                     else if (deleteIfError == true)
@@ -491,8 +488,7 @@ public class WWWHelper : MonoBehaviour
                     Texture2D texture = localWWW.texture;
                     if (texture != null)
                     {
-                        T t = texture as T;
-                        result.Invoke(1, t);
+                        result.Invoke((int)Status.Success, texture as T);
                         yield break;
                     }
                     else if (deleteIfError == true)
