@@ -36,24 +36,24 @@ public class IronSourceHelper : MonoBehaviour
                 IronSource.Agent.validateIntegration();
                 IronSource.Agent.setUserId(SystemInfo.deviceUniqueIdentifier);
                 IronSource.Agent.init(ironSourceAppKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL);
-                string deviceId = SystemInfo.deviceUniqueIdentifier;
+                string advertiserId = SystemInfo.deviceUniqueIdentifier;
 
                 // The advertiser ID is only logged here, and the device ID is used in its place
                 // when it is empty.
                 if (IronSource.Agent != null)
                 {
-                    deviceId = IronSource.Agent.getAdvertiserId();
+                    advertiserId = IronSource.Agent.getAdvertiserId();
                 }
 
-                if (string.IsNullOrEmpty(deviceId))
+                if (string.IsNullOrEmpty(advertiserId))
                 {
-                    deviceId = SystemInfo.deviceUniqueIdentifier;
+                    advertiserId = SystemInfo.deviceUniqueIdentifier;
                 }
 
                 IronSource.Agent.setAdaptersDebug(UILog.isDebugMode);
 
                 UILog.Log("[IronSource] Init  AppKey: " + ironSourceAppKey + " - Version: " + IronSource.unityVersion()
-                          + " - AdvertiserId: " + deviceId + " - UserId: " + SystemInfo.deviceUniqueIdentifier);
+                          + " - AdvertiserId: " + advertiserId + " - UserId: " + SystemInfo.deviceUniqueIdentifier);
                 isInit = true;
             }
 
