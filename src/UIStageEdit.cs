@@ -79,7 +79,7 @@ public class UIStageEdit : UIPopup
 	{
 		get
 		{
-			if ((bool)minStrengthMidi)
+			if (minStrengthMidi)
 			{
 				return Mathf.FloorToInt(minStrengthMidi.value);
 			}
@@ -94,7 +94,7 @@ public class UIStageEdit : UIPopup
 	{
 		get
 		{
-			if ((bool)maxStrengthMidi)
+			if (maxStrengthMidi)
 			{
 				return Mathf.FloorToInt(maxStrengthMidi.value);
 			}
@@ -114,7 +114,7 @@ public class UIStageEdit : UIPopup
 
 	public static void Show(Stage s)
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			instance.ShowPrivate(s);
 		}
@@ -159,7 +159,7 @@ public class UIStageEdit : UIPopup
 
 	private void InitUI()
 	{
-		if ((bool)saveButton)
+		if (saveButton)
 		{
 			saveButton.onClick.AddListener(delegate
 			{
@@ -169,7 +169,7 @@ public class UIStageEdit : UIPopup
 				}
 			});
 		}
-		if ((bool)uploadToCloud)
+		if (uploadToCloud)
 		{
 			uploadToCloud.onClick.AddListener(delegate
 			{
@@ -179,14 +179,14 @@ public class UIStageEdit : UIPopup
 				}
 			});
 		}
-		if ((bool)deleteButton)
+		if (deleteButton)
 		{
 			deleteButton.onClick.AddListener(delegate
 			{
 				Delete();
 			});
 		}
-		if ((bool)createMidiButton)
+		if (createMidiButton)
 		{
 			createMidiButton.onClick.AddListener(delegate
 			{
@@ -247,12 +247,12 @@ public class UIStageEdit : UIPopup
 	/// </summary>
 	public static void CreatMidi(System.Action<string> onDone, string pathAudioFile, string fileName, float minStrength = 5f, float maxStrength = 20f)
 	{
-		if ((Object)instance != (Object)null && !string.IsNullOrEmpty(pathAudioFile))
+		if (instance != null && !string.IsNullOrEmpty(pathAudioFile))
 		{
 			instance.SetStatusInfo("Loading file...\n" + pathAudioFile);
 			WWWHelper.LoadFile<AudioClip>(delegate (int status, AudioClip audioClip)
 			{
-				if (status == 1 && (Object)audioClip != (Object)null)
+				if (status == 1 && audioClip != null)
 				{
 					instance.SetStatusInfo("Creating midi file...\n" + pathAudioFile);
 					string path = Application.persistentDataPath + "/" + fileName;
@@ -319,7 +319,7 @@ public class UIStageEdit : UIPopup
 
 	private void SetStatusInfo(string data)
 	{
-		if ((bool)info)
+		if (info)
 		{
 			info.text = data;
 		}
