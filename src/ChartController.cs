@@ -49,12 +49,11 @@ public class ChartController : MonoBehaviour
         var x = this.rateX * i - this.width / 2;
         var y = rateY * j - this.height / 2;
 
-        var p = new Vector3()
+        return new Vector3()
         {
             x = x,
             y = y
         };
-        return p;
     }
 
 

@@ -164,9 +164,7 @@ namespace MidiEditor
             // Minute resolution, so two saves of the same track within one minute produce the same
             // file name.
             var currTime = DateTime.Now.ToString("yyMMddHHmm");
-            var final = path + _midiName + "_" + currTime + ".mid.bytes";
-
-            return final;
+            return path + _midiName + "_" + currTime + ".mid.bytes";
         }
 
         private void ProcessNotes(List<NoteData> _noteDatas)

@@ -124,18 +124,14 @@ namespace MidiEditor
         {
             var type = (NoteType) noteType;
             var strType = type.ToString();
-            var index = ddNoteType.options.FindIndex(o => o.text == strType);
-
-            return index;
+            return ddNoteType.options.FindIndex(o => o.text == strType);
         }
 
         public int getValueDropdownNoteKey(int noteKey)
         {
             var key = (NoteKey) noteKey;
             var strKey = key.ToString();
-            var index = ddNoteKey.options.FindIndex(o => o.text == strKey);
-
-            return index;
+            return ddNoteKey.options.FindIndex(o => o.text == strKey);
         }
 
         #region Buttons
