@@ -381,7 +381,7 @@ namespace MidiEditor
                 {
                     UIToast.ShowNotice("[UpdateMidiFile] No finished!");
                 }
-            }, path, noteDatas, 480, 500000u);
+            }, path, noteDatas, MidiUtils.TicksPerQuarter, 500000u);
             
             Debug.Log("New path file midi: " + path);
 
