@@ -164,9 +164,7 @@ namespace MidiEditor
             // Minute resolution, so two saves of the same track within one minute produce the same
             // file name.
             var currTime = DateTime.Now.ToString("yyMMddHHmm");
-            var final = path + _midiName + "_" + currTime + ".mid.bytes";
-
-            return final;
+            return path + _midiName + "_" + currTime + ".mid.bytes";
         }
 
         private void ProcessNotes(List<NoteData> _noteDatas)
@@ -383,7 +381,7 @@ namespace MidiEditor
                 {
                     UIToast.ShowNotice("[UpdateMidiFile] No finished!");
                 }
-            }, path, noteDatas, 480, 500000u);
+            }, path, noteDatas, MidiUtils.TicksPerQuarter, 500000u);
             
             Debug.Log("New path file midi: " + path);
 
