@@ -183,12 +183,12 @@ public class CircleShapeScript : MonoBehaviour
         Vector3 p3 = (points[3] - points[2]) * t + points[2];
         Vector3 pa = (p2 - p1) * t + p1;
         Vector3 pb = (p3 - p2) * t + p2;
-        Vector3 Linewidth = Vector3.zero;
+        Vector3 curvePoint = Vector3.zero;
         if(t < 1)
         {
-            // Linewidth is the curve point at t; pa and pb are the split handles on either side of
+            // curvePoint is the point at t; pa and pb are the split handles on either side of
             // it.
-            Linewidth = (pb - pa) * t + pa;
+            curvePoint = (pb - pa) * t + pa;
             // Any ArgumentException from the spline setters stops the animation instead of
             // escaping LateUpdate.
             try
@@ -198,7 +198,7 @@ public class CircleShapeScript : MonoBehaviour
                 spline.SetPosition(splineCount - 1, points[0]); // set last handle's right tangent point
                 spline.SetRightTangent(splineCount - 1, p1 - spline.GetPosition(splineCount - 1));
 
-                spline.SetPosition(splineCount, Linewidth); // set new handle's position
+                spline.SetPosition(splineCount, curvePoint); // set new handle's position
                 spline.SetLeftTangent(splineCount, pa - spline.GetPosition(splineCount));
                 spline.SetRightTangent(splineCount, pb - spline.GetPosition(splineCount));
             }
@@ -215,10 +215,10 @@ public class CircleShapeScript : MonoBehaviour
             if(splineCount >= 4) active = false;
 			
             // Closes the quarter exactly at its end point.
-            Linewidth = points[3];
+            curvePoint = points[3];
             try
             {
-                spline.SetPosition(splineCount, Linewidth); // finish spline points for 90 degree
+                spline.SetPosition(splineCount, curvePoint); // finish spline points for 90 degree
                 spline.SetLeftTangent(splineCount, pa - spline.GetPosition(splineCount));
                 spline.SetRightTangent(splineCount, pb - spline.GetPosition(splineCount));
             }
@@ -243,7 +243,7 @@ public class CircleShapeScript : MonoBehaviour
 				
                 // A placeholder 0.1 ahead with zero tangents; the next UpdateShape moves it and
                 // sets its tangents.
-                InsertNewPointToShape(Linewidth, splineCount);
+                InsertNewPointToShape(curvePoint, splineCount);
             }
         }
 
