@@ -19,7 +19,7 @@ public class UIOnBeat : MonoBehaviour {
         RhythmHelper.OnRhythmHandle -= OnRhythmHandle;
     }
 
-    public virtual void OnRhythmHandle(float obj) {
+    public virtual void OnRhythmHandle(float strength) {
         
     }
 }

@@ -8,7 +8,7 @@ public class UIOnBeatRotate : UIOnBeat {
     [SerializeField] private Transform transformOnBeat;
     [SerializeField] private float rotateTo;
     
-    public override void OnRhythmHandle(float obj) {
+    public override void OnRhythmHandle(float strength) {
         // GameStatus.ERROR in onlyBeatIn means react in any state.
         if (GameManager.GameStatus != onlyBeatIn && onlyBeatIn != GameStatus.ERROR) {
             return;
@@ -19,7 +19,7 @@ public class UIOnBeatRotate : UIOnBeat {
             return;
         }
 
-        base.OnRhythmHandle(obj);
+        base.OnRhythmHandle(strength);
         float rotateZ = rotateTo;
 
         if (rotateZ == 0) {
@@ -30,7 +30,7 @@ public class UIOnBeatRotate : UIOnBeat {
 
         if (rotateBeatStrength) {
             // This replaces even a fixed rotateTo: step 90, pick 3 and value 0.5 give 135.
-            rotateZ = Random.Range(1,10) * rotateStep * obj;
+            rotateZ = Random.Range(1,10) * rotateStep * strength;
         }
         
         

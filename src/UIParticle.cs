@@ -27,7 +27,7 @@ public class UIParticle : UIOnBeat
     /// <summary>
     /// Emits emitCount on each beat and does not call the base handler.
     /// </summary>
-    public override void OnRhythmHandle(float obj) {
+    public override void OnRhythmHandle(float strength) {
         if (GameManager.GameStatus != onlyBeatIn && onlyBeatIn != GameStatus.ERROR) {
             return;
         }
