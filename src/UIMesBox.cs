@@ -48,9 +48,9 @@ using UnityEngine.Events;
 				// Unlock turns this button on, so Show must turn it back off.
 				instance.watchAdsButton.gameObject.SetActive(false);
 
-				instance.OnCofirmButtonClick(buttonConfirmContent, buttonRightAction);
-                instance.OnCancelButtonClick(buttonLeftContent, buttonLeftAction);
-                instance.OnCloseButtonClick(showCloseButton, closeAction);
+				instance.SetConfirmButton(buttonConfirmContent, buttonRightAction);
+                instance.SetCancelButton(buttonLeftContent, buttonLeftAction);
+                instance.SetCloseButton(showCloseButton, closeAction);
 
                 instance.anim.Show();
             }
@@ -77,15 +77,15 @@ using UnityEngine.Events;
 
 				// Confirm and cancel stay hidden, leaving the close button, which has no callback,
 				// as the only visible one.
-				instance.OnCofirmButtonClick("Go to", actionOnClickOk, false);
-				instance.OnCancelButtonClick("", null, false);
-				instance.OnCloseButtonClick(true);
+				instance.SetConfirmButton("Go to", actionOnClickOk, false);
+				instance.SetCancelButton("", null, false);
+				instance.SetCloseButton(true);
 
 				instance.anim.Show ();
 			}
 		}
 
-        private void OnCofirmButtonClick(string content, TweenCallback action , bool active = true)
+        private void SetConfirmButton(string content, TweenCallback action , bool active = true)
         {
             if (confirmButton)
             {
@@ -104,7 +104,7 @@ using UnityEngine.Events;
             }
         }
 
-        private void OnCancelButtonClick(string content, TweenCallback action, bool active = true)
+        private void SetCancelButton(string content, TweenCallback action, bool active = true)
         {
             if (cancelButton)
             {
@@ -121,7 +121,7 @@ using UnityEngine.Events;
             }
         }
 
-        private void OnCloseButtonClick(bool active = false, TweenCallback action = null)
+        private void SetCloseButton(bool active = false, TweenCallback action = null)
         {
             if (closeButton)
             {
