@@ -221,9 +221,9 @@ public class UIHorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDrag
                             // alpha stays 1 until ratio drops below 0.4; ratio 0.2 gives 0.5.
                             float ratio = 1 - (dist > 0 ? Mathf.Abs(dist / topY) : Mathf.Abs(dist / bottomY));
                             itemsCanvasGroup[i].alpha = Mathf.Clamp(ratio * alphaExtra, minAlpha, 1);
-                            float ratio2 = 1 - (dist > 0 ? Mathf.Abs(dist / topY) : Mathf.Abs(dist / bottomY));
+                            float scaleRatio = 1 - (dist > 0 ? Mathf.Abs(dist / topY) : Mathf.Abs(dist / bottomY));
                             // With scaleExtra 1 and minScale 0.75, ratio 0.5 gives scale 0.75.
-                            itemsRect[i].transform.localScale = Vector2.one * Mathf.Clamp(ratio2 * scaleExtra, minScale, 1);
+                            itemsRect[i].transform.localScale = Vector2.one * Mathf.Clamp(scaleRatio * scaleExtra, minScale, 1);
                             itemsRect[i].gameObject.SetActive(true);
                         }
 
