@@ -24,7 +24,7 @@ namespace DG.Tweening
 
         // ---- building ----
 
-        public Sequence Append(Tween t) { return Insert((float)duration, t); }
+        public Sequence Append(Tween t) { return Insert(duration, t); }
         public Sequence Join(Tween t) { return Insert((float)lastInsert, t); }
 
         public Sequence Insert(float atPosition, Tween t)
