@@ -85,10 +85,10 @@ namespace Stubs
                 bool prefab = name.StartsWith("pref", StringComparison.OrdinalIgnoreCase) || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
                 var go = new GameObject(name);
                 if (prefab) go.asset = true; else go.transform.SetParent(owner.transform, false);
-                Component made1 = ct == null || typeof(Transform).IsAssignableFrom(ct) ? go.transform : go.AddComponent(ct);
+                Component component = ct == null || typeof(Transform).IsAssignableFrom(ct) ? go.transform : go.AddComponent(ct);
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour) FillObject(c, c.GetType(), go, roots, depth + 1, made);
-                return t == typeof(GameObject) ? (object)go : made1;
+                return t == typeof(GameObject) ? (object)go : component;
             }
             if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return null;
             if (t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(t))
